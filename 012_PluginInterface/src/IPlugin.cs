@@ -4,7 +4,6 @@ using VeldaDor;
 
 namespace PluginInterface
 {
-    [ExcludeFromCodeCoverage]
     public interface IPlugin
     {
         /// <summary>

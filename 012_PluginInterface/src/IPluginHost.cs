@@ -3,7 +3,6 @@ using PluginInterface.Types;
 
 namespace PluginInterface
 {
-    [ExcludeFromCodeCoverage]
     public interface IPluginHost
     {
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.IO.Ports;
 using System.Collections.Generic;
 using System.Net.Sockets;
-using EvteRex.Common;
 using System.Globalization;
 using VeldaDor.Extensions;
 

@@ -4,7 +4,6 @@ using System.IO.Ports;
 using System.Linq;
 using VeldaDor.Extensions;
 using Microsoft.Extensions.DependencyInjection;
-using static VeldaDor.EvteRexDevice;
 
 namespace VeldaDor
 {

@@ -1,4 +1,3 @@
-using VeldaDor.Loggers;
 using System;
 using System.Linq;
 using System.ComponentModel;

@@ -4,6 +4,7 @@ using System;
 using System.IO.Ports;
 using System.Threading;
 using WSMBS;
+using Parity = System.IO.Ports.Parity;
 
 namespace VeldaDor
 {

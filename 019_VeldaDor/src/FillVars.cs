@@ -1,4 +1,3 @@
-using VeldaDor.EvteRex.Devices;
 using EvteRexLogger;
 using Microsoft.Extensions.DependencyInjection;
 using System;

@@ -1,5 +1,3 @@
-using ads.ArcLib.Pipe;
-using VeldaDor.Kryo;
 using System;
 using System.Runtime.CompilerServices;
 using System.IO;
@@ -756,7 +754,7 @@ namespace VeldaDor
             }
 
             // Kryostat Com Port
-            if (gv.gKryo[iSensor].Porttype == Kryostat.Porttype_t.ComPort)
+            if (gv.gKryo[iSensor].Porttype == Kryostat.Porttype_t.UART)
             {
                 KryoMd = string.Format("{0}{1}{2}{3}PORT{4}{5}", "KRYOCONFIG", ' ', iSensor,
                     ' ', ' ', gv.gKryo[iSensor].stPort);
@@ -770,7 +768,7 @@ namespace VeldaDor
             }
 
             // Kryostat COM line number
-            if (gv.gKryo[iSensor].Porttype == Kryostat.Porttype_t.ComPort)
+            if (gv.gKryo[iSensor].Porttype == Kryostat.Porttype_t.UART)
             {
                 KryoMd = string.Format("{0}{1}{2}{3}COMLINENUMBER{4}{5}", "KRYOCONFIG", ' ', iSensor,
                     ' ', ' ', gv.gKryo[iSensor].ComLineNumber);

@@ -711,7 +711,7 @@ namespace VeldaDor
                             c = true;                            
                             break;
                         case "Exputec":
-                            gv.gBlueVary[i].Controller.stExputec = p[1];
+                            gv.gBlueVary[i].Controller.stRalberio = p[1];
                             c = true;
                             break;
                         case "SW-Version":

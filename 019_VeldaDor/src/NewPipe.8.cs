@@ -2,14 +2,13 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO.Pipes;
 using System.Security.Principal;
-using BlueSubstance;
 using EvteRexLogger;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace VeldaDor
 {
     using System;
-    using PipeAgreement;
+    using static PipeAgreement;
 
     public partial class NewPipe : IDisposable
     {

@@ -580,7 +580,7 @@ namespace VeldaDor
         {
             // In Sensor mode the live value is fetched from "group.name" in stOutSource. A source
             // without a dot throws IndexOutOfRangeException. The value is also stored in
-            // dfOutValue, so later Cyclic or SingleWrite calls send the same number.
+            // dfOutValue, so later Fixed or SingleWrite calls send the same number.
             if (Sensor.OutputType == Fremdsensor.Outtype.Sensor)
             {
                 Sensorfunctions sf = new Sensorfunctions(ref gv);
@@ -595,7 +595,7 @@ namespace VeldaDor
 
                 Sensor.dfOutValue = value;
             }
-            else if (Sensor.OutputType == Fremdsensor.Outtype.Cyclic || Sensor.OutputType == Fremdsensor.Outtype.SingleWrite)
+            else if (Sensor.OutputType == Fremdsensor.Outtype.Fixed || Sensor.OutputType == Fremdsensor.Outtype.SingleWrite)
             {
                 Resultspace = GetResultspaceFromValue(Sensor.dfOutValue, Sensor.Datentyp, (DataOrder)Sensor.DataOrder);
             }
@@ -653,7 +653,7 @@ namespace VeldaDor
                 Sensor.OutValue = value;
 
             }
-            else if (Sensor.OutputType == Fremdsensor.Outtype.Cyclic || Sensor.OutputType == Fremdsensor.Outtype.SingleWrite || Sensor.OutputType == Fremdsensor.Outtype.ChangeModbusId)
+            else if (Sensor.OutputType == Fremdsensor.Outtype.Fixed || Sensor.OutputType == Fremdsensor.Outtype.SingleWrite || Sensor.OutputType == Fremdsensor.Outtype.ChangeModbusId)
             {
                 Resultspace = GetResultspaceFromValue(Sensor.OutValue, Sensor.DataType, Sensor.DataOrder);
             }
@@ -679,7 +679,7 @@ namespace VeldaDor
                 Sensor.OutValue = value;
 
             }
-            else if (Sensor.OutputType == Fremdsensor.Outtype.Cyclic || Sensor.OutputType == Fremdsensor.Outtype.SingleWrite || Sensor.OutputType == Fremdsensor.Outtype.ChangeModbusId)
+            else if (Sensor.OutputType == Fremdsensor.Outtype.Fixed || Sensor.OutputType == Fremdsensor.Outtype.SingleWrite || Sensor.OutputType == Fremdsensor.Outtype.ChangeModbusId)
             {
                 Resultspace = GetResultspaceFromValue(Sensor.OutValue, Sensor.DataType, Sensor.DataOrder);
             }

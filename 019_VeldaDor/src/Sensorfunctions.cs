@@ -7,12 +7,10 @@ using System.Windows;
 
 using WSMBS;
 using WSMBT;
-using ArcLib.Enumerations;
 using VeldaDor.Enumerations;
 using VeldaDor.Interfaces;
 using VeldaDor.Sensors;
 
-using static VeldaDor.Tools.ByteExtractor;
 using Result = WSMBS.Result;
 
 namespace VeldaDor {
@@ -704,7 +702,7 @@ namespace VeldaDor {
                         erg.Status = "Sensor: " + controller.State.ToString();
                         // Only the status of the interface actually in use is added to the sensor
                         // state.
-                        if(controller.Interfacetype == BlueVaryInterface.RTU) {
+                        if(controller.Interfacetype == BlueVaryInterface.ModbusRTU) {
                             erg.Status += " RTU: " + controller.RTUModState.ToString();
                         }
                         if(controller.Interfacetype == BlueVaryInterface.ModbusTCP) {
@@ -1301,10 +1299,10 @@ namespace VeldaDor {
                         erg.Type = custom.SensorType;
                         CustomModbusChannel channel = custom.Channel.FirstOrDefault(c => c.Name == Element);
                         if(channel != null) {
-                            // Modbus write functions are ordered from WriteCoil onward in
+                            // Modbus write functions are ordered from WriteSingle onward in
                             // ModbusFunction, so this comparison marks a channel writeable only
                             // when its function writes.
-                            erg.Actor = channel.ModbusFunction >= ModbusFunction.WriteCoil;
+                            erg.Actor = channel.ModbusFunction >= ModbusFunction.WriteSingle;
                             erg.Maximum = channel.MaxValue;
                             erg.Minimum = channel.MinValue;
                             erg.Value = channel.ResultValue;
@@ -1504,10 +1502,10 @@ namespace VeldaDor {
                                     erg.Minimum = gv.gReglo[regloIndex].flMinimum;
                                     erg.Value = gv.gReglo[regloIndex].MultiFeed[0].Setpoint;
                                     erg.Color = gv.gReglo[regloIndex].MultiFeed[0].stColor;
-                                    // The unit follows the transport mode of the head: linear
+                                    // The unit follows the transport mode of the head: flow
                                     // gives "ml", rpm gives "rpm", and any other mode gives no
                                     // unit.
-                                    if(gv.gReglo[regloIndex].MultiFeed[0].Transportmode == Reglohead.Mode.linear) {
+                                    if(gv.gReglo[regloIndex].MultiFeed[0].Transportmode == Reglohead.Mode.flow) {
                                         erg.Unit = "ml";
                                     }
                                     else if(gv.gReglo[regloIndex].MultiFeed[0].Transportmode == Reglohead.Mode.rpm) {
@@ -1531,7 +1529,7 @@ namespace VeldaDor {
                                     erg.Minimum = gv.gReglo[regloIndex].flMinimum;
                                     erg.Value = gv.gReglo[regloIndex].MultiFeed[1].Setpoint;
                                     erg.Color = gv.gReglo[regloIndex].MultiFeed[1].stColor;
-                                    if(gv.gReglo[regloIndex].MultiFeed[1].Transportmode == Reglohead.Mode.linear) {
+                                    if(gv.gReglo[regloIndex].MultiFeed[1].Transportmode == Reglohead.Mode.flow) {
                                         erg.Unit = "ml";
                                     }
                                     else if(gv.gReglo[regloIndex].MultiFeed[1].Transportmode == Reglohead.Mode.rpm) {
@@ -1555,7 +1553,7 @@ namespace VeldaDor {
                                     erg.Minimum = gv.gReglo[regloIndex].flMinimum;
                                     erg.Value = gv.gReglo[regloIndex].MultiFeed[2].Setpoint;
                                     erg.Color = gv.gReglo[regloIndex].MultiFeed[2].stColor;
-                                    if(gv.gReglo[regloIndex].MultiFeed[2].Transportmode == Reglohead.Mode.linear) {
+                                    if(gv.gReglo[regloIndex].MultiFeed[2].Transportmode == Reglohead.Mode.flow) {
                                         erg.Unit = "ml";
                                     }
                                     else if(gv.gReglo[regloIndex].MultiFeed[2].Transportmode == Reglohead.Mode.rpm) {
@@ -1579,7 +1577,7 @@ namespace VeldaDor {
                                     erg.Minimum = gv.gReglo[regloIndex].flMinimum;
                                     erg.Value = gv.gReglo[regloIndex].MultiFeed[3].Setpoint;
                                     erg.Color = gv.gReglo[regloIndex].MultiFeed[3].stColor;
-                                    if(gv.gReglo[regloIndex].MultiFeed[3].Transportmode == Reglohead.Mode.linear) {
+                                    if(gv.gReglo[regloIndex].MultiFeed[3].Transportmode == Reglohead.Mode.flow) {
                                         erg.Unit = "ml";
                                     }
                                     else if(gv.gReglo[regloIndex].MultiFeed[3].Transportmode == Reglohead.Mode.rpm) {
@@ -1603,7 +1601,7 @@ namespace VeldaDor {
                                     erg.Minimum = gv.gReglo[regloIndex].flMinimum;
                                     erg.Value = gv.gReglo[regloIndex].MultiFeed[0].Setpoint_real;
                                     erg.Color = gv.gReglo[regloIndex].MultiFeed[0].stColor;
-                                    if(gv.gReglo[regloIndex].MultiFeed[0].Transportmode == Reglohead.Mode.linear) {
+                                    if(gv.gReglo[regloIndex].MultiFeed[0].Transportmode == Reglohead.Mode.flow) {
                                         erg.Unit = "ml";
                                     }
                                     else if(gv.gReglo[regloIndex].MultiFeed[0].Transportmode == Reglohead.Mode.rpm) {
@@ -1627,7 +1625,7 @@ namespace VeldaDor {
                                     erg.Minimum = gv.gReglo[regloIndex].flMinimum;
                                     erg.Value = gv.gReglo[regloIndex].MultiFeed[1].Setpoint_real;
                                     erg.Color = gv.gReglo[regloIndex].MultiFeed[1].stColor;
-                                    if(gv.gReglo[regloIndex].MultiFeed[1].Transportmode == Reglohead.Mode.linear) {
+                                    if(gv.gReglo[regloIndex].MultiFeed[1].Transportmode == Reglohead.Mode.flow) {
                                         erg.Unit = "ml";
                                     }
                                     else if(gv.gReglo[regloIndex].MultiFeed[1].Transportmode == Reglohead.Mode.rpm) {
@@ -1651,7 +1649,7 @@ namespace VeldaDor {
                                     erg.Minimum = gv.gReglo[regloIndex].flMinimum;
                                     erg.Value = gv.gReglo[regloIndex].MultiFeed[2].Setpoint_real;
                                     erg.Color = gv.gReglo[regloIndex].MultiFeed[2].stColor;
-                                    if(gv.gReglo[regloIndex].MultiFeed[2].Transportmode == Reglohead.Mode.linear) {
+                                    if(gv.gReglo[regloIndex].MultiFeed[2].Transportmode == Reglohead.Mode.flow) {
                                         erg.Unit = "ml";
                                     }
                                     else if(gv.gReglo[regloIndex].MultiFeed[2].Transportmode == Reglohead.Mode.rpm) {
@@ -1675,7 +1673,7 @@ namespace VeldaDor {
                                     erg.Minimum = gv.gReglo[regloIndex].flMinimum;
                                     erg.Value = gv.gReglo[regloIndex].MultiFeed[3].Setpoint_real;
                                     erg.Color = gv.gReglo[regloIndex].MultiFeed[3].stColor;
-                                    if(gv.gReglo[regloIndex].MultiFeed[3].Transportmode == Reglohead.Mode.linear) {
+                                    if(gv.gReglo[regloIndex].MultiFeed[3].Transportmode == Reglohead.Mode.flow) {
                                         erg.Unit = "ml";
                                     }
                                     else if(gv.gReglo[regloIndex].MultiFeed[3].Transportmode == Reglohead.Mode.rpm) {

@@ -1,7 +1,5 @@
 using System;
-using OPCProtectedCommon;
 using System.Reflection;
-using VeldaDor.Sensors.OPC;
 using Microsoft.Extensions.DependencyInjection;
 using EvteRexLogger;
 

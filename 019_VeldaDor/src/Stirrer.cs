@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices.ComTypes;
-using OPCProtectedCommon;
 using System.Globalization;
 using System.CodeDom;
 

@@ -204,13 +204,13 @@ namespace VeldaDor
             var i = 0;
             // The config lists may hold at most four entries; a fifth would overflow the fixed
             // arrays. Shorter lists leave the remaining default channels in place.
-            foreach (var traceSensorConfig in traceConfig.TraceSensorConfigList)
+            foreach (TracesensorConfig traceSensorConfig in traceConfig.TraceSensorConfigList)
             {
                 MultiSensor[i] = new Tracesensor(traceSensorConfig);
                 i++;
             }
             i = 0;
-            foreach (var tracefeedConfig in traceConfig.TracefeedConfigList)
+            foreach (TracefeedConfig tracefeedConfig in traceConfig.TracefeedConfigList)
             {
                 MultiFeed[i] = new Tracefeed(tracefeedConfig);
                 i++;

@@ -9,5 +9,6 @@ public enum Stirrstate
 	OK_Running,
 	Timeout,
 	Error,
-	LicenseError
+	LicenseError,
+	Off
 }
