@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using BlueVisCore.Database;
-using BlueVisCore.Exports;
 
 namespace BlueVisExport
 {
-    public static class Extensions
+    public static partial class Extensions
     {
         /// <summary>
         /// Shared across all callers, so progress from separate exports mixes in this one field.
@@ -66,7 +64,7 @@ namespace BlueVisExport
             // becomes "a_x.csv_x.csv".
             return saveFileDialog.FileName.Replace(extension, "_" + appendix + extension);
         }
-        public static int Progress(this Dictionary<BlueVisCore.Exports.Exporter, int> progressDictionary)
+        public static int Progress(this Dictionary<Exporter, int> progressDictionary)
         {
             var returnValue = 0;
             try

@@ -103,6 +103,22 @@ namespace BlueVisExport
             dateTimePickerEndTime.Value = to;
         }
 
+        /// <summary>
+        /// Enables the boxes of the fermenters that the database knows and checks the one passed,
+        /// or all of them when none is passed.
+        /// </summary>
+        private void InitializeCheckBoxes(string fermenter)
+        {
+            CheckBoxList = new List<CheckBox>() { checkBoxFermenter1, checkBoxFermenter2, checkBoxFermenter3, checkBoxFermenter4, checkBoxFermenter5, checkBoxFermenter6,
+                checkBoxFermenter7, checkBoxFermenter8, checkBoxFermenter9, checkBoxFermenter10, checkBoxFermenter11, checkBoxFermenter12 };
+            var fermenters = new Database().GetFermenterList();
+            foreach (var checkBox in CheckBoxList)
+            {
+                checkBox.Enabled = fermenters.Contains(checkBox.Tag.ToString());
+                checkBox.Checked = checkBox.Enabled && (fermenter == null || fermenter.Equals(checkBox.Tag));
+            }
+        }
+
         private void InitializeExportProgressForm()
         {
             ExportProgressForm.CancelExportRequest += CancelExportRequestEventHandler;

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace BlueVisExport
 {
-    public static class Extensions
+    public static partial class Extensions
     {
         /// <summary>
         /// Returns the length of the longest ValueList, or 0 for an empty list.

@@ -47,6 +47,26 @@ namespace BlueVisExport.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
+        /// </summary>
+        internal static System.Drawing.Icon BlueVisExport {
+            get {
+                object obj = ResourceManager.GetObject("BlueVisExport", resourceCulture);
+                return ((System.Drawing.Icon)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
+        /// </summary>
+        internal static System.Drawing.Icon BlueVisExportTimer {
+            get {
+                object obj = ResourceManager.GetObject("BlueVisExportTimer", resourceCulture);
+                return ((System.Drawing.Icon)(obj));
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to BlueVisExport.
         /// </summary>
         internal static string LogName {

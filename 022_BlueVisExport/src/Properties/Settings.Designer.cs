@@ -57,5 +57,76 @@ namespace BlueVisExport.Properties {
                 return ((string)(this["dbPassword"]));
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        public bool UpdateRequired {
+            get {
+                return ((bool)(this["UpdateRequired"]));
+            }
+            set {
+                this["UpdateRequired"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0001-01-01")]
+        public global::System.DateTime LastAutoExport {
+            get {
+                return ((global::System.DateTime)(this["LastAutoExport"]));
+            }
+            set {
+                this["LastAutoExport"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string AutoExportPath {
+            get {
+                return ((string)(this["AutoExportPath"]));
+            }
+            set {
+                this["AutoExportPath"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::System.Collections.Specialized.StringCollection FermenterList {
+            get {
+                return ((global::System.Collections.Specialized.StringCollection)(this["FermenterList"]));
+            }
+            set {
+                this["FermenterList"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool UsesAutoExport {
+            get {
+                return ((bool)(this["UsesAutoExport"]));
+            }
+            set {
+                this["UsesAutoExport"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("1")]
+        public int AutoExportInterval {
+            get {
+                return ((int)(this["AutoExportInterval"]));
+            }
+            set {
+                this["AutoExportInterval"] = value;
+            }
+        }
     }
 }
