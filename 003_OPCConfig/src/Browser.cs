@@ -1,4 +1,4 @@
-using VeldaDor.Fremdsensor;
+using static VeldaDor.Fremdsensor;
 using EvteRexLogger;
 using Microsoft.Extensions.DependencyInjection;
 using System;
@@ -294,18 +294,18 @@ namespace OPC_Config
 
         /// <summary>
         /// Maps the server's canonical type code to Datatype. Any code not listed becomes
-        /// Datatype.Invalid instead of throwing.
+        /// Datatype.None instead of throwing.
         /// </summary>
         private Datatype ConvertOpcToFremdsensorDatatype(int opcDatatype)
         {
             return opcDatatype switch
             {
-                17 => Datatype.UInt64,
-                2 or 16 => Datatype.UInt16,
-                3 or 18 or 19 => Datatype.Int32,
+                17 => Datatype.Byte,
+                2 or 16 => Datatype.Short,
+                3 or 18 or 19 => Datatype.Long,
                 4 => Datatype.Single,
                 5 => Datatype.Double,
-                _ => Datatype.Invalid,
+                _ => Datatype.None,
             };
         }
 

@@ -35,47 +35,47 @@ namespace OPC_Config
         private static readonly SortedDictionary<string, Sensortype> functionDictionary
             = new SortedDictionary<string, Sensortype>
             {
-                { "Additional", Sensortype.ADDITIONAL },
-                { "CH4", Sensortype.CH4_SE },
-                { "CO", Sensortype.CO_SE },
-                { "Counter", Sensortype.COUNTER },
-                { "Ethanol", Sensortype.ETHANOL_SE },
-                { "Glucose", Sensortype.GLUCOSE_SE },
-                { "H2", Sensortype.H2_SE },
-                { "Humidity", Sensortype.HUMIDITY },
-                { "Ingas", Sensortype.IN_GAS },
-                { "Lactate", Sensortype.LACTATE_SE },
-                { "Massflow_in", Sensortype.MANFC_2 },
-                { "Massflow_out", Sensortype.MANFC_3 },
-                { "Outgas", Sensortype.OUT_GAS },
-                { "pCO2", Sensortype.pCO2_SE },
-                { "pH", Sensortype.pH_SE },
-                { "pO2", Sensortype.pO2_SE },
-                { "Pressure", Sensortype.PRESSURE },
-                { "Pump", Sensortype.PUMP_ALTERNATIVE },
-                { "Softsensor", Sensortype.SOFTSENSOR },
-                { "Stirrer", Sensortype.STIRRER_ALTERNATIVE },
-                { "Temperature", Sensortype.TEMPERATURE },
-                { "Thermostat", Sensortype.THERMOSTAT },
+                { "Additional", Sensortype.Additional },
+                { "CH4", Sensortype.CH4 },
+                { "CO", Sensortype.CO },
+                { "Counter", Sensortype.Counter },
+                { "Ethanol", Sensortype.Ethanol },
+                { "Glucose", Sensortype.Glucose },
+                { "H2", Sensortype.H2 },
+                { "Humidity", Sensortype.Humidity },
+                { "Ingas", Sensortype.Ingas },
+                { "Lactate", Sensortype.Lactate },
+                { "Massflow_in", Sensortype.Massflow_in },
+                { "Massflow_out", Sensortype.Massflow_out },
+                { "Outgas", Sensortype.Outgas },
+                { "pCO2", Sensortype.pCO2 },
+                { "pH", Sensortype.pH },
+                { "pO2", Sensortype.pO2 },
+                { "Pressure", Sensortype.Pressure },
+                { "Pump", Sensortype.Pump },
+                { "Softsensor", Sensortype.Softsensor },
+                { "Stirrer", Sensortype.Stirrer },
+                { "Temperature", Sensortype.Temperature },
+                { "Thermostat", Sensortype.Thermostat },
             };
 
         private static readonly SortedDictionary<string, Fremdsensor.Datatype> datatypeDictionary
             = new SortedDictionary<string, Fremdsensor.Datatype>
             {
-                { "Byte", Fremdsensor.Datatype.t_byte },
-                { "Double", Fremdsensor.Datatype.t_double },
-                { "Float", Fremdsensor.Datatype.t_float },
-                { "Long", Fremdsensor.Datatype.t_long },
-                { "Unknown", Fremdsensor.Datatype.t_none },
-                { "Short", Fremdsensor.Datatype.t_short },
-                { "Single", Fremdsensor.Datatype.t_single },
+                { "Byte", Fremdsensor.Datatype.Byte },
+                { "Double", Fremdsensor.Datatype.Double },
+                { "Float", Fremdsensor.Datatype.Float },
+                { "Long", Fremdsensor.Datatype.Long },
+                { "Unknown", Fremdsensor.Datatype.None },
+                { "Short", Fremdsensor.Datatype.Short },
+                { "Single", Fremdsensor.Datatype.Single },
             };
 
         private static readonly SortedDictionary<string, Fremdsensor.Outtype> outputTypeDictionary
             = new SortedDictionary<string, Fremdsensor.Outtype>
             {
-                { "Fixed", Fremdsensor.Outtype.OUT_FIXED },
-                { "Sensor", Fremdsensor.Outtype.OUT_SENSOR },
+                { "Fixed", Fremdsensor.Outtype.Fixed },
+                { "Sensor", Fremdsensor.Outtype.Sensor },
             };
 
         private readonly SortedDictionary<string, int> sensorDictionary = new SortedDictionary<string, int>();
@@ -311,15 +311,15 @@ namespace OPC_Config
             {
                 // NoF and NOSENSOR mean the caller gave no preset, so the first fermenter and the
                 // Additional function are used.
-                if (configParameter.Fermenter != Fermenter.NoF)
+                if (configParameter.Fermenter != Fermenter.none)
                     InitializeComboBoxFermenter(configParameter.Fermenter);
                 else
                     InitializeComboBoxFermenter(Fermenter.Fermenter01);
 
-                if (configParameter.Function != Sensortype.NOSENSOR)
+                if (configParameter.Function != Sensortype.undefined)
                     InitializeComboBoxFunction(configParameter.Function);
                 else
-                    InitializeComboBoxFunction(Sensortype.ADDITIONAL);
+                    InitializeComboBoxFunction(Sensortype.Additional);
 
                 InitializeComboBoxDataType();
                 InitializeComboBoxServer();
@@ -364,15 +364,15 @@ namespace OPC_Config
             {
                 switch (fremdsensor.Sensortyp)
                 {
-                    case Fremdsensor.ForeignType.TS_OPC:
+                    case Fremdsensor.ForeignType.OPC:
                         // A preset passed in by the caller takes priority over the values stored
                         // in the sensor.
-                        if (configParameter.Fermenter != Fermenter.NoF)
+                        if (configParameter.Fermenter != Fermenter.none)
                             InitializeComboBoxFermenter(configParameter.Fermenter);
                         else
                             InitializeComboBoxFermenter((Fermenter)Enum.Parse(typeof(Fermenter), fremdsensor.stFermenter));
 
-                        if (configParameter.Function != Sensortype.NOSENSOR)
+                        if (configParameter.Function != Sensortype.undefined)
                             InitializeComboBoxFunction(configParameter.Function);
                         else
                             InitializeComboBoxFunction(fremdsensor.Sensortype);
@@ -393,10 +393,10 @@ namespace OPC_Config
                             InitializeComboBoxOutputType(fremdsensor.OutputType);
                             switch (fremdsensor.OutputType)
                             {
-                                case Fremdsensor.Outtype.OUT_FIXED:
+                                case Fremdsensor.Outtype.Fixed:
                                     Value = fremdsensor.dfOutValue;
                                     break;
-                                case Fremdsensor.Outtype.OUT_SENSOR:
+                                case Fremdsensor.Outtype.Sensor:
                                     string[] splittedOutSource = fremdsensor.stOutSource.Split('.');
                                     if (splittedOutSource.Length == 2)
                                     {
@@ -430,7 +430,7 @@ namespace OPC_Config
             comboBoxFermenter.Enabled = true;
         }
 
-        private void InitializeComboBoxFunction(Sensortype sensortype = Sensortype.ADDITIONAL)
+        private void InitializeComboBoxFunction(Sensortype sensortype = Sensortype.Additional)
         {
             comboBoxFunction.DataSource = new BindingSource(functionDictionary, null);
             comboBoxFunction.DisplayMember = "Key";
@@ -439,7 +439,7 @@ namespace OPC_Config
             comboBoxFunction.Enabled = true;
         }
 
-        private void InitializeComboBoxDataType(Fremdsensor.Datatype datatype = Fremdsensor.Datatype.t_none)
+        private void InitializeComboBoxDataType(Fremdsensor.Datatype datatype = Fremdsensor.Datatype.None)
         {
             comboBoxDataType.DataSource = new BindingSource(datatypeDictionary, null);
             comboBoxDataType.DisplayMember = "Key";
@@ -587,7 +587,7 @@ namespace OPC_Config
             comboBoxSensorChannel.Enabled = true;
         }
 
-        private void InitializeComboBoxOutputType(Fremdsensor.Outtype outtype = Fremdsensor.Outtype.OUT_FIXED)
+        private void InitializeComboBoxOutputType(Fremdsensor.Outtype outtype = Fremdsensor.Outtype.Fixed)
         {
             comboBoxOutputType.DataSource = new BindingSource(outputTypeDictionary, null);
             comboBoxOutputType.DisplayMember = "Key";
@@ -606,7 +606,7 @@ namespace OPC_Config
             {
                 Sensorfunctions sensorfunctions = new Sensorfunctions(ref globalVars);
                 Sensorfunctions.SensortypeHw sensortypeHw = sensorfunctions.FindSensor(configParameter.SensorName);
-                if (sensortypeHw == Sensorfunctions.SensortypeHw.HW_FOREIGN)
+                if (sensortypeHw == Sensorfunctions.SensortypeHw.Foreign)
                 {
                     Mode = ConfigMode.Edit;
                 }
@@ -664,7 +664,7 @@ namespace OPC_Config
         private void ClearOpcTag()
         {
             OpcTag = string.Empty;
-            OpcTagDatatype = Fremdsensor.Datatype.t_none;
+            OpcTagDatatype = Fremdsensor.Datatype.None;
         }
 
         #endregion
@@ -783,7 +783,7 @@ namespace OPC_Config
                 {
                     switch ((Fremdsensor.Outtype)comboBoxOutputType.SelectedValue)
                     {
-                        case Fremdsensor.Outtype.OUT_FIXED:
+                        case Fremdsensor.Outtype.Fixed:
                             try
                             {
                                 Value = double.Parse(textBoxValue.Text);
@@ -803,7 +803,7 @@ namespace OPC_Config
                         // Only the availability flags are checked here; they are set by the last
                         // InitializeComboBoxSensor/InitializeComboBoxSensorChannel call, so they
                         // reflect the lists as they were filled, not the current selection.
-                        case Fremdsensor.Outtype.OUT_SENSOR:
+                        case Fremdsensor.Outtype.Sensor:
                             if (!ChannelAvailable)
                             {
                                 comboBoxSensorChannel.Select();
@@ -828,7 +828,7 @@ namespace OPC_Config
             using (Fremdsensor fremdsensor = globalVars.gFremdsensor[sensorId])
             {
                 fremdsensor.stName = SensorName;
-                fremdsensor.Sensortyp = Fremdsensor.ForeignType.TS_OPC;
+                fremdsensor.Sensortyp = Fremdsensor.ForeignType.OPC;
                 fremdsensor.stFermenter = ((Fermenter)comboBoxFermenter.SelectedValue).ToString();
                 fremdsensor.Sensortype = (Sensortype)comboBoxFunction.SelectedValue;
                 fremdsensor.stMachine = Machine;
@@ -849,12 +849,12 @@ namespace OPC_Config
                     {
                         switch ((Fremdsensor.Outtype)comboBoxOutputType.SelectedValue)
                         {
-                            case Fremdsensor.Outtype.OUT_FIXED:
+                            case Fremdsensor.Outtype.Fixed:
                                 // Fixed output stores "." as the source, which splits into two
                                 // empty parts on reload.
                                 fremdsensor.stOutSource = ".";
                                 break;
-                            case Fremdsensor.Outtype.OUT_SENSOR:
+                            case Fremdsensor.Outtype.Sensor:
                                 // The source is stored as "sensor.channel";
                                 // InitializeWithSensorParameter splits it on '.' and only restores
                                 // the selection when exactly two parts come back, which is why
@@ -972,12 +972,12 @@ namespace OPC_Config
             {
                 switch ((Fremdsensor.Outtype)comboBoxOutputType.SelectedValue)
                 {
-                    case Fremdsensor.Outtype.OUT_FIXED:
+                    case Fremdsensor.Outtype.Fixed:
                     default:
                         textBoxValue.Enabled = true;
                         DisableSensorComboBoxes();
                         break;
-                    case Fremdsensor.Outtype.OUT_SENSOR:
+                    case Fremdsensor.Outtype.Sensor:
                         textBoxValue.Enabled = false;
                         EnableSensorComboBoxes();
                         break;
