@@ -188,7 +188,7 @@ namespace ModbusService
             {
                 SingleSensor TmpSingleSensor = new SingleSensor();
                 BAC_Route(serialPort, ref bacCom, bacCom.iRescanpointer);  //route current bcm
-                Blue232State state = Blue232State.notConnected;                                //read id of bcm
+                Blue232State state = Blue232State.Timeout;                                //read id of bcm
                 using (var bSensor = new Blue232())
                 {
                     state = bSensor.ReadID(serialPort, ref TmpSingleSensor);
@@ -198,7 +198,7 @@ namespace ModbusService
                 BAC_Unroute(serialPort, ref bacCom);
                 //unroute 
 
-                if (state == Blue232State.ok)	//if somebody is there
+                if (state == Blue232State.OK)	//if somebody is there
                 {
                     //read data from current port
                     bacCom.Ports[bacCom.iRescanpointer].iID = TmpSingleSensor.iSensorID;
@@ -313,7 +313,7 @@ namespace ModbusService
                             {
                                 if (bacCom.Ports[i].iID != 0)
                                 {
-                                    if (counterbox.Boxtype == Counterbox.Counterboxtype.Counter)
+                                    if (counterbox.Boxtype == Counterbox.Counterboxtype.BACCOM_CB)
                                     {
                                         counterbox.iID = bacCom.Ports[i].iID;		//set the real id
 
@@ -390,8 +390,8 @@ namespace ModbusService
 
             int lineNumber = this.ActiveLineNumber;
 
-            gVars.gSinglesensor.Where(x => x.ComLineNumber == lineNumber).ToList().ForEach(x => x.State = Blue232State.noCOMValues);
-            gVars.gBlueInOne.Where(x => x.Preferences.ComLineNumber == lineNumber).ToList().ForEach(x => x.Preferences.ModState = BlueInOneModbusStates.ReadDataError);
+            gVars.gSinglesensor.Where(x => x.ComLineNumber == lineNumber).ToList().ForEach(x => x.State = Blue232State.COMError);
+            gVars.gBlueInOne.Where(x => x.Preferences.ComLineNumber == lineNumber).ToList().ForEach(x => x.Preferences.ModState = BlueInOneModbusStates.Error);
 
             BAC_Unroute(serialPort, ref bacCom);
             bacCom.iSearchpointer = -1;
@@ -413,7 +413,7 @@ namespace ModbusService
                     Blue232State state = bSensor.ReadID(serialPort, ref TmpSingleSensor);                    	//read id of bcm
                     BAC_Unroute(serialPort, ref bacCom);							//unroute 
 
-                    if (state == Blue232State.ok)									//if somebody is there
+                    if (state == Blue232State.OK)									//if somebody is there
                     {
                         bacCom.Ports[bacCom.iSearchpointer].iID = TmpSingleSensor.iSensorID;
                         bacCom.Ports[bacCom.iSearchpointer].stSensor = TmpSingleSensor.stGas;
@@ -439,13 +439,13 @@ namespace ModbusService
                 for (int i = 0; i < gVars.NO_OF_BLUESINGLE; i++)
                 {
                     if (gVars.gSinglesensor[i].ComLineNumber == lineNumber)
-                        gVars.gSinglesensor[i].State = Blue232State.ok;
+                        gVars.gSinglesensor[i].State = Blue232State.OK;
                 }
 
                 for (int i = 0; i < gVars.NO_OF_BLUEINONE; i++)
                 {
                     if (gVars.gBlueInOne[i].Preferences.ComLineNumber == lineNumber)
-                        gVars.gBlueInOne[i].Preferences.ModState = BlueInOneModbusStates.NoNewData;
+                        gVars.gBlueInOne[i].Preferences.ModState = BlueInOneModbusStates.Wait;
                 }
             }
             Log.Verbose("Exit BacComScanAll");
@@ -469,7 +469,7 @@ namespace ModbusService
                         {
                             if (SingleSens.iPrefSensorID == bacCom.Ports[i].iID)	//search for preferences ID = real Sensor ID
                             {
-                                SingleSens.State = Blue232State.notConnected; //report not connected to loopcontrol
+                                SingleSens.State = Blue232State.Timeout; //report not connected to loopcontrol
                             }
                         }
                     }
@@ -481,7 +481,7 @@ namespace ModbusService
                         {
                             if (BlueService.globalVariables.gBlueInOne[blueinoneCount].Preferences.iPrefID == bacCom.Ports[i].iID)	//search for preferences ID = real Sensor ID
                             {
-                                BlueService.globalVariables.gBlueInOne[blueinoneCount].Preferences.ModState = BlueInOneModbusStates.ReadError;
+                                BlueService.globalVariables.gBlueInOne[blueinoneCount].Preferences.ModState = BlueInOneModbusStates.Error;
                             }
                         }
                     }
@@ -496,7 +496,7 @@ namespace ModbusService
                             {
                                 if (bacCom.Ports[i].iID != 0)
                                 {
-                                    if (counterbox.Boxtype == Counterbox.Counterboxtype.Counter)
+                                    if (counterbox.Boxtype == Counterbox.Counterboxtype.BACCOM_CB)
                                     {
                                         counterbox.bState = false;
                                         for (int counterID = 0; counterID < 12; counterID++)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.ServiceProcess;
-using static ModbusService.BlueFuncs;
 using VeldaDor;
 using System.IO.Ports;
 using System.IO;
@@ -14,7 +13,6 @@ using System.Data.SqlClient;
 using PluginInterface;
 using PluginInterface.Types;
 using WSMBS;
-using ArcLib.BlueIF;
 using System.Threading;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -106,7 +104,7 @@ namespace ModbusService
                     // configuration.
                     if (!String.IsNullOrEmpty(globalVariables.gBlueInOne[i].Preferences.stName))
                     {
-                        globalVariables.gBlueInOne[i].Preferences.ModState = BlueInOneModbusStates.Enabled;
+                        globalVariables.gBlueInOne[i].Preferences.ModState = BlueInOneModbusStates.OK;
                     }
                 }
 
@@ -386,13 +384,13 @@ namespace ModbusService
             {
                 var Softsensor = globalVariables.gSoftsensor[i];
 
-                var (upperlimit, status) = License.CheckSensorLicense(Softsensor.stFermenter, Softsensor.Sensortype, globalVariables, Softsensor.stName);
+                var (upperlimit, status) = VeldaDor.License.CheckSensorLicense(Softsensor.stFermenter, Softsensor.Sensortype, globalVariables, Softsensor.stName);
 
 
                 // A sensor runs only if its fermenter number is within the dongle's iFermenter
                 // count and the licence check passes. Otherwise bState is cleared and its values
                 // are left as they were.
-                if (License.Fermenternumber(Softsensor.stFermenter) <= globalVariables.gKeyState.iFermenter
+                if (VeldaDor.License.Fermenternumber(Softsensor.stFermenter) <= globalVariables.gKeyState.iFermenter
                     && status)
                 {
 
@@ -469,38 +467,38 @@ namespace ModbusService
                 {
                     switch (globalVariables.gComInterface[i].Config.iIntType)
                     {
-                        case InterfaceType.STIRRER:
+                        case InterfaceType.BACCom:
                             // BacStirrer controller
                             if (globalVariables.iRoundcounter % 11 == 0)
                                 BACComSubfunction(i);
                             break;
 
-                        case InterfaceType.SDR:
+                        case InterfaceType.EvteRex:
                             // Dossing pumps
                             if (globalVariables.iRoundcounter % 10 == 0)
                                 RS232Subfunction(i);
                             break;
 
-                        case InterfaceType.MASTER:
+                        case InterfaceType.Modbus:
                             // Modbus Master
                             ModbusSubfunction(i);
                             break;
 
-                        case InterfaceType.HAMILTON:
+                        case InterfaceType.Stirrer:
                             // Hamilton Ventilstation
                             StirrerSubfunction(i);
                             break;
 
-                        case InterfaceType.SCALE:
+                        case InterfaceType.Scale:
                             // Balances
                             ScaleSubfunction(i);
                             break;
 
-                        case InterfaceType.HAM_BLUETOOTH:
+                        case InterfaceType.HamBluetooth:
                             if (globalVariables.iRoundcounter % 8 == 0)
                                 HamiltonBluetoothSubfunction(i);
                             break;
-                        case InterfaceType.REGLO:
+                        case InterfaceType.Reglo:
                             // Reglo Pumps
                             RegloSubfunction(i);
                             break;
@@ -798,7 +796,7 @@ namespace ModbusService
                     // BlueInOnes are matched by exact string equality of the port name.
                     if (tmp.Preferences.stPort == target.Config.stComPortName)
                     {
-                        tmp.Preferences.ModState = BlueInOneModbusStates.Enabled;
+                        tmp.Preferences.ModState = BlueInOneModbusStates.OK;
                         tmp.Data.bRefreshAll = true;
 
                         // A relative mode that was active is turned back into a request:

@@ -125,7 +125,7 @@ namespace ModbusService
                         {
                             // Only slots with a controller name and a TCP interface are handled.
                             // Slots are fixed at 16.
-                            if (BlueService.globalVariables.gBlueVary[Vary].Controller.stName != "" && BlueService.globalVariables.gBlueVary[Vary].Controller.Interfacetype == BlueVaryInterface.TCP)
+                            if (BlueService.globalVariables.gBlueVary[Vary].Controller.stName != "" && BlueService.globalVariables.gBlueVary[Vary].Controller.Interfacetype == BlueVaryInterface.ModbusTCP)
                             {
                                 //Check the Zero Cal flags
                                 for (int ActiveSensor = 0; ActiveSensor < 4; ActiveSensor++)

@@ -1,5 +1,5 @@
 using VeldaDor;
-using VeldaDor.PipeAgreement;
+using static VeldaDor.PipeAgreement;
 using BlueService;
 using System;
 using System.Collections.Generic;
@@ -414,9 +414,9 @@ namespace ModbusService
                 var sierraJson = SystemExtension.SerializeToJson(gSierra[sensorNumber]);
                 if (!string.IsNullOrWhiteSpace(sierraJson))
                     return sierraJson;
-                return NamedPipeStreamResult.ReadError.ToString();
+                return NamedPipeStreamResult.Error.ToString();
             }
-            return NamedPipeStreamResult.InvalidSensor.ToString();
+            return NamedPipeStreamResult.InvalidSensorId.ToString();
         }
         #endregion
         #region Foreign
@@ -433,48 +433,48 @@ namespace ModbusService
                 // The local string version of the separator hides the class char constant within
                 // this method.
                 var separator = DataGenerator.separator.ToString();
-                response.Add(ForeignParameter.SensorId.ToString() + separator + iSensor.ToString());
-                response.Add(ForeignParameter.t_sensorName.ToString() + separator + foreignSensor.stName);
+                response.Add(ForeignParameter.Index.ToString() + separator + iSensor.ToString());
+                response.Add(ForeignParameter.Name.ToString() + separator + foreignSensor.stName);
                 // An unused slot sends only the id and name lines. Unlike the other text readers,
                 // this output has no trailing newline and no "*" line.
                 if (foreignSensor.stName != string.Empty)
                 {
-                    response.Add(ForeignParameter.t_SensorType.ToString() + separator + foreignSensor.Sensortyp.ToString());
-                    response.Add(ForeignParameter.t_DataType.ToString() + separator + foreignSensor.Datentyp.ToString());
-                    response.Add(ForeignParameter.t_Server.ToString() + separator + foreignSensor.stServer);
-                    response.Add(ForeignParameter.t_SensorID.ToString() + separator + foreignSensor.stID);
-                    response.Add(ForeignParameter.t_Client.ToString() + separator + foreignSensor.stMachine);
-                    response.Add(ForeignParameter.t_Tag.ToString() + separator + foreignSensor.stTag);
-                    response.Add(ForeignParameter.t_Port.ToString() + separator + foreignSensor.stPort);
-                    response.Add(ForeignParameter.t_ComLine.ToString() + separator + foreignSensor.ComLineNumber);
-                    response.Add(ForeignParameter.t_TCPPort.ToString() + separator + foreignSensor.iPort.ToString());
-                    response.Add(ForeignParameter.t_modAddress.ToString() + separator + foreignSensor.iModbusAddress.ToString());
-                    response.Add(ForeignParameter.t_modReadRegister.ToString() + separator + foreignSensor.iModbusRegister.ToString());
-                    response.Add(ForeignParameter.t_BitOrder.ToString() + separator + foreignSensor.DataOrder.ToString());
+                    response.Add(ForeignParameter.Type.ToString() + separator + foreignSensor.Sensortyp.ToString());
+                    response.Add(ForeignParameter.Datatype.ToString() + separator + foreignSensor.Datentyp.ToString());
+                    response.Add(ForeignParameter.Server.ToString() + separator + foreignSensor.stServer);
+                    response.Add(ForeignParameter.Id.ToString() + separator + foreignSensor.stID);
+                    response.Add(ForeignParameter.Machine.ToString() + separator + foreignSensor.stMachine);
+                    response.Add(ForeignParameter.Tag.ToString() + separator + foreignSensor.stTag);
+                    response.Add(ForeignParameter.Port.ToString() + separator + foreignSensor.stPort);
+                    response.Add(ForeignParameter.ComLine.ToString() + separator + foreignSensor.ComLineNumber);
+                    response.Add(ForeignParameter.TcpPort.ToString() + separator + foreignSensor.iPort.ToString());
+                    response.Add(ForeignParameter.ModbusAddress.ToString() + separator + foreignSensor.iModbusAddress.ToString());
+                    response.Add(ForeignParameter.ModbusRegister.ToString() + separator + foreignSensor.iModbusRegister.ToString());
+                    response.Add(ForeignParameter.Dataorder.ToString() + separator + foreignSensor.DataOrder.ToString());
                     // This call goes to Fremdsensor.GetData to get the current value. Only this
                     // value and the float fields are formatted with the invariant culture. The
                     // ints and enums use the current culture's ToString, which is harmless for
                     // integers.
-                    response.Add(ForeignParameter.v_Value.ToString() + separator + Fremdsensor.GetData(foreignSensor).ToString(invariantCulture));
-                    response.Add(ForeignParameter.t_Writable.ToString() + separator + foreignSensor.bWriteable.ToString());
-                    response.Add(ForeignParameter.t_SensorCycle.ToString() + separator + foreignSensor.iIntervall.ToString());
-                    response.Add(ForeignParameter.t_DataDirection.ToString() + separator + foreignSensor.OutputType.ToString());
-                    response.Add(ForeignParameter.v_Outvalue.ToString() + separator + foreignSensor.dfOutValue.ToString(invariantCulture));
-                    response.Add(ForeignParameter.t_outsource.ToString() + separator + foreignSensor.stOutSource);
-                    response.Add(ForeignParameter.t_Fermenter.ToString() + separator + foreignSensor.stFermenter);
-                    response.Add(ForeignParameter.t_inoutPort.ToString() + separator + foreignSensor.bInputregister.ToString());
-                    response.Add(ForeignParameter.t_state.ToString() + separator + foreignSensor.Sensorstate.ToString());
-                    response.Add(ForeignParameter.t_min.ToString() + separator + foreignSensor.flMinimum.ToString(invariantCulture));
-                    response.Add(ForeignParameter.t_max.ToString() + separator + foreignSensor.flMaximum.ToString(invariantCulture));
-                    response.Add(ForeignParameter.t_unit.ToString() + separator + foreignSensor.stUnit);
-                    response.Add(ForeignParameter.t_Function.ToString() + separator + foreignSensor.Sensortype.ToString());
-                    response.Add(ForeignParameter.t_ColValue.ToString() + separator + foreignSensor.stColValue);
+                    response.Add(ForeignParameter.Value.ToString() + separator + Fremdsensor.GetData(foreignSensor).ToString(invariantCulture));
+                    response.Add(ForeignParameter.Writable.ToString() + separator + foreignSensor.bWriteable.ToString());
+                    response.Add(ForeignParameter.Intervall.ToString() + separator + foreignSensor.iIntervall.ToString());
+                    response.Add(ForeignParameter.Outtype.ToString() + separator + foreignSensor.OutputType.ToString());
+                    response.Add(ForeignParameter.Outvalue.ToString() + separator + foreignSensor.dfOutValue.ToString(invariantCulture));
+                    response.Add(ForeignParameter.Outsource.ToString() + separator + foreignSensor.stOutSource);
+                    response.Add(ForeignParameter.Fermenter.ToString() + separator + foreignSensor.stFermenter);
+                    response.Add(ForeignParameter.IsInputRegister.ToString() + separator + foreignSensor.bInputregister.ToString());
+                    response.Add(ForeignParameter.State.ToString() + separator + foreignSensor.Sensorstate.ToString());
+                    response.Add(ForeignParameter.Min.ToString() + separator + foreignSensor.flMinimum.ToString(invariantCulture));
+                    response.Add(ForeignParameter.Max.ToString() + separator + foreignSensor.flMaximum.ToString(invariantCulture));
+                    response.Add(ForeignParameter.Unit.ToString() + separator + foreignSensor.stUnit);
+                    response.Add(ForeignParameter.Sensortype.ToString() + separator + foreignSensor.Sensortype.ToString());
+                    response.Add(ForeignParameter.Color.ToString() + separator + foreignSensor.stColValue);
                 }
                 // The lines are joined with "\n" between them, so the output has no trailing
                 // newline. An out-of-range index goes to the InvalidSensor result below.
                 return string.Join('\n'.ToString(), response);
             }
-            return NamedPipeStreamResult.InvalidSensor.ToString();
+            return NamedPipeStreamResult.InvalidSensorId.ToString();
         }
 
 
@@ -493,9 +493,9 @@ namespace ModbusService
                 foreignSensorJson = SystemExtension.SerializeToJson(mod);
                 if (!string.IsNullOrWhiteSpace(foreignSensorJson))
                     return foreignSensorJson;
-                return NamedPipeStreamResult.ReadError.ToString();
+                return NamedPipeStreamResult.Error.ToString();
             }
-            return NamedPipeStreamResult.InvalidSensor.ToString();
+            return NamedPipeStreamResult.InvalidSensorId.ToString();
         }
         #endregion CustomModbus
         #region Hamilton
@@ -885,7 +885,7 @@ namespace ModbusService
                     stResponse += "ColorPressure: " + controller.stColorPressure + "\n";
                     stResponse += "ColorTemperature: " + controller.stColorTemperature + "\n";
                     stResponse += "Sensor Name Internal: " + controller.stSensorName + "\n";
-                    stResponse += "Exputec: " + controller.stExputec + "\n";
+                    stResponse += "Exputec: " + controller.stRalberio + "\n";
                     stResponse += "SW-Version: " + controller.stSWVersion + "\n";
                     // Four channels are always sent, so Sensors must hold four elements. The "~"
                     // around the channel number lets a client split the key into channel and
@@ -936,9 +936,9 @@ namespace ModbusService
                 string comLineJson = SystemExtension.SerializeToJson(ComLines.FirstOrDefault(c => c.LineNumber == lineNumber));
                 if (!string.IsNullOrWhiteSpace(comLineJson))
                     return comLineJson;
-                return NamedPipeStreamResult.ReadError.ToString();
+                return NamedPipeStreamResult.Error.ToString();
             }
-            return NamedPipeStreamResult.InvalidSensor.ToString();
+            return NamedPipeStreamResult.InvalidSensorId.ToString();
         }
         /// <summary>
         /// Serializes the whole ComLines collection. An empty collection still gives a JSON result
@@ -949,7 +949,7 @@ namespace ModbusService
             var comLineJson = SystemExtension.SerializeToJson(ComLines);
             if (!string.IsNullOrWhiteSpace(comLineJson))
                 return comLineJson;
-            return NamedPipeStreamResult.ReadError.ToString();
+            return NamedPipeStreamResult.Error.ToString();
         }
         #endregion
         #region Interfaces

@@ -107,7 +107,7 @@ namespace ModbusService
                         var modbusTcpThread = new ModbusTCPThread();
                         for (var iSensor = 0; iSensor < BlueService.globalVariables.NO_OF_FREMDSENSOREN; iSensor++)
                         {
-                            if (BlueService.globalVariables.gFremdsensor[iSensor].Sensortyp == VeldaDor.Fremdsensor.ForeignType.EvteRex_ProtocollParameters)
+                            if (BlueService.globalVariables.gFremdsensor[iSensor].Sensortyp == VeldaDor.Fremdsensor.ForeignType.ModbusTCP)
                             {
                                 modbusTcpThread.iSensor = iSensor;
                                 modbusTcpThread.ForeignModbusTCPThread();

@@ -29,7 +29,7 @@ namespace ModbusService
                     // The sensor is handled only if its fermenter number is within the licensed
                     // fermenter count and the sensor licence check passes. Otherwise its status is
                     // set to OutOfOrder, even when its name is empty.
-                    if (License.Fermenternumber(kryo.stFermenter) <= vars.gKeyState.iFermenter && License.CheckSensorLicense(kryo.stFermenter, kryo.Sensortype, vars, kryo.stName).Item2)
+                    if (VeldaDor.License.Fermenternumber(kryo.stFermenter) <= vars.gKeyState.iFermenter && VeldaDor.License.CheckSensorLicense(kryo.stFermenter, kryo.Sensortype, vars, kryo.stName).Item2)
                     {
                         if (kryo.stName != "")
                         {
@@ -49,7 +49,7 @@ namespace ModbusService
                     }
                     else
                     {
-                        kryo.Status = Kryostat.KryoStatus.OutOfOrder;
+                        kryo.Status = Kryostat.KryoStatus.Error;
                     }
                         
                 }

@@ -45,7 +45,7 @@ namespace ModbusService
             {
                 if (VeldaDor.License.CheckSensorLicense(oSensor.stFermenter, oSensor.Sensortype, BlueService.globalVariables, oSensor.stName).Item2)
                 {
-                    if (oSensor.Sensorstate == VeldaDor.Fremdsensor.State.Operational)
+                    if (oSensor.Sensorstate == VeldaDor.Fremdsensor.State.OK)
                     {
                         // A new connector is created only when none exists. ModbusTCP disposes it
                         // at the end of every call but never sets the field to null, so later
@@ -83,7 +83,7 @@ namespace ModbusService
                 {
                     oSensor.ModbusRTUState = RtuResultInactive;
                     oSensor.ModbusTCPState = TcpResultInactive;
-                    oSensor.Sensorstate = VeldaDor.Fremdsensor.State.Outoforder;
+                    oSensor.Sensorstate = VeldaDor.Fremdsensor.State.Timeout;
                     oSensor.iOPCState = -1;
                 }
             }
@@ -91,7 +91,7 @@ namespace ModbusService
             {
                 oSensor.ModbusRTUState = RtuResultInactive;
                 oSensor.ModbusTCPState = TcpResultInactive;
-                oSensor.Sensorstate = VeldaDor.Fremdsensor.State.Outoforder;
+                oSensor.Sensorstate = VeldaDor.Fremdsensor.State.Timeout;
                 oSensor.iOPCState = -1;
             }
         }
@@ -154,7 +154,7 @@ namespace ModbusService
                         Connector.Dispose();
                         // After a failed restart poll the state is set back to Operational, so the
                         // next pass uses the normal poll path and its retries.
-                        oSensor.Sensorstate = VeldaDor.Fremdsensor.State.Operational;
+                        oSensor.Sensorstate = VeldaDor.Fremdsensor.State.OK;
                     }
                 }
             }
@@ -282,7 +282,7 @@ namespace ModbusService
 
             if (result == TcpResultNoError)
             {
-                oSensor.Sensorstate = VeldaDor.Fremdsensor.State.Operational;
+                oSensor.Sensorstate = VeldaDor.Fremdsensor.State.OK;
             }
             else
             {

@@ -139,13 +139,13 @@ public class ModbusThread
             string portFromComLine = fremdsensor.GetPortFromComLine(config);
 
             if (fremdsensor.stName != "" && portFromComLine == modbusSettings.stComPortName &&
-                fremdsensor.Sensortyp == Fremdsensor.ForeignType.ModbusRtu)
+                fremdsensor.Sensortyp == Fremdsensor.ForeignType.Modbus)
             {
-                (bool licenseFile, bool valid) licState = License.CheckSensorLicense(fremdsensor.stFermenter, fremdsensor.Sensortype, config, fremdsensor.stName);
+                (int licenseFile, bool valid) licState = License.CheckSensorLicense(fremdsensor.stFermenter, fremdsensor.Sensortype, config, fremdsensor.stName).ToValueTuple();
                 if (licState.valid)
                 {
                     WSMBSControl modbusControl = com.Connector;
-                    if (fremdsensor.Sensorstate == Fremdsensor.State.Ok)
+                    if (fremdsensor.Sensorstate == Fremdsensor.State.OK)
                     {
                         try
                         {
@@ -165,7 +165,7 @@ public class ModbusThread
                                 result = ReadForeignRtu(fremdsensor, modbusControl);
                                 if (result != 0)
                                 {
-                                    fremdsensor.Sensorstate = Fremdsensor.State.OutOfOrder;
+                                    fremdsensor.Sensorstate = Fremdsensor.State.Timeout;
                                     try
                                     {
                                         Log.Information($"Fremdsensor {fremdsensor.stName} out of order.");
@@ -232,7 +232,7 @@ public class ModbusThread
         {
             modbusWriteTriesCounter++;
             ReadSensor.FremdsensorDataToRegister(ref result, fremdsensor, ref BlueService.globalVariables,
-                forDebugOnly: false);
+                bVariant: false);
             try
             {
                 ModResult = modbusRTUControl.WriteMultipleRegisters(fremdsensor.iModbusAddress, fremdsensor.iModbusRegister, register, result);
@@ -281,7 +281,7 @@ public class ModbusThread
         if (ModResult == 0)
         {
             Fremdsensor.SortData(ref fremdsensor, result);
-            fremdsensor.Sensorstate = Fremdsensor.State.Ok;
+            fremdsensor.Sensorstate = Fremdsensor.State.OK;
             fremdsensor.ModbusRTUState = 0;
         }
 
@@ -317,12 +317,12 @@ public class ModbusThread
 
             if (ModResult == 0)
             {
-                fremdsensor.Sensorstate = Fremdsensor.State.Ok;
+                fremdsensor.Sensorstate = Fremdsensor.State.OK;
                 fremdsensor.ModbusRTUState = 0;
             }
             else
             {
-                fremdsensor.Sensorstate = Fremdsensor.State.OutOfOrder;
+                fremdsensor.Sensorstate = Fremdsensor.State.Timeout;
                 try
                 {
                     Log.Information($"Fremdsensor {fremdsensor.stName} out of order.");
@@ -366,7 +366,7 @@ public class ModbusThread
         InterfaceProperty modbusSettings = comIf.Config;
 
         foreach (CustomModbus customModbus in globalVars.gCustomModbus
-                     .Where(x => !string.IsNullOrEmpty(x.Name) && x.InterfaceType == Fremdsensor.ForeignType.ModbusRtu)
+                     .Where(x => !string.IsNullOrEmpty(x.Name) && x.InterfaceType == Fremdsensor.ForeignType.Modbus)
                      .ToList())
         {
             // Despite its name this is a flag for "last channel failed", not a count. It is kept
@@ -377,7 +377,7 @@ public class ModbusThread
             {
                 ResetUpdate(customModbus);
 
-                (bool licFile, bool valid) licenseState = License.CheckSensorLicense(customModbus.Fermenter, customModbus.SensorType, globalVars, customModbus.Name);
+                (int licFile, bool valid) licenseState = License.CheckSensorLicense(customModbus.Fermenter, customModbus.SensorType, globalVars, customModbus.Name).ToValueTuple();
                 if (licenseState.valid)
                 {
                     InitializeRtu(modbusSettings, socket);
@@ -390,11 +390,11 @@ public class ModbusThread
                             // OutOfOrder, so that the first failure is still tried on the next
                             // channel.
                             if (!customModbusDeviceFailureCounter ||
-                                customModbus.Sensorstate != Fremdsensor.State.OutOfOrder)
+                                customModbus.Sensorstate != Fremdsensor.State.Timeout)
                             {
                                 if (customModbusDeviceFailureCounter)
                                 {
-                                    customModbus.Sensorstate = Fremdsensor.State.OutOfOrder;
+                                    customModbus.Sensorstate = Fremdsensor.State.Timeout;
                                 }
 
                                 lock (comIf.LockObject)
@@ -409,8 +409,8 @@ public class ModbusThread
                                         if (result == Result.Okay)
                                         {
                                             var updateAllChannels = customModbus.UpdateAllChannels;
-                                            if (channel.ModbusFunction == ModbusFunction.WriteHoldingRegister ||
-                                                channel.ModbusFunction == ModbusFunction.WriteSingleRegister)
+                                            if (channel.ModbusFunction == ModbusFunction.WriteMultiple ||
+                                                channel.ModbusFunction == ModbusFunction.WriteSingle)
                                             {
                                                 // For these output types the written value is only
                                                 // shown for a limited time and then cleared; no bus
@@ -426,7 +426,7 @@ public class ModbusThread
                                                     result = WriteModbusRTU(channel, socket);
                                                 }
 
-                                                if (channel.ItemFunction == ItemFunction.SetCyclic ||
+                                                if (channel.ItemFunction == ItemFunction.Value ||
                                                     updateAllChannels)
                                                 {
                                                     // The read-back result is discarded, so the channel
@@ -434,7 +434,7 @@ public class ModbusThread
                                                     ReadModbusRtu(channel, socket);
                                                 }
                                             }
-                                            else if (channel.ItemFunction > ItemFunction.WriteOnly || updateAllChannels)
+                                            else if (channel.ItemFunction > ItemFunction.None || updateAllChannels)
                                             {
                                                 result = ReadModbusRtu(channel, socket);
                                             }
@@ -452,7 +452,7 @@ public class ModbusThread
                                                 channel.OutputType != Fremdsensor.Outtype.channel)
                                             {
                                                 channel.ModbusRTUState = result;
-                                                channel.Sensorstate = Fremdsensor.State.OutOfOrder;
+                                                channel.Sensorstate = Fremdsensor.State.Timeout;
                                             }
 
                                             try
@@ -468,8 +468,8 @@ public class ModbusThread
                                         }
                                         else
                                         {
-                                            channel.Sensorstate = Fremdsensor.State.Ok;
-                                            customModbus.Sensorstate = Fremdsensor.State.Ok;
+                                            channel.Sensorstate = Fremdsensor.State.OK;
+                                            customModbus.Sensorstate = Fremdsensor.State.OK;
                                         }
                                     }
                                     catch (Exception ex)
@@ -502,14 +502,14 @@ public class ModbusThread
                     // After modbusRetryCounterLimit (60) non-Ok passes the device is forced back
                     // to Ok so that it gets polled again. Without this, an OutOfOrder device would
                     // stay skipped after its first failed channel.
-                    if (customModbus.Sensorstate != Fremdsensor.State.Ok)
+                    if (customModbus.Sensorstate != Fremdsensor.State.OK)
                     {
                         customModbus.RetryCounter++;
                         if (customModbus.RetryCounter >= modbusRetryCounterLimit)
                         {
                             Log.Information($"CustomModbus {customModbus.Name} out of order. -> Resetting");
                             customModbus.RetryCounter = 0;
-                            customModbus.Sensorstate = Fremdsensor.State.Ok;
+                            customModbus.Sensorstate = Fremdsensor.State.OK;
                             customModbusDeviceFailureCounter = false;
                         }
                     }
@@ -525,7 +525,7 @@ public class ModbusThread
             // Runs for devices on other ports too, where the flag is always false at this point.
             if (customModbusDeviceFailureCounter)
             {
-                customModbus.Sensorstate = Fremdsensor.State.OutOfOrder;
+                customModbus.Sensorstate = Fremdsensor.State.Timeout;
             }
         }
     }
@@ -591,22 +591,22 @@ public class ModbusThread
 
             switch (modbusSensor.ModbusFunction)
             {
-                case ModbusFunction.ReadHoldingRegisters:
+                case ModbusFunction.ReadHolding:
                     modReadResult = modbusRtuControl.ReadHoldingRegisters(modbusSensor.ModbusID, modbusSensor.ModbusRegister, register, result);
                     break;
-                case ModbusFunction.ReadInputRegisters:
+                case ModbusFunction.ReadInput:
                     modReadResult = modbusRtuControl.ReadInputRegisters(modbusSensor.ModbusID, modbusSensor.ModbusRegister, register, result);
                     break;
             }
 
             if (modReadResult == Result.Okay)
             {
-                modbusSensor.Sensorstate = Fremdsensor.State.Ok;
+                modbusSensor.Sensorstate = Fremdsensor.State.OK;
                 modbusSensor.ModbusRTUState = Result.Okay;
             }
             else
             {
-                modbusSensor.Sensorstate = Fremdsensor.State.OutOfOrder;
+                modbusSensor.Sensorstate = Fremdsensor.State.Timeout;
                 try
                 {
                     Log.Information($"CustomModbus {modbusSensor.Name} out of order.");
@@ -648,14 +648,14 @@ public class ModbusThread
             readtries++;
             switch (modbusSensor.ModbusFunction)
             {
-                case ModbusFunction.ReadHoldingRegisters:
+                case ModbusFunction.ReadHolding:
                     modReadResult = modbusRtuControl.ReadHoldingRegisters(modbusSensor.ModbusID, modbusSensor.ModbusRegister, register, result);
                     break;
-                case ModbusFunction.ReadInputRegisters:
+                case ModbusFunction.ReadInput:
                     modReadResult = modbusRtuControl.ReadInputRegisters(modbusSensor.ModbusID, modbusSensor.ModbusRegister, register, result);
                     break;
-                case ModbusFunction.WriteSingleRegister:
-                case ModbusFunction.WriteHoldingRegister:
+                case ModbusFunction.WriteSingle:
+                case ModbusFunction.WriteMultiple:
                     modReadResult = modbusRtuControl.ReadHoldingRegisters(modbusSensor.ModbusID, modbusSensor.ModbusRegister, register, result);
                     break;
             }
@@ -664,7 +664,7 @@ public class ModbusThread
         if (modReadResult == Result.Okay)
         {
             GetValueFromModbusResult(modbusSensor, result);
-            modbusSensor.Sensorstate = Fremdsensor.State.Ok;
+            modbusSensor.Sensorstate = Fremdsensor.State.OK;
             modbusSensor.ModbusRTUState = Result.Okay;
         }
 
@@ -679,21 +679,21 @@ public class ModbusThread
     {
         switch (Sensor.DataType)
         {
-            case Fremdsensor.Datatype.U8:
+            case Fremdsensor.Datatype.Byte:
                 // Convert.ToByte throws OverflowException when the register is outside 0..255, for
                 // example a negative short.
                 var unsignedByteValue = Convert.ToByte(Resultspace[0]);
                 Sensor.ModbusResultValue = unsignedByteValue;
                 break;
 
-            case Fremdsensor.Datatype.U16:
+            case Fremdsensor.Datatype.Short:
                 // The register is a signed short, so values of 32768 and above come out negative,
                 // for example 0xFFFF gives -1.
                 var unsignedShortValue = Resultspace[0];
                 Sensor.ModbusResultValue = unsignedShortValue;
                 break;
 
-            case Fremdsensor.Datatype.U32:
+            case Fremdsensor.Datatype.Long:
                 // Stored through a signed Int32, so raw values of 2^31 and above come out
                 // negative.
                 var unsignedIntValue = System.BitConverter.ToInt32(ReadSensor.OrderBytes(Resultspace, Sensor.DataOrder), 0);
@@ -701,17 +701,17 @@ public class ModbusThread
                 break;
 
             case Fremdsensor.Datatype.Float:
-            case Fremdsensor.Datatype.F32:
+            case Fremdsensor.Datatype.Single:
                 Sensor.ModbusResultValue = ReadSensor.CnvBin2Float(Resultspace, Sensor.DataOrder);
                 break;
 
-            case Fremdsensor.Datatype.F64:
+            case Fremdsensor.Datatype.Double:
                 // Only registers 2 and 3 of the four are decoded, as a 32-bit float in HighLow
                 // order; the DataOrder setting is not used here.
                 var resultPartSpace = new short[2];
                 resultPartSpace[0] = Resultspace[2];
                 resultPartSpace[1] = Resultspace[3];
-                Sensor.ModbusResultValue = ReadSensor.CnvBin2Float(resultPartSpace, DataOrder.HighLow);
+                Sensor.ModbusResultValue = ReadSensor.CnvBin2Float(resultPartSpace, DataOrder.ABCD);
                 break;
         }
     }
@@ -731,17 +731,17 @@ public class ModbusThread
         {
             modbusWriteTriesCounter++;
             result = ReadSensor.ModbusDataToRegister(modbusSensor, BlueService.globalVariables,
-                forDebugOnly: false);
+                bVariant: false);
             // Cleared before every try so that a failed write leaves no stale value on show.
             modbusSensor.ModbusResultValue = float.NaN;
             try
             {
                 switch (modbusSensor.ModbusFunction)
                 {
-                    case ModbusFunction.WriteSingleRegister:
+                    case ModbusFunction.WriteSingle:
                         ModResult = modbusRTUControl.WriteSingleRegister(modbusSensor.ModbusID, modbusSensor.ModbusRegister, result[0]);
                         break;
-                    case ModbusFunction.WriteHoldingRegister:
+                    case ModbusFunction.WriteMultiple:
                         ModResult = modbusRTUControl.WriteMultipleRegisters(modbusSensor.ModbusID, modbusSensor.ModbusRegister, register, result);
                         break;
                     default:
@@ -782,7 +782,7 @@ public class ModbusThread
             if (hami.stName != "" && portFromComLine == modbusSettings.stComPortName &&
                 hami.Type == HamType.Modbus)
             {
-                (bool licenseFile, bool valid) licState = License.CheckSensorLicense(hami.stFermenter, hami.Sensortype, config, hami.stName);
+                (int licenseFile, bool valid) licState = License.CheckSensorLicense(hami.stFermenter, hami.Sensortype, config, hami.stName).ToValueTuple();
                 if (licState.valid)
                 {
                     try
@@ -836,7 +836,7 @@ public class ModbusThread
             WSMBSControl socket = com.Connector;
             if (firma.stName != "")
             {
-                (bool licenseFile, bool valid) licState = License.CheckSensorLicense(firma.stFermenter, firma.Sensortype, globalVars, firma.stName);
+                (int licenseFile, bool valid) licState = License.CheckSensorLicense(firma.stFermenter, firma.Sensortype, globalVars, firma.stName).ToValueTuple();
                 if (licState.valid)
                 {
                     if (portFromComLine == modbusSettings.stComPortName)
@@ -902,7 +902,7 @@ public class ModbusThread
             var portFromComLine = blueInOnePreferences.GetPortFromComLine(globalVars);
             if (portFromComLine == modbusSettings.stComPortName && blueInOnePreferences.stName != "")
             {
-                (bool licenseFile, bool valid) licState = License.CheckSensorLicense(blueInOnePreferences.stFermenter, blueInOnePreferences.Sensortype, globalVars, blueInOnePreferences.stName);
+                (int licenseFile, bool valid) licState = License.CheckSensorLicense(blueInOnePreferences.stFermenter, blueInOnePreferences.Sensortype, globalVars, blueInOnePreferences.stName).ToValueTuple();
 
                 if (licState.valid)
                 {
@@ -1078,7 +1078,7 @@ public class ModbusThread
                 }
                 else
                 {
-                    blueInOnePreferences.ModState = BlueInOneModbusStates.LICENSEERROR;
+                    blueInOnePreferences.ModState = BlueInOneModbusStates.LicenseError;
                 }
 
                 // Starts the restart countdown again so that the next attempt comes after another
@@ -1119,8 +1119,8 @@ public class ModbusThread
             controller.iRetrycounter++;
             if (controller.GetPortFromComLine(globalVars) == modbusSettings.stComPortName && controller.stName != "")
             {
-                (bool licenseFile, bool valid) licState =
-                    License.CheckSensorLicense(controller.stFermenter, controller.Sensortype, globalVars, controller.stName);
+                (int licenseFile, bool valid) licState =
+                    License.CheckSensorLicense(controller.stFermenter, controller.Sensortype, globalVars, controller.stName).ToValueTuple();
                 if (licState.valid)
                 {
                     try
@@ -1233,7 +1233,7 @@ public class ModbusThread
                 }
                 else
                 {
-                    controller.State = BlueInOneModbusStates.LICENSEERROR;
+                    controller.State = BlueInOneModbusStates.LicenseError;
                     Log.Information($"BlueVary License Error {controller.stName}");
                 }
 

@@ -146,35 +146,35 @@ namespace ModbusService
 
             if (Enum.TryParse<Commands>(firstSplitString, out var parsedCommandResult)) {
                 switch (parsedCommandResult) {
-                    case Commands.X86path:
+                    case Commands.X86PATH:
                         X86Path(streamStringServer, outData);
                     break;
-                    case Commands.Writesingle:
+                    case Commands.WRITESINGLEVAL:
                         var cmdParts = outData.Split(' ');
                         WriteSingleValue(streamStringServer, cmdParts);
 
                     break;
-                    case Commands.WriteSingleCustom:
+                    case Commands.WRITESINGLECUSTOM:
                         var cmdParts2 = outData.Split(' ');
                         WriteSingleCustom(streamStringServer, cmdParts2);
                         break;
-                    case Commands.Getcomlines:
+                    case Commands.GET_COMLINES:
                         GetComLines(streamStringServer);
                     break;
-                    case Commands.Setcomlines:
+                    case Commands.SET_COMLINES:
                         SetComLines(streamStringServer, outData);
 
                     break;
 
                         #region Foreign
 
-                    case Commands.Foreignconfig:
+                    case Commands.ForeignConfig:
                         Foreignconfig(streamStringServer, outData);
 
                     break;
 
 
-                    case Commands.Getallforeign:
+                    case Commands.ALL_DATA_FREMD:
                         AllDataForeign(streamStringServer, int.Parse(outData));
 
                     break;
@@ -183,13 +183,13 @@ namespace ModbusService
 
                     #region CustomModbus
 
-                    case Commands.Custommodbusconfig:
+                    case Commands.CustomModbusConfig:
                         CustomModbusConfig(streamStringServer, outData);
 
                         break;
 
 
-                    case Commands.Getallcustommodbus:
+                    case Commands.ALL_DATA_CUSTOMMODBUS:
                         AllDataCustomModbus(streamStringServer, int.Parse(outData));
 
                         break;
@@ -198,7 +198,7 @@ namespace ModbusService
 
                     #region Kryostat
 
-                    case Commands.GetAllKryoData:
+                    case Commands.ALL_DATA_KRYO:
 
                         var tKryoIndex = int.Parse(outData);
 
@@ -206,7 +206,7 @@ namespace ModbusService
 
                         break;
 
-                    case Commands.Kryoconfig:
+                    case Commands.KRYOCONFIG:
                         Kryoconfig(streamStringServer, outData);
 
                         break;
@@ -215,7 +215,7 @@ namespace ModbusService
 
                     #region Software Sensors
 
-                    case Commands.GetallSoft:
+                    case Commands.ALL_DATA_SOFT:
 
                         var tSoftIndex = int.Parse(outData);
                         AllDataSoft(streamStringServer, tSoftIndex);
@@ -223,7 +223,7 @@ namespace ModbusService
                     break;
 
 
-                    case Commands.Softsensorconfig:
+                    case Commands.SOFTSENSORCONFIG:
                         Softsensorconfig(streamStringServer, outData);
 
                     break;
@@ -232,7 +232,7 @@ namespace ModbusService
 
                         #region Reglo
 
-                    case Commands.Regloconfig:
+                    case Commands.REGLOCONFIG:
                         Regloconfig(streamStringServer, firstSplitArray);
 
                         break;
@@ -241,7 +241,7 @@ namespace ModbusService
 
                         #region Keys
 
-                    case Commands.Erase:
+                    case Commands.ERASEALL:
                         EraseAll(streamStringServer);
                     
                         break;
@@ -250,7 +250,7 @@ namespace ModbusService
 
                         #region Freie Sensoren
 
-                    case Commands.GetallBlueinone:
+                    case Commands.ALL_DATA_BLUEINONE:
                         AllDataBlueinone(streamStringServer, firstSplitArray);
                         break;
 
@@ -258,7 +258,7 @@ namespace ModbusService
 
                         #region Blue Vary
 
-                    case Commands.GetallBluevary:
+                    case Commands.ALL_DATA_BLUEVARY:
                         AllDataBlueVary(streamStringServer, firstSplitArray);
                         break;
 
@@ -266,15 +266,15 @@ namespace ModbusService
                         
                         #region Einzelsensoren
 
-                    case Commands.GetallSingle:
+                    case Commands.ALL_DATA_EINZEL:
                         AllDataSingle(streamStringServer, firstSplitArray);
                         break;
                         
-                    case Commands.GetAllScale:
+                    case Commands.ALL_DATA_SCALE:
                         AllDataScale(streamStringServer, firstSplitArray);
                         break;
                         
-                    case Commands.GetAllSierra:
+                    case Commands.ALL_DATA_SIERRA:
                         AllDataSierra(streamStringServer, firstSplitArray);
                         break;
 
@@ -282,7 +282,7 @@ namespace ModbusService
                         
                         #region Hamilton Universal Sensors
 
-                    case Commands.GetAllHamilton:
+                    case Commands.ALL_DATA_HAMILTON:
                         AllDataHamilton(streamStringServer, firstSplitArray);
                         break;
                         
@@ -290,7 +290,7 @@ namespace ModbusService
                         
                         #region Volume count sensors
 
-                    case Commands.GetallVCount:
+                    case Commands.ALL_DATA_VCOUNT:
                         AllDataVCount(streamStringServer, firstSplitArray);
                         break;
 
@@ -298,7 +298,7 @@ namespace ModbusService
                         
                         #region BACCom
 
-                    case Commands.Getallbaccom:
+                    case Commands.ALL_DATA_BACCOM:
                         AllDataBaccom(streamStringServer, firstSplitArray);
                 
                         break;
@@ -307,7 +307,7 @@ namespace ModbusService
                         
                         #region Counterbox
 
-                    case Commands.Getallcounterbox:
+                    case Commands.ALL_DATA_COUNTERBOX:
                         AllDataCounterbox(streamStringServer, firstSplitArray);
 
                         break;
@@ -316,14 +316,14 @@ namespace ModbusService
                     
                         #region TRACE
 
-                    case Commands.Getalltrace:
+                    case Commands.ALL_DATA_TRACE:
                         AllDataTrace(streamStringServer, firstSplitArray);
                         break;
                     #endregion
 
                         #region Regloicc
 
-                    case Commands.Getallreglo:
+                    case Commands.ALL_DATA_REGLO:
                         AllDataReglo(streamStringServer, firstSplitArray);
                     break;
                         
@@ -331,7 +331,7 @@ namespace ModbusService
                         
                         #region STIRRER
 
-                    case Commands.GetallSTIRRER:
+                    case Commands.ALL_DATA_STIRRER:
                         AllDataStirrer(streamStringServer, firstSplitArray);
                  
                         break;
@@ -340,11 +340,11 @@ namespace ModbusService
 
                         #region BlueinOne rel
 
-                    case Commands.BlueinonerelSet:
+                    case Commands.RELATIVE:
                         BlueinoneRelative(streamStringServer, firstSplitArray);
                         break;
 
-                    case Commands.BlueinonerelDatenvonallekanaelenflucafunktionbbb:
+                    case Commands.ENABLE_RELATIVE_BIGSECRET:
                         BlueinoneEnableRelative(streamStringServer, firstSplitArray);
                         break;
 
@@ -353,11 +353,11 @@ namespace ModbusService
 
                         #region Allekanaele
 
-                    case Commands.Getallextendedblueinone:
+                    case Commands.ALL_DATA:
                         AllDataExtendedBlueinone(streamStringServer, firstSplitArray);
                         break;
 
-                    case Commands.Getinterfaces:
+                    case Commands.INTERFACES:
                         Interfaces(streamStringServer);
                         break;
 
@@ -366,12 +366,12 @@ namespace ModbusService
 
                         #region Delsensor
 
-                    case Commands.Delsensor:
+                    case Commands.DELSENSOR:
                         DelSensor(streamStringServer, firstSplitArray);
 
                         break;
 
-                    case Commands.Delbaccom:
+                    case Commands.DELBACCOM:
                         DelBaccom(streamStringServer, firstSplitArray);
 
                         break;
@@ -380,7 +380,7 @@ namespace ModbusService
 
                         #region Resetsensor
 
-                    case Commands.Resetsensor:
+                    case Commands.RESETSENSOR:
                         ResetSensor(streamStringServer, firstSplitArray);
 
                         break;
@@ -389,7 +389,7 @@ namespace ModbusService
 
                         #region Delinterface
 
-                    case Commands.Deletesensorinterface:
+                    case Commands.DELINTERFACE:
                         Delinterface(streamStringServer, firstSplitArray);
 
                         break;
@@ -398,7 +398,7 @@ namespace ModbusService
 
                         #region Resetinterface
 
-                    case Commands.Resetsensorinterface:
+                    case Commands.RESETINTERFACE:
                         Resetinterface(streamStringServer, firstSplitArray);
 
                         break;
@@ -407,7 +407,7 @@ namespace ModbusService
 
                         #region Version
 
-                    case Commands.Version:
+                    case Commands.VERSION:
                         Version(streamStringServer);
 
                         break;
@@ -418,7 +418,7 @@ namespace ModbusService
 
                         #region Onecalibrate
 
-                    case Commands.Onecalibrate:
+                    case Commands.ONE:
                         Onecalib(streamStringServer, firstSplitArray);
 
                         break;
@@ -427,12 +427,12 @@ namespace ModbusService
 
                         #region Twocalibrate
 
-                    case Commands.Twocalib:
+                    case Commands.TWO:
                         Twocalib(streamStringServer, firstSplitArray);
 
                         break;
 
-                    case Commands.Twocalibvalue:
+                    case Commands.TWOCALIBVALUE:
                         TwocalibValue(streamStringServer, firstSplitArray);
                         break;
 
@@ -443,7 +443,7 @@ namespace ModbusService
 
                         #region Newid
 
-                    case Commands.Newid: // Adresse ändern
+                    case Commands.NEWID: // Adresse ändern
                         Newid(streamStringServer, firstSplitArray);
 
                         break;
@@ -453,7 +453,7 @@ namespace ModbusService
                         #region Release
 
 
-                    case Commands.Keyrelease:
+                    case Commands.KEY:
                         Keyconfig(streamStringServer, firstSplitArray);
 
                         break;
@@ -464,7 +464,7 @@ namespace ModbusService
 
                         #region BlueINone config
 
-                    case Commands.Blueinoneconfig:
+                    case Commands.BLUEINONECONFIG:
                         BlueinoneConfig(streamStringServer, firstSplitArray);
                  
                         break;
@@ -473,7 +473,7 @@ namespace ModbusService
 
                         #region BlueVary config
 
-                    case Commands.Bluevaryconfig:
+                    case Commands.BLUEVARYCONFIG:
                         BlueVaryConfig(streamStringServer, firstSplitArray);
             
                         break;
@@ -482,7 +482,7 @@ namespace ModbusService
 
                         #region Hamilton config
 
-                    case Commands.HamiltonConfig:
+                    case Commands.HAMILTONCONFIG:
                         HamiltonConfig(streamStringServer, firstSplitArray);
                  
                         break;
@@ -491,7 +491,7 @@ namespace ModbusService
 
                         #region Single config
 
-                    case Commands.Singleconfig:
+                    case Commands.SINGLECONFIG:
                         Singleconfig(streamStringServer, firstSplitArray);
 
                         break;
@@ -501,7 +501,7 @@ namespace ModbusService
 
                         #region Scale config
 
-                    case Commands.ScaleConfig:
+                    case Commands.SCALECONFIG:
                         Scaleconfig(streamStringServer, firstSplitArray);
                         break;
 
@@ -511,7 +511,7 @@ namespace ModbusService
 
                         #region Sierra Config
 
-                    case Commands.Sierraconfig:
+                    case Commands.SIERRACONFIG:
                         SierraConfig(streamStringServer, firstSplitArray);
                         break;
 
@@ -520,7 +520,7 @@ namespace ModbusService
 
                         #region Baccom config
 
-                    case Commands.Baccomconfig:
+                    case Commands.BACCOMCONFIG:
                         Baccomconfig(streamStringServer, firstSplitArray);
 
                         break;
@@ -529,7 +529,7 @@ namespace ModbusService
                         
                         #region Trace Config
 
-                    case Commands.Traceconfig:
+                    case Commands.TRACECONFIG:
                         Traceconfig(streamStringServer, firstSplitArray);
 
                         break;
@@ -538,7 +538,7 @@ namespace ModbusService
                         
                         #region Stirrer Config
 
-                    case Commands.StirerConfig:
+                    case Commands.STIRRERCONFIG:
                         Stirrerconfig(streamStringServer, firstSplitArray);
 
                         break;
@@ -547,7 +547,7 @@ namespace ModbusService
 
                         #region VCount
 
-                    case Commands.VcountConfig:
+                    case Commands.VCOUNTCONFIG:
                         VCountConfig(streamStringServer, firstSplitArray);
 
                         break;
@@ -556,7 +556,7 @@ namespace ModbusService
 
                         #region InterfaceConfig
 
-                    case Commands.Interfaceconfig:
+                    case Commands.INTERFACECONFIG:
                         Interfaceconfig(streamStringServer, firstSplitArray);
 
                         break;
@@ -565,7 +565,7 @@ namespace ModbusService
 
                         #region Counterbox Config
 
-                    case Commands.Counterconfig:
+                    case Commands.COUNTERCONFIG:
                         Counterconfig(streamStringServer, firstSplitArray);
 
                         break;
@@ -576,12 +576,12 @@ namespace ModbusService
 
                         #region Reset counter
 
-                    case Commands.ResetAllCounters: // zählerstand reseten
+                    case Commands.RESETCOUNTER_ALL: // zählerstand reseten
                         ResetcounterAll(streamStringServer, firstSplitArray);
 
                         break;
 
-                    case Commands.ResetSingleCounter:
+                    case Commands.RESETCOUNTER_SINGLE:
                         ResetcounterSingle(streamStringServer, firstSplitArray);
 
                         break;
@@ -590,7 +590,7 @@ namespace ModbusService
 
                         #region Softsensor stoppen
 
-                    case Commands.StopSoftSensor: // stoppt den Softsensor
+                    case Commands.STOPSOFT: // stoppt den Softsensor
                         StopSoftSensor(streamStringServer, firstSplitArray);
 
                         break;
@@ -598,7 +598,7 @@ namespace ModbusService
                     #endregion
 
 
-                    case Commands.Exit: // Zum schliessen des streamservers
+                    case Commands.CLOSE: // Zum schliessen des streamservers
                         CloseServerStream = true;
 
                         break;
@@ -640,7 +640,7 @@ namespace ModbusService
                             case ForeignParameter.Port:
                                 fremd.stPort = payload; 
                                 break;
-                            case ForeignParameter.Comlinenumber:
+                            case ForeignParameter.ComLine:
                                 if (!int.TryParse(payload, out var value)) {
                                     break;
                                 }
@@ -654,43 +654,43 @@ namespace ModbusService
                             case ForeignParameter.Server: fremd.stServer = payload; break;
                             case ForeignParameter.Machine: fremd.stMachine = payload; break;
                             case ForeignParameter.Tag: fremd.stTag = payload; break;
-                            case ForeignParameter.Tagid: fremd.stTagID = payload; break;
+                            case ForeignParameter.TagId: fremd.stTagID = payload; break;
                             case ForeignParameter.Outsource: fremd.stOutSource = payload; break;
-                            case ForeignParameter.Colvalue: fremd.stColValue = payload; break;
-                            case ForeignParameter.Writeable: fremd.bWriteable = bool.Parse(payload); break;
-                            case ForeignParameter.Inputregister: fremd.bInputregister = bool.Parse(payload); break;
-                            case ForeignParameter.Modbusaddress: fremd.iModbusAddress = byte.Parse(payload); break;
-                            case ForeignParameter.Modbusregister: fremd.iModbusRegister = ushort.Parse(payload); break;
-                            case ForeignParameter.ModbusregisterId: fremd.iModbusRegisterID = ushort.Parse(payload); break;
-                            case ForeignParameter.Port2: fremd.iPort = int.Parse(payload); break;
+                            case ForeignParameter.Color: fremd.stColValue = payload; break;
+                            case ForeignParameter.Writable: fremd.bWriteable = bool.Parse(payload); break;
+                            case ForeignParameter.IsInputRegister: fremd.bInputregister = bool.Parse(payload); break;
+                            case ForeignParameter.ModbusAddress: fremd.iModbusAddress = byte.Parse(payload); break;
+                            case ForeignParameter.ModbusRegister: fremd.iModbusRegister = ushort.Parse(payload); break;
+                            case ForeignParameter.ModbusRegisterId: fremd.iModbusRegisterID = ushort.Parse(payload); break;
+                            case ForeignParameter.TcpPort: fremd.iPort = int.Parse(payload); break;
                             case ForeignParameter.Intervall: fremd.iIntervall = byte.Parse(payload); break;
-                            case ForeignParameter.Maximum: fremd.flMaximum = float.Parse(payload, invariantCulture); break;
-                            case ForeignParameter.Minimum: fremd.flMinimum = float.Parse(payload, invariantCulture); break;
+                            case ForeignParameter.Max: fremd.flMaximum = float.Parse(payload, invariantCulture); break;
+                            case ForeignParameter.Min: fremd.flMinimum = float.Parse(payload, invariantCulture); break;
                             case ForeignParameter.Outvalue: fremd.dfOutValue = float.Parse(payload, invariantCulture); break;
                             case ForeignParameter.Sensortype: fremd.Sensortype = (Sensortype) Enum.Parse(typeof(Sensortype), payload); break;
-                            case ForeignParameter.Sensortyp: fremd.Sensortyp = (Fremdsensor.ForeignType) Enum.Parse(typeof(Fremdsensor.ForeignType), payload); break;
-                            case ForeignParameter.Datatyp: fremd.Datentyp = (Fremdsensor.Datatype) Enum.Parse(typeof(Fremdsensor.Datatype), payload); break;
-                            case ForeignParameter.DatatypId: fremd.DatentypID = (Fremdsensor.Datatype) Enum.Parse(typeof(Fremdsensor.Datatype), payload); break;
-                            case ForeignParameter.DataOrder: fremd.DataOrder = (Fremdsensor.Dataorder) Enum.Parse(typeof(Fremdsensor.Dataorder), payload); break;
+                            case ForeignParameter.Type: fremd.Sensortyp = (Fremdsensor.ForeignType) Enum.Parse(typeof(Fremdsensor.ForeignType), payload); break;
+                            case ForeignParameter.Datatype: fremd.Datentyp = (Fremdsensor.Datatype) Enum.Parse(typeof(Fremdsensor.Datatype), payload); break;
+                            case ForeignParameter.DatatypeId: fremd.DatentypID = (Fremdsensor.Datatype) Enum.Parse(typeof(Fremdsensor.Datatype), payload); break;
+                            case ForeignParameter.Dataorder: fremd.DataOrder = (Fremdsensor.Dataorder) Enum.Parse(typeof(Fremdsensor.Dataorder), payload); break;
 
-                            case ForeignParameter.OutputType: fremd.OutputType = (Fremdsensor.Outtype) Enum.Parse(typeof(Fremdsensor.Outtype), payload); break;
+                            case ForeignParameter.Outtype: fremd.OutputType = (Fremdsensor.Outtype) Enum.Parse(typeof(Fremdsensor.Outtype), payload); break;
 
-                                case ForeignParameter.Result:
+                                case ForeignParameter.Value:
                                     configChanged = false;
                                     var payloadParts = payload.Split(new[] {' '}, 2);
                                     var results = payloadParts[0];
                                     var state = payloadParts[1];
                                     switch (fremd.Datentyp) {
-                                        case Fremdsensor.Datatype.Bit:
+                                        case Fremdsensor.Datatype.Byte:
                                             fremd.byErg = byte.Parse(results);
                                             break;
-                                        case Fremdsensor.Datatype.Int16:
-                                        case Fremdsensor.Datatype.Int:
+                                        case Fremdsensor.Datatype.Short:
+                                        case Fremdsensor.Datatype.Long:
                                             fremd.iErg = int.Parse(results);
                                             break;
                                         case Fremdsensor.Datatype.Float:
                                         case Fremdsensor.Datatype.Double:
-                                        case Fremdsensor.Datatype.Ieee32:
+                                        case Fremdsensor.Datatype.Single:
                                             fremd.dfErg = double.Parse(results, invariantCulture);
                                             break;
                                         default:
@@ -880,7 +880,7 @@ namespace ModbusService
                 
                 if ((sensorIndex >= 0) && (sensorIndex < BlueService.globalVariables.NO_OF_BLUEINONE))
                 {
-                    BlueService.globalVariables.gBlueInOne[sensorIndex].Preferences.ModState = BlueInOneModbusStates.Unset;
+                    BlueService.globalVariables.gBlueInOne[sensorIndex].Preferences.ModState = BlueInOneModbusStates.OK;
                     BlueService.globalVariables.gBlueInOne[sensorIndex].Data.bRefreshAll = true;
                     if (BlueService.globalVariables.gBlueInOne[sensorIndex].Data.bRelativeEnabled)
                     {
@@ -899,7 +899,7 @@ namespace ModbusService
                     if ((sensorIndex >= 0) && (sensorIndex < BlueService.globalVariables.NO_OF_BLUESINGLE))
                     {
                         BlueService.globalVariables.gSinglesensor[sensorIndex].bRefreshAll = true;
-                        BlueService.globalVariables.gSinglesensor[sensorIndex].State = Blue232State.Nix;
+                        BlueService.globalVariables.gSinglesensor[sensorIndex].State = Blue232State.Wait;
 
                         result = "OK";
                     }
@@ -949,7 +949,7 @@ namespace ModbusService
 
                                     if ((sensorIndex >= 0) && (sensorIndex < BlueService.globalVariables.NO_OF_KRYO))
                                     {
-                                        BlueService.globalVariables.gKryo[sensorIndex].Status = Kryostat.KryoStatus.None;
+                                        BlueService.globalVariables.gKryo[sensorIndex].Status = Kryostat.KryoStatus.OK;
                                         BlueService.globalVariables.gKryo[sensorIndex].iRetrycounter = 0;
 
                                         result = "OK";
@@ -975,7 +975,7 @@ namespace ModbusService
                                                 (sensorIndex < BlueService.globalVariables.NO_OF_REGLO))
                                             {
                                                 BlueService.globalVariables.gReglo[sensorIndex].Mainstate =
-                                                    Reglo_icc.Main_Status.Unset;
+                                                    Reglo_icc.Main_Status.Idle;
 
                                                 result = "OK";
                                             }
@@ -1115,7 +1115,7 @@ namespace ModbusService
                 {
                     BlueService.RestartInterface(interfaceIndex);
 
-                    if (BlueService.globalVariables.gComInterface[interfaceIndex].Config.iIntType == InterfaceType.Baccom)
+                    if (BlueService.globalVariables.gComInterface[interfaceIndex].Config.iIntType == InterfaceType.BACCom)
                     {
                         var index = BACCom.FindBACCom(
                             BlueService.globalVariables.gBACCom,
@@ -1156,7 +1156,7 @@ namespace ModbusService
             string result = "";
 
             switch (sensortype) {
-                case Sensorfunctions.SensortypeHw.Evterex:
+                case Sensorfunctions.SensortypeHw.BlueInOne:
                 #region try block BlueInOne
 
                     try {
@@ -1176,7 +1176,7 @@ namespace ModbusService
 
                 #endregion
 
-                case Sensorfunctions.SensortypeHw.Singlesensoren:
+                case Sensorfunctions.SensortypeHw.Single:
                     
                 #region try block
 
@@ -1200,7 +1200,7 @@ namespace ModbusService
 
                     break;
 
-                case Sensorfunctions.SensortypeHw.Bluevary:
+                case Sensorfunctions.SensortypeHw.BlueVary:
                     try {
                         var i = BlueVary.SearchBlueVary(BlueService.globalVariables, stCommand[1]);
                         if ((i >= 0) && (i < BlueService.globalVariables.NO_OF_BLUEVARY)) {
@@ -1238,7 +1238,7 @@ namespace ModbusService
 
             switch (sensortype)
             {
-                case Sensorfunctions.SensortypeHw.Evterex:
+                case Sensorfunctions.SensortypeHw.BlueInOne:
 
 #region try block
 
@@ -1266,7 +1266,7 @@ namespace ModbusService
 
 #endregion
 
-                case Sensorfunctions.SensortypeHw.Bluevary:
+                case Sensorfunctions.SensortypeHw.BlueVary:
 #region try block
 
                     try
@@ -1292,7 +1292,7 @@ namespace ModbusService
 
 #endregion
 
-                case Sensorfunctions.SensortypeHw.Singlesensoren:
+                case Sensorfunctions.SensortypeHw.Single:
 #region try block
 
                     try
@@ -1332,7 +1332,7 @@ namespace ModbusService
 
             switch (sensortype)
             {
-                case Sensorfunctions.SensortypeHw.Evterex:
+                case Sensorfunctions.SensortypeHw.BlueInOne:
 #region try block
 
                     try
@@ -1358,7 +1358,7 @@ namespace ModbusService
 
 #endregion
 
-                case Sensorfunctions.SensortypeHw.Bluevary:
+                case Sensorfunctions.SensortypeHw.BlueVary:
 #region try block
 
                     try
@@ -1385,7 +1385,7 @@ namespace ModbusService
 
 #endregion
 
-                case Sensorfunctions.SensortypeHw.Singlesensoren:
+                case Sensorfunctions.SensortypeHw.Single:
 #region try block
 
                     try
@@ -1425,7 +1425,7 @@ namespace ModbusService
 
             switch (sensortype)
             {
-                case Sensorfunctions.SensortypeHw.Evterex:
+                case Sensorfunctions.SensortypeHw.BlueInOne:
 #region try block
 
                     try
@@ -1448,7 +1448,7 @@ namespace ModbusService
                     break;
 #endregion
 
-                case Sensorfunctions.SensortypeHw.Volumecount:
+                case Sensorfunctions.SensortypeHw.BlueVCount:
 #region try block
 
                     try
@@ -3403,7 +3403,7 @@ namespace ModbusService
                         case "TYPE":
 
                             BlueService.globalVariables.gComInterface[nr].Config.iIntType = InterfaceProperty.GetInterfaceType(stCommand[3]);
-                            if (BlueService.globalVariables.gComInterface[nr].Config.iIntType != InterfaceType.Nix)
+                            if (BlueService.globalVariables.gComInterface[nr].Config.iIntType != InterfaceType.none)
                             {
                                 BlueService.GbSave = true;
                             }

@@ -66,12 +66,12 @@ namespace ModbusService
                     if (VeldaDor.License.Fermenternumber(singleSensor.stFermenter) > globalVariables.gKeyState.iFermenter)
                     {
                         /*No license for fermenternumber*/
-                        singleSensor.State = VeldaDor.Blue232State.Standby;
+                        singleSensor.State = VeldaDor.Blue232State.LicenseError;
                     }
                     else if (!VeldaDor.License.CheckSensorLicense(singleSensor.stFermenter, singleSensor.Sensortype, globalVariables, singleSensor.stName).Item2)
                     {
                         /*No license for this kind of sensor*/
-                        singleSensor.State = VeldaDor.Blue232State.Standby;
+                        singleSensor.State = VeldaDor.Blue232State.LicenseError;
                     }
                     else
                     {
@@ -93,7 +93,7 @@ namespace ModbusService
                             catch (Exception exception)
                             {
                                 Log.Warning($"Error in serial communication with sensor {singleSensor.stName} on port {portFromComLine}", exception);
-                                singleSensor.State = VeldaDor.Blue232State.ComError;
+                                singleSensor.State = VeldaDor.Blue232State.COMError;
                                 singleSensor.iRetrycounter++;
 
                                 try
@@ -114,7 +114,7 @@ namespace ModbusService
                         //Set Sensorerror if counterror is reached
                         if (singleSensor.iRetrycounter > MAXRETRIES)
                         {
-                            singleSensor.State = VeldaDor.Blue232State.ComError;
+                            singleSensor.State = VeldaDor.Blue232State.COMError;
                             Log.Warning($"Maximum number of retries at sensor {singleSensor.stName} on port {portFromComLine}");
                         }
                     }
@@ -139,12 +139,12 @@ namespace ModbusService
                     if (VeldaDor.License.Fermenternumber(blueInOnePreferences.stFermenter) > globalVariables.gKeyState.iFermenter)
                     {
                         /*No license for fermenternumber*/
-                        blueInOnePreferences.ModState = VeldaDor.BlueInOneModbusStates.Standby;
+                        blueInOnePreferences.ModState = VeldaDor.BlueInOneModbusStates.LicenseError;
                     }
                     else if (!VeldaDor.License.CheckSensorLicense(blueInOnePreferences.stFermenter, blueInOnePreferences.Sensortype, globalVariables, blueInOnePreferences.stName).Item2)
                     {
                         /*No license for this kind of sensor*/
-                        blueInOnePreferences.ModState = VeldaDor.BlueInOneModbusStates.Standby;
+                        blueInOnePreferences.ModState = VeldaDor.BlueInOneModbusStates.LicenseError;
                     }
                     else
                     {
@@ -166,7 +166,7 @@ namespace ModbusService
                             catch (Exception exception)
                             {
                                 Log.Warning($"Error in serial communication with sensor {blueInOne.Data.stSensorName} on port {serial.PortName}", exception);
-                                blueInOnePreferences.ModState = VeldaDor.BlueInOneModbusStates.ComError;
+                                blueInOnePreferences.ModState = VeldaDor.BlueInOneModbusStates.Error;
                                 blueInOne.Data.iRetrycounter++;
 
                                 try
@@ -187,7 +187,7 @@ namespace ModbusService
                         //Set Sensorerror if counterror is reached
                         if (blueInOne.Data.iRetrycounter > MAXRETRIES)
                         {
-                            blueInOnePreferences.ModState = VeldaDor.BlueInOneModbusStates.ComError;
+                            blueInOnePreferences.ModState = VeldaDor.BlueInOneModbusStates.Error;
                             Log.Warning($"Maximum number of retries at sensor {blueInOne.Data.stSensorName} on port {serial.PortName}");
                         }
                     }
@@ -206,7 +206,7 @@ namespace ModbusService
                 var portFromComLine = VeldaDor.ComLineExtensions.GetPortFromComLine(counterbox, BlueService.globalVariables);
                 if (portFromComLine == gstPort && counterbox.stName != "")
                 {
-                    if (counterbox.Boxtype == VeldaDor.Counterbox.Counterboxtype.Single)
+                    if (counterbox.Boxtype == VeldaDor.Counterbox.Counterboxtype.Counterbox)
                     {
                         try
                         {
@@ -287,13 +287,13 @@ namespace ModbusService
                     if (VeldaDor.License.Fermenternumber(stirrer.stFermenter) > globalVariables.gKeyState.iFermenter)
                     {
                         /*No license for fermenternumber*/
-                        stirrer.State = VeldaDor.Stirrstate.NoLicense;
+                        stirrer.State = VeldaDor.Stirrstate.LicenseError;
                         continue;
                     }
                     else if (!VeldaDor.License.CheckSensorLicense(stirrer.stFermenter, stirrer.Sensortype, globalVariables, stirrer.stName).Item2)
                     {
                         /*No license for this kind of sensor*/
-                        stirrer.State = VeldaDor.Stirrstate.NoLicense;
+                        stirrer.State = VeldaDor.Stirrstate.LicenseError;
                         continue;
                     }
 
@@ -335,13 +335,13 @@ namespace ModbusService
                     if (VeldaDor.License.Fermenternumber(globalVariables.gScale[i].stFermenter) > globalVariables.gKeyState.iFermenter)
                     {
                         /*No license for fermenternumber*/
-                        globalVariables.gScale[i].State = VeldaDor.Scalestate.NoLicense;
+                        globalVariables.gScale[i].State = VeldaDor.Scalestate.LicenseError;
                         continue;
                     }
                     else if (!VeldaDor.License.CheckSensorLicense(globalVariables.gScale[i].stFermenter, globalVariables.gScale[i].Sensortype, globalVariables, globalVariables.gScale[i].stName).Item2)
                     {
                         /*No license for this kind of sensor*/
-                        globalVariables.gScale[i].State = VeldaDor.Scalestate.NoLicense;
+                        globalVariables.gScale[i].State = VeldaDor.Scalestate.LicenseError;
                         continue;
                     }
 
@@ -374,13 +374,13 @@ namespace ModbusService
                     if (VeldaDor.License.Fermenternumber(sierra.Fermenter) > globalVariables.gKeyState.iFermenter)
                     {
                         /*No license for fermenternumber*/
-                        sierra.SensorState = VeldaDor.DeviceState.Standby;
+                        sierra.SensorState = VeldaDor.DeviceState.LicenseError;
                         continue;
                     }
                     else if (!VeldaDor.License.CheckSensorLicense(sierra.Fermenter, sierra.SensorType, globalVariables, sierra.Name).Item2)
                     {
                         /*No license for this kind of sensor*/
-                        sierra.SensorState = VeldaDor.DeviceState.Standby;
+                        sierra.SensorState = VeldaDor.DeviceState.LicenseError;
                         continue;
                     }
 

@@ -26,14 +26,14 @@ namespace ModbusService
         /// </summary>
         public void Reglo_Thread()
         {
-            for (int i = 0; i < VeldaDor.Globalvars.NO_OF_REGLO; i++)
+            for (int i = 0; i < VeldaDor.Globalvars.cNO_OF_REGLO; i++)
             {
                 VeldaDor.Reglo_icc Reglo_element = BlueService.globalVariables.gReglo[i];
                 if (Reglo_element.stName != "" && Reglo_element.stPort == gstPort)
                 {
                     try
                     {
-                        Reglo_element.Mainstate = VeldaDor.Reglo_icc.Main_Status.Read;
+                        Reglo_element.Mainstate = VeldaDor.Reglo_icc.Main_Status.OK;
                         VeldaDor.Reglocom.readReglo(ref Reglo_element, BlueService.globalVariables);
                     }
                     catch (Exception ex)

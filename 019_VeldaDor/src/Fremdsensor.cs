@@ -53,7 +53,11 @@ namespace VeldaDor
             Sensor,
             SingleWrite,
             undefined,
-            ChangeModbusId
+            ChangeModbusId,
+            channel,
+            digital,
+            pwm,
+            Current
         }
 
         public enum Dataorder
@@ -76,7 +80,10 @@ namespace VeldaDor
         {
             OK,
             Timeout,
-            License_Error
+            License_Error,
+            ConfigurationError,
+            OperationalButNotActive,
+            Unset
         }
 
         #region OPC types used for OPC 2.0

@@ -58,7 +58,7 @@ namespace VeldaDor.Extensions
         /// Returns the initialized port of the first interface whose config names comPort, or null
         /// if none matches.
         /// </summary>
-        public static SerialPort GetSerialPort(string comPort, Globalvars globalVars)
+        public static SerialPort GetSerialPort(this string comPort, Globalvars globalVars)
         {
             var comLine = globalVars.gComInterface.FirstOrDefault(x => x.Config.stComPortName == comPort);
             if (comLine != null)
