@@ -1,9 +1,5 @@
 using VeldaDor;
-using VeldaDor.EvteRex;
-using VeldaDor.EvteRex.ClassFilter;
-using VeldaDor.JSON_Classes;
 using EvteRexLogger;
-using NDISLIKDA_ns;
 using System;
 using System.Windows.Forms;
 #pragma warning disable 0618
@@ -24,9 +20,9 @@ namespace OpcServer
             string stKontext = Sensordata.Preferences.stName;
 
             // Every item is written in both branches, so an offline sensor or a missing OPC
-            // licence never leaves a stale good-quality value behind. Only CONNECTED counts as
+            // licence never leaves a stale good-quality value behind. Only OK counts as
             // live; every other Modbus state falls to the -1 branch.
-            if (Sensordata.Preferences.ModState == BlueInOneModbusStates.CONNECTED && globalVariables.gKeyState.bOPC)
+            if (Sensordata.Preferences.ModState == BlueInOneModbusStates.OK && globalVariables.gKeyState.bOPC)
             {
                 // Quality 192 is the OPC code for good quality. Channel 0 is published as CO2 and
                 // channel 1 as O2, so BlueChannel must hold at least two entries while connected

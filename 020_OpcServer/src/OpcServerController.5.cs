@@ -5,7 +5,6 @@ using System.Net.NetworkInformation;
 using System.IO.Compression;
 using System.Runtime.Remoting.Channels;
 using VeldaDor;
-using static VeldaDor.VeldaDor;
 
 namespace OpcServer
 {

@@ -294,11 +294,11 @@ namespace OpcServer
                                         case "CO2":
                                             // The last name part selects the channel command.
                                             // Index 0 is used for CO2 and 1 for O2.
-                                            ChannelCommand(str[4], ((object[])e.Values)[i], i, 0);
+                                            ChannelCommand(str[4], ((object[])e.Values)[i], sensor, 0);
                                             break;
 
                                         case "O2":
-                                            ChannelCommand(str[4], ((object[])e.Values)[i], i, 1);
+                                            ChannelCommand(str[4], ((object[])e.Values)[i], sensor, 1);
                                             break;
 
                                         case "Do1PtCal":

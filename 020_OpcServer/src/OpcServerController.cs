@@ -1,4 +1,5 @@
 using VeldaDor;
+using FormInvokation;
 using NDI.SLIKDA.Interop;
 using EvteRexLogger;
 using System;
@@ -537,7 +538,7 @@ namespace OpcServer
                UpdateOPCScale(globalVariables.gScale[i]);
             }
 
-            Scale.Clone(globalVariables.gScale[i], ref globalVariablesOld.gScale[i]);
+            VeldaDor.Scale.Clone(globalVariables.gScale[i], ref globalVariablesOld.gScale[i]);
          }
          for (int i = 0; i < globalVariables.NO_OF_COUNTERS; i++)
          {
