@@ -79,31 +79,31 @@ namespace ModbusServiceConfig
                 // then writes nothing.
                 switch (gSensortype)
                 {
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_BlueInOne:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.BlueInOne:
                         LoadBlueInOne(tempColor);
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_BlueVary:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.BlueVary:
                         LoadBlueVary(tempColor);
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_SingleBlue:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Single:
                         LoadSingle(tempColor);
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Hamilton:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Hamilton:
                         LoadHamilton(tempColor);
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Kryo:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Kryo:
                         LoadKryo(tempColor);
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Trace:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Trace:
                         LoadTrace(tempColor);
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Reglo:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Reglo:
                         LoadReglo(tempColor);
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_BACCom:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.BACCom:
                         LoadBACCom(tempColor);
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Unknown:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Foreign:
                         {
                             if (giSensor >= 0)
                             {
@@ -123,7 +123,7 @@ namespace ModbusServiceConfig
 
                             break;
                         }
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Software:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Softsensor:
                         {
                             // The software case reads Values[0..31] and fills all 32 rows. The
                             // Values array must have at least 32 entries or the index throws.
@@ -146,10 +146,10 @@ namespace ModbusServiceConfig
 
                             break;
                         }
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_CounterBox:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Counter:
                         LoadCounter(tempColor);
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Stirrer:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Stirrer:
                         LoadStirrer(tempColor);
                         break;
                 }
@@ -696,7 +696,7 @@ namespace ModbusServiceConfig
                 // only closes.
                 switch (gSensortype)
                 {
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_BlueInOne:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.BlueInOne:
                         if (giSensor >= 0)
                         {
                             gv.gBlueInOne[giSensor].Data.BlueChannel[0].stColor = ColorSelector[0].txtColor.Text;
@@ -707,7 +707,7 @@ namespace ModbusServiceConfig
                             gv.gBlueInOne[giSensor].Data.stColHumRel = ColorSelector[5].txtColor.Text;
                         }
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_BlueVary:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.BlueVary:
                         if (giSensor >= 0)
                         {
                             gv.gBlueVary[giSensor].Sensors[0].stColValue = ColorSelector[0].txtColor.Text;
@@ -718,21 +718,21 @@ namespace ModbusServiceConfig
                             gv.gBlueVary[giSensor].Controller.stColorRelHum = ColorSelector[5].txtColor.Text;
                         }
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Hamilton:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Hamilton:
                         if (giSensor >= 0)
                         {
                             gv.gHamilton[giSensor].Values[0].stColValue = ColorSelector[0].txtColor.Text;
                             gv.gHamilton[giSensor].Values[1].stColValue = ColorSelector[1].txtColor.Text;
                         }
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_SingleBlue:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Single:
                         if (giSensor >= 0)
                         {
                             gv.gSinglesensor[giSensor].stColValue = ColorSelector[0].txtColor.Text;
                             gv.gSinglesensor[giSensor].stColPressure = ColorSelector[1].txtColor.Text;
                         }
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Trace:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Trace:
                         if (giSensor >= 0)
                         {
                             gv.gTrace[giSensor].stColGlucose1 = ColorSelector[0].txtColor.Text;
@@ -751,7 +751,7 @@ namespace ModbusServiceConfig
                             gv.gTrace[giSensor].stColFeedRate4 = ColorSelector[13].txtColor.Text;
                         }
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Reglo:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Reglo:
                         if (giSensor >= 0)
                         {
                             gv.gReglo[giSensor].MultiFeed[0].stColor = ColorSelector[0].txtColor.Text;
@@ -760,19 +760,19 @@ namespace ModbusServiceConfig
                             gv.gReglo[giSensor].MultiFeed[3].stColor = ColorSelector[3].txtColor.Text;
                         }
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_BACCom:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.BACCom:
                         if (giSensor >= 0)
                         {
                             gv.gBACCom[giSensor].stColPressure = ColorSelector[0].txtColor.Text;
                         }
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Unknown:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Foreign:
                         if (giSensor >= 0)
                         {
                             gv.gFremdsensor[giSensor].stColValue = ColorSelector[0].txtColor.Text;
                         }
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Software:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Softsensor:
                         if (giSensor >= 0)
                         {
                             // Assumes Values has at least 32 entries, as in Load.
@@ -782,7 +782,7 @@ namespace ModbusServiceConfig
                             }
                         }
                         break;
-                    case VeldaDor.Sensorfunctions.SensortypeHw.e_Stirrer:
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Stirrer:
                         if (giSensor >= 0)
                         {
                             gv.gStirrer[giSensor].stColSetpoint = ColorSelector[0].txtColor.Text;

@@ -94,7 +94,7 @@ namespace ModbusServiceConfig
                 {
                     tempPipe.DeleteInterface(commInterface.Config.stComPortName);
 
-                    if (commInterface.Config.iIntType == InterfaceType.BACCOM)
+                    if (commInterface.Config.iIntType == InterfaceType.BACCom)
                     {
                         DeleteBaccom(tempPipe, commInterface);
                     }
@@ -121,7 +121,7 @@ namespace ModbusServiceConfig
                     {
                         tempPipe.WriteInterface(index, ref LocalVariables);
 
-                        if (commInterface.Config.iIntType == InterfaceType.BACCOM)
+                        if (commInterface.Config.iIntType == InterfaceType.BACCom)
                         {
                             CreateBaccom(tempPipe, commInterface);
                         }

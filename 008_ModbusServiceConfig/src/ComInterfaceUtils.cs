@@ -8,35 +8,6 @@ namespace ModbusServiceConfig
     using VeldaDor;
 
     /// <summary>
-    /// Shows an enum value as the text of its Description attribute, so combo boxes list "9600"
-    /// instead of "Baud_9600".
-    /// </summary>
-    public class DescriptionConverter : TypeConverter
-    {
-        public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
-        {
-            return destinationType == typeof(string);
-        }
-
-        /// <summary>
-        /// Only string targets are handled here; any other destination falls back to the base
-        /// converter.
-        /// </summary>
-        public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
-        {
-            if (destinationType != typeof(string))
-                return base.ConvertTo(context, culture, value, destinationType);
-
-            Enum v1 = (Enum)value;
-
-            // Throws if the member has no Description attribute, or if the value is not a named
-            // member (for example a cast number like 300), because the name lookup then returns
-            // null.
-            return v1.GetType().GetField(Enum.GetName(value.GetType(), value)).GetCustomAttributes(false).OfType<DescriptionAttribute>().First().Description;
-        }
-    }
-
-    /// <summary>
     /// Baudrate definition
     /// </summary>
     [TypeConverter(typeof(DescriptionConverter))]

@@ -65,14 +65,14 @@ namespace ModbusServiceConfig
         /// so renaming a key here also needs the string checks there changed.
         /// </summary>
         private static readonly SortedDictionary<string, InterfaceType> interfaceTypeDictionary = new SortedDictionary<string, InterfaceType> {
-            { "Modbus (RS485)" , VeldaDor.InterfaceType.EN_MODBUS_INTERFACE },
-            { "EvteRex (RS232)", VeldaDor.InterfaceType.EN_EVTEREX_INTERFACE },
-            { "Kryo", VeldaDor.InterfaceType.EN_KRYO_INTERFACE },
-            { "Stirrer", VeldaDor.InterfaceType.EN_STIRRER_INTERFACE },
-            { "BACCom", VeldaDor.InterfaceType.EN_BACCOM_INTERFACE },
-            { "Hamilton Bluetooth", VeldaDor.InterfaceType.EN_HAMILTON_INTERFACE },
-            { "Reglo", VeldaDor.InterfaceType.EN_REGLO_INTERFACE },
-            { "Scale", VeldaDor.InterfaceType.EN_SCALE_INTERFACE }};
+            { "Modbus (RS485)" , VeldaDor.InterfaceType.Modbus },
+            { "EvteRex (RS232)", VeldaDor.InterfaceType.EvteRex },
+            { "Kryo", VeldaDor.InterfaceType.Kryo },
+            { "Stirrer", VeldaDor.InterfaceType.Stirrer },
+            { "BACCom", VeldaDor.InterfaceType.BACCom },
+            { "Hamilton Bluetooth", VeldaDor.InterfaceType.HamBluetooth },
+            { "Reglo", VeldaDor.InterfaceType.Reglo },
+            { "Scale", VeldaDor.InterfaceType.Scale }};
 
         private Globalvars localvars;
         private string gstInterface;
@@ -180,7 +180,7 @@ namespace ModbusServiceConfig
             this.InitializeComboBoxInterface();
             // Runs last so the Modbus defaults override the generic defaults set by the steps
             // above.
-            this.SetDefaultSettings(VeldaDor.InterfaceType.EN_MODBUS_INTERFACE);
+            this.SetDefaultSettings(VeldaDor.InterfaceType.Modbus);
         }
 
         private void InitializeRadioButtonsParity()
@@ -263,7 +263,7 @@ namespace ModbusServiceConfig
             this.comboBoxInterfaceType.DisplayMember = "Key";
             this.comboBoxInterfaceType.ValueMember = "Value";
             // This works because the ValueMember is the enum value, not the display text.
-            this.comboBoxInterfaceType.SelectedValue = VeldaDor.InterfaceType.EN_MODBUS_INTERFACE;     /* default Modbus(RS485)*/
+            this.comboBoxInterfaceType.SelectedValue = VeldaDor.InterfaceType.Modbus;     /* default Modbus(RS485)*/
             this.comboBoxInterfaceType.Enabled = true;
         }
 
@@ -401,29 +401,29 @@ namespace ModbusServiceConfig
             {
                 switch (interfaceType)
                 {
-                    case VeldaDor.InterfaceType.EN_MODBUS_INTERFACE:
+                    case VeldaDor.InterfaceType.Modbus:
                         // SelectedValue has to equal one of the baudrateDictionary values; a rate
                         // that is not in the table does not change the selection.
                         this.comboBoxBaudrate.SelectedValue = 38400;
                         this.SetParity(ParityNone);
                         this.SetStopBits((int)System.IO.Ports.StopBits.Two);
                         break;
-                    case VeldaDor.InterfaceType.EN_BACCOM_INTERFACE:
+                    case VeldaDor.InterfaceType.BACCom:
                         this.comboBoxBaudrate.SelectedValue = 19200;
                         this.SetParity(ParityNone);
                         this.SetStopBits((int)System.IO.Ports.StopBits.One);
                         break;
-                    case VeldaDor.InterfaceType.EN_REGLO_INTERFACE:
+                    case VeldaDor.InterfaceType.Reglo:
                         this.comboBoxBaudrate.SelectedValue = 9600;
                         this.SetParity(ParityNone);
                         this.SetStopBits((int)System.IO.Ports.StopBits.One);
                         break;
-                    case VeldaDor.InterfaceType.EN_EVTEREX_INTERFACE:
+                    case VeldaDor.InterfaceType.EvteRex:
                         this.comboBoxBaudrate.SelectedValue = 19200;
                         this.SetParity(ParityNone);
                         this.SetStopBits((int)System.IO.Ports.StopBits.One);
                         break;
-                    case VeldaDor.InterfaceType.EN_STIRRER_INTERFACE:
+                    case VeldaDor.InterfaceType.Stirrer:
                         this.comboBoxBaudrate.SelectedValue = 9600;
                         this.SetParity(ParityNone);
                         this.SetStopBits((int)System.IO.Ports.StopBits.One);

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using VeldaDor;
 using EvteRexLogger;
-using ModbusServiceConfig.CustomModbusSensor.Adapters;
 using ModbusServiceConfig.CustomModbusSensor;
 using ModbusServiceConfig.CustomModbusSensor.Views;
 using ModbusServiceConfig.InterfaceConfig.Views;
@@ -202,7 +201,7 @@ namespace ModbusServiceConfig
                         {
 
                             // For Modbus RTU the Interface column shows the communication line.
-                            if (this.gV.gFremdsensor[i].Sensortyp == Fremdsensor.ForeignType.Modbus_RTU)
+                            if (this.gV.gFremdsensor[i].Sensortyp == Fremdsensor.ForeignType.Modbus)
                             {
 
                                 item.SubItems.Add(this.gV.gFremdsensor[i].stID);
@@ -223,7 +222,7 @@ namespace ModbusServiceConfig
                             // For Modbus TCP and OPC the Interface column shows the machine, and
                             // for OPC also the tag joined with ".". OPC uses iOPCState instead of
                             // Sensorstate.
-                            if (this.gV.gFremdsensor[i].Sensortyp == Fremdsensor.ForeignType.Modbus_TCP)
+                            if (this.gV.gFremdsensor[i].Sensortyp == Fremdsensor.ForeignType.ModbusTCP)
                             {
                                 item.SubItems.Add(this.gV.gFremdsensor[i].stID);
                                 item.SubItems.Add(this.gV.gFremdsensor[i].stMachine);
@@ -535,7 +534,7 @@ namespace ModbusServiceConfig
                     {
                         this.listViewSensors.Items.Add(customModbus.Name + " ");
                         var item = this.listViewSensors.FindItemWithText(customModbus.Name + " ");
-                        if (item != null && customModbus.InterfaceType == Fremdsensor.ForeignType.Modbus_RTU)
+                        if (item != null && customModbus.InterfaceType == Fremdsensor.ForeignType.Modbus)
                         {
                             item.SubItems.Add("---");
 

@@ -64,7 +64,7 @@ public class TraceConfig : Form {
 
         for (int i = 0; i < 4; i++)
         {
-            if (i == 0 || this.gType == Trace.Type.Polyscience){
+            if (i == 0 || this.gType == Trace.Type.Multifeed){
                 PolyElements[i] = new PolyConfig
                 {
                     lblText = new Label
@@ -215,7 +215,7 @@ public class TraceConfig : Form {
                 }
             }
 
-            if(i==0 || this.gType == Trace.Type.Fermenter){
+            if(i==0 || this.gType == Trace.Type.Multitrace){
                 FermenterElements[i] = new SensorConfig
                 {
                     lblText = new Label()
@@ -332,7 +332,7 @@ public class TraceConfig : Form {
 
         for (int i = 0; i < 4; i++)
         {
-            if (i == 0 || this.gType == Trace.Type.Polyscience)
+            if (i == 0 || this.gType == Trace.Type.Multifeed)
             {
                 if (PolyElements[i].chkEnable.Checked &&
                     PolyElements[i].cmbOuttype.Text == "Fixvalue" &&
@@ -356,7 +356,7 @@ public class TraceConfig : Form {
         {
             for (int i = 0; i < 4; i++)
             {
-                if (i == 0 || this.gType == Trace.Type.Polyscience)
+                if (i == 0 || this.gType == Trace.Type.Multifeed)
                 {
                     // Assemble source string
                     string stTemp = PolyElements[i].cmbSensor.Text + "." + PolyElements[i].cmbValue.Text;
@@ -368,16 +368,16 @@ public class TraceConfig : Form {
                     trace.flOutvalue = float.Parse(PolyElements[i].txtValue.Text);
                     if (PolyElements[i].cmbOuttype.Text == "Sensor")
                     {
-                        trace.Outsourcetype = Tracefeed.Outtype.sensor;
+                        trace.Outsourcetype = Tracefeed.Outtype.Sensor;
                     }
                     else
                     {
-                        trace.Outsourcetype = Tracefeed.Outtype.punktuell;
+                        trace.Outsourcetype = Tracefeed.Outtype.Fixvalue;
                     }
                 }
                 // Only the Fermenter type has all four channel rows built, so only it writes
                 // MultiSensor.
-                if (gType == Trace.Type.Fermenter)
+                if (gType == Trace.Type.Multitrace)
                 {
                     config.localvars.gTrace[iTrace].MultiSensor[i].stFermenter = FermenterElements[i].cmbFermenter.Text;
                 }

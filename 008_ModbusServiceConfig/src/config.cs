@@ -11,7 +11,6 @@ using EvteRexLogger;
 using Microsoft.Extensions.DependencyInjection;
 using ModbusServiceConfig.Properties;
 using PluginInterface;
-using PluginInterface.Global;
 using PluginInterface.Types;
 using ReactiveUI;
 using WSMBT;
@@ -23,7 +22,6 @@ using static VeldaDor.InterfaceProperty;
 using static VeldaDor.Kryostat;
 using static VeldaDor.Sensorfunctions;
 using static VeldaDor.Softsensor;
-using PluginCom = PluginInterface.Global.Plugins;
 using Trace = VeldaDor.Trace;
 
 namespace ModbusServiceConfig
@@ -121,7 +119,7 @@ namespace ModbusServiceConfig
                 {
                     case "BlueInOne via RS232":
                     case "Single Sensor":
-                        rs232Lines = GetComLinesByInterface(InterfaceType.RS232);
+                        rs232Lines = GetComLinesByInterface(InterfaceType.EvteRex);
                         break;
                     case "BlueInOne via BACCom":
                     case "Single Sensor via BACCom":
@@ -134,23 +132,23 @@ namespace ModbusServiceConfig
                         }
                         else
                         {
-                            rs232Lines = GetComLinesByInterface(InterfaceType.RS232);
+                            rs232Lines = GetComLinesByInterface(InterfaceType.EvteRex);
                         }
 
                         break;
                     case "Reglo ICC":
-                        rs232Lines = GetComLinesByInterface(InterfaceType.Reglo_icc);
+                        rs232Lines = GetComLinesByInterface(InterfaceType.Reglo);
                         break;
                     case "Scale":
                         rs232Lines = GetComLinesByInterface(InterfaceType.Scale);
                         break;
                     case "Sierra Smart Trak RS232":
-                        rs232Lines = GetComLinesByInterface(InterfaceType.RS232);
+                        rs232Lines = GetComLinesByInterface(InterfaceType.EvteRex);
                         break;
                     default:
                         // Types without a serial line here fall back to PCI lines so the box still
                         // has a list.
-                        rs232Lines = GetComLinesByInterface(InterfaceType.PCI);
+                        rs232Lines = GetComLinesByInterface(InterfaceType.none);
                         break;
                 }
 
@@ -159,13 +157,13 @@ namespace ModbusServiceConfig
                 modbusLines = GetComLinesByInterface(InterfaceType.Modbus);
                 UpdateComboboxWithDictionary(modbusLines, ModbusSerialInterfaceBox);
 
-                kryoLines = GetComLinesByInterface(InterfaceType.Kryo_namur);
+                kryoLines = GetComLinesByInterface(InterfaceType.Kryo);
                 UpdateComboboxWithDictionary(kryoLines, KryoSerialInterfaceBox);
 
                 stirrerLines = GetComLinesByInterface(InterfaceType.Stirrer);
                 UpdateComboboxWithDictionary(stirrerLines, StirrerSerialInterfaceBox);
 
-                bluetoothLines = GetComLinesByInterface(InterfaceType.Hamilton_Bluetooth);
+                bluetoothLines = GetComLinesByInterface(InterfaceType.HamBluetooth);
                 UpdateComboboxWithDictionary(bluetoothLines, BluetoothSerialInterfaceBox);
             }
             catch (Exception ex)
@@ -460,10 +458,9 @@ namespace ModbusServiceConfig
 
                     switch (sensorType)
                     {
-                        // NONE covers a name that is not found. Such a sensor, like a
-                        // RecoveryGuardian, opens with empty fields.
-                        case SensortypeHw.NONE:
-                        case SensortypeHw.RecoveryGuardian:
+                        // none covers a name that is not found. Such a sensor opens with empty
+                        // fields.
+                        case SensortypeHw.none:
                             break;
                         case SensortypeHw.BlueInOne:
                             LoadBlueInOne();
@@ -471,7 +468,7 @@ namespace ModbusServiceConfig
                         case SensortypeHw.BlueVary:
                             LoadBlueVary();
                             break;
-                        case SensortypeHw.SingleSensor:
+                        case SensortypeHw.Single:
                             LoadSingleSensor();
                             break;
                         case SensortypeHw.Foreign:
@@ -480,10 +477,10 @@ namespace ModbusServiceConfig
                         case SensortypeHw.Softsensor:
                             LoadSoftsensor();
                             break;
-                        case SensortypeHw.COUNTER:
+                        case SensortypeHw.Counter:
                             LoadCounter();
                             break;
-                        case SensortypeHw.KRYO:
+                        case SensortypeHw.Kryo:
                             LoadKryo();
                             break;
                         case SensortypeHw.Trace:
@@ -492,10 +489,10 @@ namespace ModbusServiceConfig
                         case SensortypeHw.Stirrer:
                             LoadStirrer();
                             break;
-                        case SensortypeHw.HamiltonSensor:
+                        case SensortypeHw.Hamilton:
                             LoadHamilton();
                             break;
-                        case SensortypeHw.ReGLO_ICC:
+                        case SensortypeHw.Reglo:
                             LoadRegloIcc();
                             break;
                         case SensortypeHw.Scale:
@@ -567,16 +564,16 @@ namespace ModbusServiceConfig
 
             switch (controller.Interfacetype)
             {
-                case BlueVaryInterface.RS232:
+                case BlueVaryInterface.BlueUart:
                     comboBoxInterfaceType.Text = "BlueVary RS232";
                     SelectRS232ComLine(controller);
                     break;
-                case BlueVaryInterface.RTU:
+                case BlueVaryInterface.ModbusRTU:
                     comboBoxInterfaceType.Text = "BlueVary RTU";
                     num_ModbusID.Value = controller.iModbusID;
                     SelectModbusComLine(controller);
                     break;
-                case BlueVaryInterface.TCP:
+                case BlueVaryInterface.ModbusTCP:
                     comboBoxInterfaceType.Text = "BlueVary TCP";
                     num_ModbusID.Value = controller.iModbusID;
                     txtServer.Text = controller.stPort;
@@ -600,12 +597,12 @@ namespace ModbusServiceConfig
 
             switch (hamilton.Type)
             {
-                case HamType.MODBUS_RTU:
+                case HamType.Modbus:
                     comboBoxInterfaceType.Text = "Hamilton";
                     num_ModbusID.Value = hamilton.iModbusAddress;
                     SelectModbusComLine(hamilton);
                     break;
-                case HamType.BLUETOOTH:
+                case HamType.Bluetooth:
                     comboBoxInterfaceType.Text = "Hamilton Bluetooth";
                     gstRFid = hamilton.lrfAddress.ToString("X");
                     giRfModId = hamilton.iModbusAddress;
@@ -647,7 +644,7 @@ namespace ModbusServiceConfig
 
             switch (intType)
             {
-                case InterfaceType.RS232:
+                case InterfaceType.EvteRex:
                     comboBoxInterfaceType.Text = "Single Sensor";
                     break;
                 case InterfaceType.BACCom:
@@ -754,14 +751,14 @@ namespace ModbusServiceConfig
             textBoxName.Text = counter.stName;
             txtID.Text = counter.iID.ToString();
 
-            var interfaceType = InterfaceType.RS232;
+            var interfaceType = InterfaceType.EvteRex;
 
-            if (counter.Boxtype == Counterbox.Counterboxtype.BACCOM)
+            if (counter.Boxtype == Counterbox.Counterboxtype.BACCOM_CB)
             {
                 comboBoxTypeRs232.Text = "BACCom CB";
                 interfaceType = InterfaceType.BACCom;
             }
-            else if (counter.Boxtype == Counterbox.Counterboxtype.DIRECTCONNECTION)
+            else if (counter.Boxtype == Counterbox.Counterboxtype.Counterbox)
             {
                 comboBoxTypeRs232.Text = "Counterbox";
             }
@@ -813,14 +810,14 @@ namespace ModbusServiceConfig
 
             switch (fremdsensor.Sensortyp)
             {
-                case ForeignType.RTU:
+                case ForeignType.Modbus:
                     comboBoxInterfaceType.Text = "Different Sensor via Modbus RTU";
                     num_ModbusID.Value = fremdsensor.iModbusAddress;
                     numRegister.Value = fremdsensor.iModbusRegister;
                     comboBoxDataTypeModbus.Text = fremdsensor.Datentyp.ToString();
                     SelectModbusComLine(fremdsensor);
                     break;
-                case ForeignType.TCP:
+                case ForeignType.ModbusTCP:
                     comboBoxInterfaceType.Text = "Different Sensor via Modbus TCP";
                     txtServer.Text = fremdsensor.stMachine;
                     num_ModbusID.Value = fremdsensor.iModbusAddress;
@@ -869,7 +866,7 @@ namespace ModbusServiceConfig
             }
             SelectKryoComLine(kryo);
 
-            if (kryo.Porttype == Kryostat.Porttype_t.ETHERNET)
+            if (kryo.Porttype == Kryostat.Porttype_t.TCP_IP)
                 checkBoxEthernetKryo.Checked = true;
         }
 
@@ -957,7 +954,7 @@ namespace ModbusServiceConfig
 
             if (stirrer.Product == Stirrertype.CAT)
                 comboBoxInterfaceType.Text = "CAT Stirrer";
-            if (stirrer.Product == Stirrertype.NANOTEC)
+            if (stirrer.Product == Stirrertype.Nanotec)
                 comboBoxInterfaceType.Text = "Nanotec Stirrer";
 
             if (stirrer.ComLineNumber > 0)
@@ -1005,9 +1002,9 @@ namespace ModbusServiceConfig
 
             switch (intType)
             {
-                case InterfaceType.RS232:
+                case InterfaceType.EvteRex:
                     comboBoxInterfaceType.Text = "BlueInOne via RS232";
-                    rs232Lines = GetComLinesByInterface(InterfaceType.RS232);
+                    rs232Lines = GetComLinesByInterface(InterfaceType.EvteRex);
                     UpdateComboboxWithDictionary(rs232Lines, RS232SerialInterfaceBox);
                     SelectRS232ComLine(blueInOne);
                     break;
@@ -1036,11 +1033,11 @@ namespace ModbusServiceConfig
                 var currentPath = AppDomain.CurrentDomain.BaseDirectory;
                 var pluginPath = currentPath + "Plugins";
                 Log.Information("Loading Plugins from: " + pluginPath);
-                PluginCom.FindPlugins(pluginPath, ref localvars);
-                var iCount = PluginCom.PluginCollection.Count;
+                PluginInterface.Global.Plugins.FindPlugins(pluginPath, ref localvars);
+                var iCount = PluginInterface.Global.Plugins.PluginCollection.Count;
                 gPlugins = new AvailablePlugin[iCount];
                 iCount = 0;
-                foreach (AvailablePlugin plugin in PluginCom.PluginCollection)
+                foreach (AvailablePlugin plugin in PluginInterface.Global.Plugins.PluginCollection)
                 {
                     gPlugins[iCount] = plugin;
                     iCount++;
@@ -1619,7 +1616,7 @@ namespace ModbusServiceConfig
                         }
                         else if (comboBoxDataTypeModbus.Text == "Float")
                         {
-                            if (StringToDataorder(comboBoxDataOrderModbus.Text) == Dataorder.NONE)
+                            if (StringToDataorder(comboBoxDataOrderModbus.Text) == Dataorder.none)
                                 stError += "Please select the Data Order\r\n";
                         }
                         else if (checkBoxIsWritableStirrer.Checked)
@@ -1660,7 +1657,7 @@ namespace ModbusServiceConfig
                         // Unlike the RTU case, the data order and output checks here run even when
                         // no slot is free.
                         if (comboBoxDataTypeModbus.Text == "Float")
-                            if (StringToDataorder(comboBoxDataOrderModbus.Text) == Dataorder.NONE)
+                            if (StringToDataorder(comboBoxDataOrderModbus.Text) == Dataorder.none)
                                 stError += "Please select the Data Order\r\n";
 
                         if (checkBoxIsWritableStirrer.Checked)
@@ -1952,25 +1949,25 @@ namespace ModbusServiceConfig
                     UpdateBlueInOne(InterfaceType.Modbus);
                     break;
                 case "BlueVary RTU":
-                    UpdateBlueVary(BlueVaryInterface.RTU);
+                    UpdateBlueVary(BlueVaryInterface.ModbusRTU);
                     break;
                 case "BlueVary TCP":
-                    UpdateBlueVary(BlueVaryInterface.TCP);
+                    UpdateBlueVary(BlueVaryInterface.ModbusTCP);
                     break;
                 case "BlueVCount":
                     UpdateBlueVCount();
                     break;
                 case "Hamilton":
-                    UpdateHamilton(HamType.MODBUS_RTU);
+                    UpdateHamilton(HamType.Modbus);
                     break;
                 case "Hamilton Bluetooth":
-                    UpdateHamilton(HamType.BLUETOOTH);
+                    UpdateHamilton(HamType.Bluetooth);
                     break;
                 case "BlueInOne via RS232":
-                    UpdateBlueInOne(InterfaceType.RS232);
+                    UpdateBlueInOne(InterfaceType.EvteRex);
                     break;
                 case "BlueVary RS232":
-                    UpdateBlueVary(BlueVaryInterface.RS232);
+                    UpdateBlueVary(BlueVaryInterface.BlueUart);
                     break;
                 case "BlueInOne via BACCom":
                     UpdateBlueInOne(InterfaceType.BACCom);
@@ -1997,10 +1994,10 @@ namespace ModbusServiceConfig
                     UpdateCounterbox();
                     break;
                 case "Different Sensor via Modbus RTU":
-                    UpdateForeignSensor(ForeignType.RTU);
+                    UpdateForeignSensor(ForeignType.Modbus);
                     break;
                 case "Different Sensor via Modbus TCP":
-                    UpdateForeignSensor(ForeignType.TCP);
+                    UpdateForeignSensor(ForeignType.ModbusTCP);
                     break;
                 case "Different Sensor via OPC":
                     UpdateForeignSensor(ForeignType.OPC);
@@ -2054,7 +2051,7 @@ namespace ModbusServiceConfig
         private void UpdateBlueVary(BlueVaryInterface blueVaryInterface)
         {
             var controller = localvars.gBlueVary[giSensor].Controller;
-            if (blueVaryInterface == BlueVaryInterface.RTU)
+            if (blueVaryInterface == BlueVaryInterface.ModbusRTU)
             {
                 // When "Create New Line" is selected, this asks the user and may create and save a
                 // Modbus line. It throws ArgumentException if the user declines. It returns before
@@ -2068,7 +2065,7 @@ namespace ModbusServiceConfig
                 controller.ComLineNumber = comLine;
             }
 
-            if (blueVaryInterface == BlueVaryInterface.TCP)
+            if (blueVaryInterface == BlueVaryInterface.ModbusTCP)
             {
                 controller.stPort = txtServer.Text;
                 controller.iPort = Convert.ToUInt16(txtPort.Text);
@@ -2076,9 +2073,9 @@ namespace ModbusServiceConfig
 
             // The else branch covers both RTU and TCP. They store the Modbus ID and set
             // TCPModState to SUCCESS. RS232 leaves the ID unchanged.
-            if (blueVaryInterface == BlueVaryInterface.RS232)
+            if (blueVaryInterface == BlueVaryInterface.BlueUart)
             {
-                var comLine = GetRS232ComLineNumberOrCreate(InterfaceType.RS232);
+                var comLine = GetRS232ComLineNumberOrCreate(InterfaceType.EvteRex);
                 if (comLine <= 0)
                 {
                     MessageBox.Show("You need to select a Communication Line!");
@@ -2089,7 +2086,7 @@ namespace ModbusServiceConfig
             else
             {
                 controller.iModbusID = Convert.ToUInt16(num_ModbusID.Value);
-                controller.TCPModState = Result.SUCCESS;
+                controller.TCPModState = Result.OK;
             }
 
             controller.Interfacetype = blueVaryInterface;
@@ -2153,7 +2150,7 @@ namespace ModbusServiceConfig
             }
 
             controller.stName = textBoxName.Text;
-            controller.ModState = BlueInOneModbusStates.MODBUSUNLOCKED;
+            controller.ModState = BlueInOneModbusStates.OK;
             controller.stFermenter = comboBoxFermenter.Text;
             controller.stUnit = txtUnit.Text;
             controller.flMinimum = Convert.ToSingle(txtMin.Text);
@@ -2221,14 +2218,14 @@ namespace ModbusServiceConfig
                 stirrer.SourceType = StringToOuttype(comboBoxOutTypeStirrer.Text);
                 // The setpoint or source is written only for the selected output type. The other
                 // field keeps its old value in the slot.
-                if (stirrer.SourceType == Outtype.FIXED)
+                if (stirrer.SourceType == Outtype.Fixed)
                 {
                     if (txtValue.Text.ToUpper() == "NAN")
                         stirrer.flSetpoint = float.NaN;
                     else
                         stirrer.flSetpoint = Convert.ToSingle((txtValue.Text));
                 }
-                else if (stirrer.SourceType == Outtype.SENSOR)
+                else if (stirrer.SourceType == Outtype.Sensor)
                     stirrer.stSource = comboBoxSensorStirrer.Text + "." + comboBoxValueStirrer.Text;
             }
 
@@ -2236,7 +2233,7 @@ namespace ModbusServiceConfig
             stirrer.iAddress = Convert.ToInt16(numAddStirr.Value);
             if (comboBoxInterfaceType.Text == "Nanotec Stirrer")
             {
-                stirrer.Product = Stirrertype.NANOTEC;
+                stirrer.Product = Stirrertype.Nanotec;
                 stirrer.bAlternating = checkBoxAlternatingStirrer.Checked;
             }
             else if (comboBoxInterfaceType.Text == "CAT Stirrer")
@@ -2300,14 +2297,14 @@ namespace ModbusServiceConfig
 
         private void UpdateCounterbox()
         {
-            var type = InterfaceType.RS232;
+            var type = InterfaceType.EvteRex;
             var counter = localvars.gCounterbox[giSensor];
             // A blank type leaves Boxtype unchanged and takes a line from the RS232 list.
             if (comboBoxTypeRs232.Text == "Counterbox")
-                counter.Boxtype = Counterbox.Counterboxtype.DIRECTCONNECTION;
+                counter.Boxtype = Counterbox.Counterboxtype.Counterbox;
             else if (comboBoxTypeRs232.Text == "BACCom CB")
             {
-                counter.Boxtype = Counterbox.Counterboxtype.BACCOM;
+                counter.Boxtype = Counterbox.Counterboxtype.BACCOM_CB;
                 type = InterfaceType.BACCom;
             }
 
@@ -2379,7 +2376,7 @@ namespace ModbusServiceConfig
         {
             var sierra = localvars.gSierra[giSensor];
 
-            var comLine = GetRS232ComLineNumberOrCreate(InterfaceType.RS232);
+            var comLine = GetRS232ComLineNumberOrCreate(InterfaceType.EvteRex);
             if (comLine <= 0)
             {
                 MessageBox.Show("You need to select a Communication Line!");
@@ -2404,7 +2401,7 @@ namespace ModbusServiceConfig
                 sierra.Outtype = StringToOuttype(comboBoxOutTypeStirrer.Text);
                 // Only the stepper-motor output type reads a setpoint. Text that does not parse
                 // stores -1.
-                if (sierra.Outtype == Outtype.BAC_SCHRITTMOTOR)
+                if (sierra.Outtype == Outtype.SingleWrite)
                     if (!float.TryParse(txtValue.Text, out sierra.Setpoint))
                         sierra.Setpoint = -1;
             }
@@ -2432,7 +2429,7 @@ namespace ModbusServiceConfig
             if (checkBoxEthernetKryo.Checked)
             {
                 kryo.stPort = txtKryoIP.Text;
-                kryo.Porttype = Kryostat.Porttype_t.ETHERNET;
+                kryo.Porttype = Kryostat.Porttype_t.TCP_IP;
             }
             else
             {
@@ -2445,7 +2442,7 @@ namespace ModbusServiceConfig
 
                 kryo.stPort = string.Empty;
                 kryo.ComLineNumber = comLine;
-                kryo.Porttype = Kryostat.Porttype_t.BACSYS;
+                kryo.Porttype = Kryostat.Porttype_t.UART;
             }
 
             kryo.stName = textBoxName.Text;
@@ -2492,7 +2489,7 @@ namespace ModbusServiceConfig
         {
             var reglo = localvars.gReglo[giSensor];
 
-            var comLine = GetRS232ComLineNumberOrCreate(InterfaceType.Reglo_icc);
+            var comLine = GetRS232ComLineNumberOrCreate(InterfaceType.Reglo);
             if (comLine <= 0)
             {
                 MessageBox.Show("You need to select a Communication Line!");
@@ -2556,7 +2553,7 @@ namespace ModbusServiceConfig
         private void UpdateHamilton(HamType hamiltonType)
         {
             var hamilton = localvars.gHamilton[giSensor];
-            if (hamiltonType == HamType.MODBUS_RTU)
+            if (hamiltonType == HamType.Modbus)
             {
                 var comLine = GetModbusComLineNumberOrCreate();
                 if (comLine <= 0)
@@ -2602,10 +2599,10 @@ namespace ModbusServiceConfig
             var fremdSensor = localvars.gFremdsensor[giSensor];
             switch (foreignType)
             {
-                case ForeignType.RTU:
-                case ForeignType.TCP:
+                case ForeignType.Modbus:
+                case ForeignType.ModbusTCP:
                 {
-                    if (foreignType == ForeignType.RTU)
+                    if (foreignType == ForeignType.Modbus)
                     {
                         var comLine = GetModbusComLineNumberOrCreate();
                         if (comLine <= 0)
@@ -2616,7 +2613,7 @@ namespace ModbusServiceConfig
                         fremdSensor.ComLineNumber = comLine;
                     }
 
-                    if (foreignType == ForeignType.TCP)
+                    if (foreignType == ForeignType.ModbusTCP)
                     {
                         fremdSensor.stMachine = txtServer.Text;
                         fremdSensor.iPort = Convert.ToInt32(txtPort.Text);
@@ -2645,19 +2642,19 @@ namespace ModbusServiceConfig
             if (checkBoxIsWritableStirrer.Checked)
             {
                 fremdSensor.OutputType = StringToOuttype(comboBoxOutTypeStirrer.Text);
-                if (fremdSensor.OutputType == Outtype.FIXED)
+                if (fremdSensor.OutputType == Outtype.Fixed)
                     if (txtValue.Text.ToUpper() == "NAN")
                         fremdSensor.dfOutValue = float.NaN;
                     else
                         fremdSensor.dfOutValue = Convert.ToSingle(txtValue.Text.Replace(",", "."),
                             System.Globalization.CultureInfo.InvariantCulture);
-                else if (fremdSensor.OutputType == Outtype.BAC_SCHRITTMOTOR)
+                else if (fremdSensor.OutputType == Outtype.SingleWrite)
                     if (txtValue.Text.ToUpper() == "NAN")
                         fremdSensor.dfOutValue = float.NaN;
                     else
                         fremdSensor.dfOutValue = Convert.ToSingle(txtValue.Text.Replace(",", "."),
                             System.Globalization.CultureInfo.InvariantCulture);
-                else if (fremdSensor.OutputType == Outtype.SENSOR)
+                else if (fremdSensor.OutputType == Outtype.Sensor)
                     fremdSensor.stOutSource = comboBoxSensorStirrer.Text + "." + comboBoxValueStirrer.Text;
             }
 
@@ -2683,7 +2680,7 @@ namespace ModbusServiceConfig
 
         private void UpdateSingleSensor(bool viaBACCom)
         {
-            var type = InterfaceType.RS232;
+            var type = InterfaceType.EvteRex;
             var sensor = localvars.gSinglesensor[giSensor];
 
             if (viaBACCom)
@@ -3129,7 +3126,7 @@ namespace ModbusServiceConfig
         {
             try
             {
-                var type = SensortypeHw.NONE;
+                var type = SensortypeHw.none;
                 var sensor = -1;
 
                 switch (comboBoxInterfaceType.Text)
@@ -3157,7 +3154,7 @@ namespace ModbusServiceConfig
                             sensor = BlueVCount.FindFreeSensor(localvars);
                         break;
                     case "Single Sensor" or "Single Sensor via BACCom":
-                        type = SensortypeHw.SingleSensor;
+                        type = SensortypeHw.Single;
                         if (this.InEditMode)
                             sensor = SingleSensor.SearchEinzelSensor(localvars.gSinglesensor,
                                 localvars.NO_OF_BLUESINGLE, gstSensorname);
@@ -3166,7 +3163,7 @@ namespace ModbusServiceConfig
                                 localvars.NO_OF_BLUESINGLE);
                         break;
                     case "Kryo":
-                        type = SensortypeHw.KRYO;
+                        type = SensortypeHw.Kryo;
                         if (this.InEditMode)
                             sensor = Kryostat.SearchKryo(localvars, gstSensorname);
                         else
@@ -3174,7 +3171,7 @@ namespace ModbusServiceConfig
                         break;
                     case "Hamilton":
                     case "Hamilton Bluetooth":
-                        type = SensortypeHw.HamiltonSensor;
+                        type = SensortypeHw.Hamilton;
                         if (this.InEditMode)
                             sensor = Hamilton.FindSensor(localvars, gstSensorname);
                         else
@@ -3182,7 +3179,7 @@ namespace ModbusServiceConfig
                         break;
                     case "Counterbox":
                     case "Counterbox via BACCom":
-                        type = SensortypeHw.COUNTER;
+                        type = SensortypeHw.Counter;
                         if (this.InEditMode)
                             sensor = SearchCounter(localvars.gCounterbox, localvars.NO_OF_COUNTERS, gstSensorname);
                         else
@@ -3221,7 +3218,7 @@ namespace ModbusServiceConfig
                             sensor = Stirrer.FindFreeStirrer(localvars);
                         break;
                     case "Reglo ICC":
-                        type = SensortypeHw.ReGLO_ICC;
+                        type = SensortypeHw.Reglo;
                         if (this.InEditMode)
                             sensor = Reglo_icc.SearchReglo(localvars, gstSensorname);
                         else
@@ -3317,7 +3314,7 @@ namespace ModbusServiceConfig
         {
             try
             {
-                var header = new CustomModbusSensor.Views.ConfigHeader(false)
+                var header = new ConfigHeader(false)
                 {
                     SensorName = textBoxName.Text,
                     Fermenter = comboBoxFermenter.Text,
@@ -3410,7 +3407,7 @@ namespace ModbusServiceConfig
         {
             var comLineNumber = GetKryoComLineNumber();
             if (comLineNumber > 0) return comLineNumber;
-            return CreateNewLine(InterfaceType.Kryo_namur);
+            return CreateNewLine(InterfaceType.Kryo);
         }
 
         private int GetStirrerComLineNumber()
@@ -3476,7 +3473,7 @@ namespace ModbusServiceConfig
         private IContainer components;
 
         private Button buttonSave;
-        private NumericUpDown num_ModbusID;
+        internal NumericUpDown num_ModbusID;
         private Label label4;
         private Label label5;
         private TextBox textBoxName;

@@ -96,7 +96,7 @@ namespace ModbusServiceConfig.CustomModbusSensor
         {
             var temp = new CustomModbus
             {
-                InterfaceType = Fremdsensor.ForeignType.ModbusServer
+                InterfaceType = Fremdsensor.ForeignType.Modbus
             };
             var channel = new CustomModbusChannel
             {
@@ -110,14 +110,14 @@ namespace ModbusServiceConfig.CustomModbusSensor
         {
             // Only interfaces with a port name that are configured as global Modbus masters are
             // offered.
-            return LocalVariables.gComInterface.Where(cI => cI.Config.stComPortName != "" && cI.Config.iIntType == InterfaceType.GlobalModbusMaster).Select(cI => cI.Config.stComPortName);
+            return LocalVariables.gComInterface.Where(cI => cI.Config.stComPortName != "" && cI.Config.iIntType == InterfaceType.Modbus).Select(cI => cI.Config.stComPortName);
 
         }
 
         public IEnumerable<ComLine> GetAvailableComLines()
         {
 
-            return GlobalVariables.ComLines.Where(x => x.InterfaceType == InterfaceType.GlobalModbusMaster);
+            return GlobalVariables.ComLines.Where(x => x.InterfaceType == InterfaceType.Modbus);
 
         }
 
@@ -257,9 +257,9 @@ namespace ModbusServiceConfig.CustomModbusSensor
                 UpdateStatus("Creating new Line");
                 IComInterfaceConfigData helper = new ComDataFromGlobalVars(GlobalVariables);
                 var newLine = helper.AddNewComLine();
-                newLine.InterfaceType = InterfaceType.GlobalModbusMaster;
+                newLine.InterfaceType = InterfaceType.Modbus;
                 // Appends the interface type name to the generated default name.
-                newLine.Name += InterfaceType.GlobalModbusMaster;
+                newLine.Name += InterfaceType.Modbus;
                 if (MessageBox.Show($"Do you want to create a new Line " +
                                     $"\r\n{newLine.Name} will be created on Yes", "Create new Line?", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {

@@ -221,13 +221,11 @@ namespace ModbusServiceConfig.CustomModbusSensor.ViewModels
             try { 
             switch (modfun)
             {
-                case ModbusFunction.ReadDiscrete:
                 case ModbusFunction.ReadInput:
                     WriteModes = new List<string>() { $"{WriteMode.ReadOnly}" };
                     WriteMode = WriteMode.ReadOnly;
                     break;
                 case ModbusFunction.ReadHolding:
-                case ModbusFunction.ReadHoldingFP:
                     WriteModes = new List<string>() { $"{WriteMode.Sensor}", $"{WriteMode.Constant}", $"{WriteMode.SingleWrite}", $"{WriteMode.ChangeModbusId}" };
                     if (WriteMode == WriteMode.ReadOnly) WriteMode = WriteMode.SingleWrite;
                     break;

@@ -1,5 +1,5 @@
 using VeldaDor;
-using VeldaDor.Fremdsensor;
+using static VeldaDor.Fremdsensor;
 using DynamicData.Binding;
 using Microsoft.Extensions.DependencyInjection;
 using System;

@@ -40,25 +40,25 @@ namespace ModbusServiceConfig.CustomModbusSensor.ViewModels
 
        private static readonly Dictionary<string, Fremdsensor.ForeignType> DescriptionToForeignTypeMap = new Dictionary<string, Fremdsensor.ForeignType>()
         {
-            {None, Fremdsensor.ForeignType.Unknown},
-            {RtuDescription, Fremdsensor.ForeignType.CustomModbusRtu},
+            {None, Fremdsensor.ForeignType.None},
+            {RtuDescription, Fremdsensor.ForeignType.Modbus},
         };
 
         private static readonly Dictionary<Fremdsensor.ForeignType, string> ForeignTypeToDescriptionMap =
             new Dictionary<Fremdsensor.ForeignType, string>
             {
-                {Fremdsensor.ForeignType.Unknown, None},
-                {Fremdsensor.ForeignType.CustomModbusRtu, RtuDescription},
-                {Fremdsensor.ForeignType.CustomModbusTcp, TcpDescription }
+                {Fremdsensor.ForeignType.None, None},
+                {Fremdsensor.ForeignType.Modbus, RtuDescription},
+                {Fremdsensor.ForeignType.ModbusTCP, TcpDescription }
             };
 
          private static readonly Dictionary<string, DataOrder> DescriptionToDataOrderMap = new Dictionary<string, DataOrder>()
         {
-            {"None", DataOrder.None},
-            {"Big Endian (ABCD)", DataOrder.BigEndian},
-            {"Big Endian Swap (BADC)", DataOrder.BigEndianSwap},
-            {"Little Endian (DCBA)", DataOrder.LittleEndian},
-            {"Little Endian Swap (CDAB)", DataOrder.LittleEndianSwap}
+            {"None", DataOrder.none},
+            {"Big Endian (ABCD)", DataOrder.ABCD},
+            {"Big Endian Swap (BADC)", DataOrder.BADC},
+            {"Little Endian (DCBA)", DataOrder.DCBA},
+            {"Little Endian Swap (CDAB)", DataOrder.CDAB}
         };
 
         public MainViewModel(ConfigHeader configurationHeader, ICustomModbusData dataSource)
@@ -118,11 +118,11 @@ namespace ModbusServiceConfig.CustomModbusSensor.ViewModels
             // These are read-only derived flags that the view uses to show either the serial or
             // the TCP settings.
             _isModbusRtu = this.WhenAnyValue(vm => vm.InterfaceType)
-                .Select(x => x == Fremdsensor.ForeignType.CustomModbusRtu)
+                .Select(x => x == Fremdsensor.ForeignType.Modbus)
                 .ToProperty(this, x => x.IsModbusRtu);
 
             _isModbusTcp = this.WhenAnyValue(vm => vm.InterfaceType)
-                .Select(x => x == Fremdsensor.ForeignType.CustomModbusTcp)
+                .Select(x => x == Fremdsensor.ForeignType.ModbusTCP)
                 .ToProperty(this, x => x.IsModbusTcp);
 
             SetStatus("Loading Complete", StatusLevel.Normal);
@@ -192,7 +192,7 @@ namespace ModbusServiceConfig.CustomModbusSensor.ViewModels
         private readonly ObservableAsPropertyHelper<bool> _isModbusTcp;
 
         private string _interfaceTypeString = string.Empty;
-        private Fremdsensor.ForeignType _interfaceType = Fremdsensor.ForeignType.CustomModbusRtu;
+        private Fremdsensor.ForeignType _interfaceType = Fremdsensor.ForeignType.Modbus;
 
         private string _dataOrderString = string.Empty;
         private DataOrder _dataOrder;
@@ -820,7 +820,7 @@ namespace ModbusServiceConfig.CustomModbusSensor.ViewModels
                 return true;
             }
 
-            if (SensorTypeString == Sensortype.Undefined.ToString())
+            if (SensorTypeString == Sensortype.undefined.ToString())
             {
                 SetStatus("The Function field must not be undefined", StatusLevel.Error);
                 Log.Information("The Function field must not be undefined");

@@ -57,7 +57,7 @@ public partial class MainView : Window
             Close();
         };
         viewModel.RefreshTemplates();
-        viewModel.SetStatus("Loading Complete");
+        viewModel.SetStatus("Loading Complete", StatusLevel.Normal);
     }
 
     private void DataGrid_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)

@@ -99,7 +99,7 @@ namespace ModbusServiceConfig.InterfaceConfig.ViewModels
         /// </summary>
         public ComLineViewModel()
         {
-            var comLine = new ComLine() { InterfaceType = InterfaceType.Default, LineNumber = 1 };
+            var comLine = new ComLine() { InterfaceType = InterfaceType.none, LineNumber = 1 };
             ComLine = comLine;
             Parent = new InterfaceConfigViewModel();
         }
@@ -148,7 +148,7 @@ namespace ModbusServiceConfig.InterfaceConfig.ViewModels
                 var comPorts = allComPorts;
 
                 // filter by interface type of the line
-                if (this.InterfaceType != InterfaceType.None)
+                if (this.InterfaceType != InterfaceType.none)
                 {
                     // Example: with COM1 (type A) and COM2 (type B), a line of type A sees only
                     // COM1.

@@ -8,6 +8,7 @@ using VeldaDor;
 using System.Reflection;
 using EvteRexLogger;
 using DynamicData;
+using DynamicData.Binding;
 using ReactiveUI;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
@@ -215,7 +216,7 @@ namespace ModbusServiceConfig.InterfaceConfig.ViewModels
             // a port that no interface uses yet. This is re-evaluated only when the port or the
             // type changes.
             var canAddComInterface = this.WhenAnyValue(x => x.SelectedComPort, y => y.SelectedInterfaceType, (newCom, newInterface) =>
-                !string.IsNullOrWhiteSpace(newCom) && newCom != NoneString && newInterface != InterfaceType.NotExisting && !PortsUsedAsInterface.Contains(newCom));
+                !string.IsNullOrWhiteSpace(newCom) && newCom != NoneString && newInterface != InterfaceType.none && !PortsUsedAsInterface.Contains(newCom));
 
             RemoveComLineCommand = ReactiveCommand.Create(RemoveComLine, canRemoveComLine);
             AddComInterfaceCommand = ReactiveCommand.Create(AddComInterface, canAddComInterface);
@@ -374,29 +375,17 @@ namespace ModbusServiceConfig.InterfaceConfig.ViewModels
         /// <param name="selectedInterfaceType"></param>
         private static void InitComInterface(InterfaceProperty config, InterfaceType selectedInterfaceType)
         {
-            // The base settings are 19200 baud, parity 0 and 1 stop bit. Rs485 and LoraE5 override
-            // them to 38400 baud with 2 stop bits. Lora and the Wave types use 9600. Slide and
-            // PanelMaster set 19200 again. Any other type keeps the base settings.
+            // The base settings are 19200 baud, parity 0 and 1 stop bit. Modbus (RS485) overrides
+            // them to 38400 baud with 2 stop bits. Any other type keeps the base settings.
             config.iIntType = selectedInterfaceType;
             config.iBaudrate = 19200;
             config.iParity = 0;
             config.iStoppbits = 1;
             switch (selectedInterfaceType)
             {
-                case InterfaceType.Rs485:
-                case InterfaceType.LoraE5:
+                case InterfaceType.Modbus:
                     config.iBaudrate = 38400;
                     config.iStoppbits = 2;
-                    break;
-                case InterfaceType.Slide:
-                case InterfaceType.PanelMaster:
-                    config.iBaudrate = 19200;
-                    break;
-                case InterfaceType.Lora:
-                case InterfaceType.Wave:
-                case InterfaceType.WaveLink200:
-                case InterfaceType.WaveSensH:
-                    config.iBaudrate = 9600;
                     break;
             }
         }
