@@ -127,7 +127,7 @@ public class OPC_Service : ServiceBase
         var foreignSensor = globalVariables.gFremdsensor[sensorIndex];
         var opcValue = opcValueDictionary[sensorIndex];
         // Any quality other than bad is passed on, along with its numeric quality code.
-        if (opcValue.Quality != OpcQuality.QualityBad)
+        if (opcValue.Quality != OpcValue.OpcItemQuality.Bad)
         {
             foreignSensor.dfErg = opcValue.Value;
             // The same reading is also stored as int and byte, for consumers that expect those
@@ -170,8 +170,8 @@ public class OPC_Service : ServiceBase
 
                     // Both the fermenter count and the per-sensor licence must allow the sensor
                     // before its value is written.
-                    if (License.Fermenternumber(sensor.stFermenter) <= globalVariables.gKeyState.iFermenter &&
-                        License.CheckSensorLicense(sensor.stFermenter, sensor.Sensortype,
+                    if (VeldaDor.License.Fermenternumber(sensor.stFermenter) <= globalVariables.gKeyState.iFermenter &&
+                        VeldaDor.License.CheckSensorLicense(sensor.stFermenter, sensor.Sensortype,
                                                          globalVariables, sensor.stName).Item2)
                     {
                         if (sensor.stName != string.Empty && sensor.Sensortyp == Fremdsensor.ForeignType.OPC)
@@ -184,13 +184,13 @@ public class OPC_Service : ServiceBase
                     {
                         // -1 marks a sensor as refused by the licence.
                         sensor.iOPCState = -1;
-                        sensor.Sensorstate = Fremdsensor.State.Inaktiv;
+                        sensor.Sensorstate = Fremdsensor.State.License_Error;
                     }
                 }
                 else
                 {
                     sensor.iOPCState = -1;
-                    sensor.Sensorstate = Fremdsensor.State.Inaktiv;
+                    sensor.Sensorstate = Fremdsensor.State.License_Error;
                 }
 
                 l++;
@@ -214,14 +214,14 @@ public class OPC_Service : ServiceBase
         if (globalVariables.gKeyState.bOPC)
         {
             for (j = 0; j < globalVariables.NO_OF_FREMDSENSOREN; j++)
-                if (globalVariables.gFremdsensor[j].Sensortyp == Fremdsensor.ForeignType.OPC && globalVariables.gFremdsensor[j].Sensorstate != Fremdsensor.State.Inaktiv)
-                    globalVariables.gFremdsensor[j].Sensorstate = Fremdsensor.State.Aktiv;
+                if (globalVariables.gFremdsensor[j].Sensortyp == Fremdsensor.ForeignType.OPC && globalVariables.gFremdsensor[j].Sensorstate != Fremdsensor.State.License_Error)
+                    globalVariables.gFremdsensor[j].Sensorstate = Fremdsensor.State.OK;
         }
         else
         {
             for (i = 0; i < globalVariables.NO_OF_FREMDSENSOREN; i++)
                 if (globalVariables.gFremdsensor[i].Sensortyp == Fremdsensor.ForeignType.OPC)
-                    globalVariables.gFremdsensor[i].Sensorstate = Fremdsensor.State.Inaktiv;
+                    globalVariables.gFremdsensor[i].Sensorstate = Fremdsensor.State.License_Error;
         }
     }
 
