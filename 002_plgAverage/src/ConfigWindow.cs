@@ -130,7 +130,7 @@ namespace plgAverage
                         // The value is stored as "sensor.signal", which is the format the load
                         // handler splits on '.'.
                         sens.Parameter[0].stSensor = cmbSensor.Text + "." + cmbSignal.Text;
-                        sens.Parameter[0].Type = Parametertype.iSensor;
+                        sens.Parameter[0].Type = Parametertype.Variable;
                     }
                     catch (Exception ex)
                     {
@@ -141,23 +141,23 @@ namespace plgAverage
                     // buffer clear of slots 62 and 63 in CalcValues, which CalcFunction uses as
                     // its index and its counter.
                     sens.Parameter[1].dfParameter = Convert.ToSingle(numDepth.Value);     //Array index
-                    sens.Parameter[1].Type = Parametertype.dfValue;
+                    sens.Parameter[1].Type = Parametertype.Constant;
                     sens.Parameter[2].dfParameter = Convert.ToSingle(numIntervall.Value);     //intervall
-                    sens.Parameter[2].Type = Parametertype.dfValue;
+                    sens.Parameter[2].Type = Parametertype.Constant;
                     if (radArit.Checked)
                     {
                         sens.Parameter[3].dfParameter = 1;//Type
-                        sens.Parameter[3].Type = Parametertype.dfValue;
+                        sens.Parameter[3].Type = Parametertype.Constant;
                     }
                     else if (radExp.Checked)
                     {
                         sens.Parameter[3].dfParameter = 2;//Type
-                        sens.Parameter[3].Type = Parametertype.dfValue;
+                        sens.Parameter[3].Type = Parametertype.Constant;
                     }
                     else
                     {
                         sens.Parameter[3].dfParameter = 0;//Type
-                        sens.Parameter[3].Type = Parametertype.dfValue;
+                        sens.Parameter[3].Type = Parametertype.Constant;
                     }
                     // This signals the host through the read-once gbSave property.
                     Calculations.gbSaveIntern = true;

@@ -337,7 +337,7 @@ namespace plgPID
                         }
                         else
                         {
-                            Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[iParam].Type = Parametertype.Sensor;
+                            Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[iParam].Type = Parametertype.Variable;
                             Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[iParam].stSensor = SensorSelector[iParam].cmbSensor.Text + "." + SensorSelector[iParam].cmbValue.Text;
                         }
                     }

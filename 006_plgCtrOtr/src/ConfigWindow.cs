@@ -301,7 +301,7 @@ namespace plgCtrOtr
                         else
                         { // from device
                             Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = 
-								Parametertype.Softsensor;
+								Parametertype.Variable;
                         }
                     }
                     catch (Exception E)

@@ -199,7 +199,7 @@ namespace plgBiogas
 				{
 					for (int j = 0; j < Calculations.NO_OF_PARAMS; j++)
 					{
-						if (Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[j].Type == VeldaDor.Parametertype.Konstant)
+						if (Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[j].Type == VeldaDor.Parametertype.Constant)
 						{
 							configFields[j].chkSensor.Checked = true;
 							configFields[j].txtValue.Text = Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[j].dfParameter.ToString(CultureInfo.InvariantCulture);
@@ -271,11 +271,11 @@ namespace plgBiogas
 							// that parameter as it was, but the other rows are still saved.
 							float myFloat = Single.Parse(configFields[i].txtValue.Text, NumberStyles.Float, CultureInfo.InvariantCulture);
 							Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].dfParameter = myFloat;
-							Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = VeldaDor.Parametertype.Konstant;
+							Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = VeldaDor.Parametertype.Constant;
 						}
 						else
 						{
-							Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = VeldaDor.Parametertype.Sensor;
+							Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = VeldaDor.Parametertype.Variable;
 						}
 					}
 					catch (Exception ex)

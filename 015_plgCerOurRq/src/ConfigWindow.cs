@@ -191,7 +191,7 @@ namespace plgCerOurRq
                     {
                         // The row order follows ParameterNames, so dialog row i edits
                         // Parameter[i].
-                        if (Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type == VeldaDor.Parametertype.CONST)
+                        if (Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type == VeldaDor.Parametertype.Constant)
                         {
                             SensorSelector[i].chkSensor.Checked = true; ;
                             SensorSelector[i].txtValue.Text = Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].dfParameter.ToString();
@@ -286,11 +286,11 @@ namespace plgCerOurRq
                             // A text that does not parse throws before Type is set, so that row
                             // keeps its previous value and type; the other rows are still saved.
                             Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].dfParameter = float.Parse(SensorSelector[i].txtValue.Text);
-                            Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = Parametertype.CONST;
+                            Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = Parametertype.Constant;
                         }
                         else
                         {
-                            Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = Parametertype.SENSOR;
+                            Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = Parametertype.Variable;
                         }
                     }
                     catch (Exception ex)
