@@ -144,7 +144,7 @@ namespace plgMathSensor
                     for (int i = 0; i < numSensor.Value; i++)
                     {
                         gSoftsensor.Parameter[i].stSensor = SensorSelector[i].cmbSensor.Text + "." + SensorSelector[i].cmbValue.Text;
-                        gSoftsensor.Parameter[i].Type = 0 + Parametertype.SENSOR;
+                        gSoftsensor.Parameter[i].Type = 0 + Parametertype.Variable;
                     }
 
                     Calculations.gbSaveIntern = true;
@@ -189,7 +189,7 @@ namespace plgMathSensor
                 for (int i = 0; i < numSensor.Value; i++)
                 {
                     Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].stSensor = SensorSelector[i].cmbSensor.Text + "." + SensorSelector[i].cmbValue.Text;
-                    Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = 0 + Parametertype.SENSOR;
+                    Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].Type = 0 + Parametertype.Variable;
                 }
             }
 

@@ -293,7 +293,7 @@ namespace plgExternalSoftsensor
                     for (int i = 0; i < numSensor.Value; i++)     // Write data into array
                     {
                         setupsensor.Parameter[i].stSensor = SensorSelector[i].cmbSensor.Text + "." + SensorSelector[i].cmbValue.Text;
-                        setupsensor.Parameter[i].Type = VeldaDor.Parametertype.Input;
+                        setupsensor.Parameter[i].Type = VeldaDor.Parametertype.Variable;
                     }
                     Calculations._gbSave = true;            // Save in ini file to the disc
                     Hide();

@@ -1,4 +1,5 @@
 using FenlaDor.SequencerPlugin;
+using BlueVis.SequencerPlugin;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

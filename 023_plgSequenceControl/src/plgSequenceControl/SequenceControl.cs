@@ -2,6 +2,7 @@ using VeldaDor;
 using VeldaDor.Interfaces;
 using EvteRexLogger;
 using FenlaDor.SequencerPlugin;
+using BlueVis.SequencerPlugin;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Win32;
 using PluginInterface;

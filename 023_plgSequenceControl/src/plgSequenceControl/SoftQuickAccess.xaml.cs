@@ -1,6 +1,7 @@
 using VeldaDor;
 using VeldaDor.Interfaces;
 using FenlaDor.SequencerPlugin;
+using BlueVis.SequencerPlugin;
 using System;
 using System.Windows;
 using System.Windows.Forms;

@@ -1,4 +1,5 @@
 using ExtensionMethods;
+using FenlaDor.SequencerPlugin;
 using plgSequenceControl;
 using System;
 using System.Collections.Generic;
