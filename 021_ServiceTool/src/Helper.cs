@@ -20,28 +20,28 @@ namespace ServiceTool
                 // would never match a set bit, and bits without a matching member add nothing.
                 switch (state & (BlueVarySensorStates)i)
                 {
-                    case BlueVarySensorStates.WorkingFine:
+                    case BlueVarySensorStates.Working:
                         str += "\r\n\tWorking";
                         break;
-                    case BlueVarySensorStates.CartridgeLowTime:
+                    case BlueVarySensorStates.CartridgeOneMonthLifetime:
                         str += "\r\n\tCartridge with less than 1 month Lifetime";
                         break;
-                    case BlueVarySensorStates.AdjustmentOnePointInProgress:
+                    case BlueVarySensorStates.OnePointCalibrationInProcess:
                         str += "\r\n\t1-point calibration in process";
                         break;
-                    case BlueVarySensorStates.AdjustmentOnePointRequested:
+                    case BlueVarySensorStates.OnePointCalibrationRequested:
                         str += "\r\n\t1-point calibration requested";
                         break;
-                    case BlueVarySensorStates.AdjustmentOnePointError:
+                    case BlueVarySensorStates.OnePointCalibrationError:
                         str += "\r\n\tError during 1-point calibration";
                         break;
-                    case BlueVarySensorStates.HeatUp:
+                    case BlueVarySensorStates.HeatingUp:
                         str += "\r\n\tHeating up";
                         break;
                     case BlueVarySensorStates.SystemError:
                         str += "\r\n\tSystem error";
                         break;
-                    case BlueVarySensorStates.WrongCartridge:
+                    case BlueVarySensorStates.OneIncompatibleCartrideInUse:
                         str += "\r\n\tAt least 1 incompatible cartridge in use";
                         break;
                 }
