@@ -1,7 +1,5 @@
 using VeldaDor;
-using VeldaDor.FileContent;
 using EvteRexLogger;
-using BlueVIS_GUI.Manager;
 using BlueVIS_Middleware;
 using KeyManager;
 using Microsoft.Extensions.DependencyInjection;

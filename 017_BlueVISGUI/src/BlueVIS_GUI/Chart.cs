@@ -597,8 +597,8 @@ namespace BlueVIS_GUI
                     if (_group.Type == "fermenter" && measuringFromGroup.Count >= 1)
                     {
                         int mID = measuringFromGroup.Keys.First();
-                        Dictionary<string, DateTime> measuringTimes = controllerMain.GetValuesForMeasuring(mID);
-                        timeFrom.Value = measuringTimes["timestart"];
+                        Dictionary<string, DateTime> liveMeasuringTimes = controllerMain.GetValuesForMeasuring(mID);
+                        timeFrom.Value = liveMeasuringTimes["timestart"];
                     }
                     else
                     {

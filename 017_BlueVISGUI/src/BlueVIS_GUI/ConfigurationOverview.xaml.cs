@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using BlueVIS_Middleware;
 using EvteRexLogger;
 using System.IO;
-using BlueVIS_Middleware.Rights;
+using static BlueVIS_Middleware.Rights;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace BlueVIS_GUI

@@ -14,7 +14,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Translate.Extensions;
 using Xceed.Wpf.Toolkit;
 
 namespace BlueVIS_GUI
@@ -232,7 +231,7 @@ namespace BlueVIS_GUI
             var globals = BlueVIS_Middleware.ControllerMain.GetInstance().GlobalVars;
             Globalvars.Clone(globals, ref testglobal);
             var sensorfunctions = new Sensorfunctions(ref testglobal);
-            if (sensorfunctions.FindSensor(sens.Name) == Sensorfunctions.SensortypeHw.ev_hw_modbus)
+            if (sensorfunctions.FindSensor(sens.Name) == Sensorfunctions.SensortypeHw.CustomModbus)
             {
                 var config = new ModbusServiceConfig.MainForm(ref globals);
                 config.CustomContextEdit(sens.Name);
@@ -256,12 +255,12 @@ namespace BlueVIS_GUI
         /// </summary>
         private void DataGridSensors_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
         {
-            e.Column.Header = e.PropertyName.translate();
+            e.Column.Header = Translation.translate(e.PropertyName);
 
             switch (e.PropertyName)
             {
                 case "CurrentFavorite":
-                    e.Column.Header = "Favorite".translate();
+                    e.Column.Header = Translation.translate("Favorite");
                     e.Column.IsReadOnly = true;
                     break;
                 case "OwnAxes":
@@ -566,7 +565,7 @@ namespace BlueVIS_GUI
             // For plugin sensors, the plugin instance is loaded from its assembly and given the
             // sensor's position and info, so it replaces the QuickAccess object found above. If
             // loading fails, the error is logged and QuickAccess is reported as unavailable.
-            if (quickAccessResult.Type == Enumerations.QuickAccessType.Plugin)
+            if (quickAccessResult.Type == VeldaDor.Enumerations.QuickAccessType.Softsensor)
             {
                 var soft = quickAccessPlugin as Softsensor;
                 if (soft != null)

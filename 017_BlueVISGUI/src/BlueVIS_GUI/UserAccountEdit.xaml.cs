@@ -1,5 +1,5 @@
 using BlueVIS_Middleware;
-using BlueVIS_Middleware.Rights;
+using static BlueVIS_Middleware.Rights;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
@@ -44,7 +44,7 @@ namespace BlueVIS_GUI
         /// A null user means the form creates a new account; otherwise it edits the given one in
         /// place.
         /// </summary>
-        public UserAccountEdit(User user, Action callback, Action<object> callbackWithParam, object param = null)
+        public UserAccountEdit(User user, Action callback, Action<object> callbackWithParam = null, object param = null)
         {
             _user = user;
             _callback = callback;

@@ -42,12 +42,12 @@ namespace BlueVIS_GUI
                     // sent.
                     temp = tempByte.ToString();
                     break;
-                case Fremdsensor.Datatype.Int16:
+                case Fremdsensor.Datatype.Short:
                     short tempInt16;
                     test = short.TryParse(ValueTextBox.Text, out tempInt16);
                     temp = tempInt16.ToString();
                     break;
-                case Fremdsensor.Datatype.Float32:
+                case Fremdsensor.Datatype.Float:
                     float tempFloat;
                     test = float.TryParse(ValueTextBox.Text, out tempFloat);
                     // Parsing and ToString both follow the current culture, so the decimal

@@ -14,10 +14,6 @@ using System.Timers;
 using ServiceTool;
 
 using VeldaDor;
-using BlueVIS_Middleware.modbus;
-using BlueVIS_Middleware.modbus.channelcalc;
-using BlueVIS_Middleware.Modbus.map;
-using BlueVIS_Middleware.window;
 
 using EvteRexLogger;
 
@@ -397,7 +393,7 @@ namespace BlueVIS_Middleware
         {
             // Skips the per-channel elements of a Blue_Vary device, that is, element names of four
             // characters that start with "CH", such as "CH01".
-            return this.SensorFunctions.FindSensor(name) == Sensorfunctions.SensortypeHw.Blue_Vary &&
+            return this.SensorFunctions.FindSensor(name) == Sensorfunctions.SensortypeHw.BlueVary &&
                    element.Length == 4 && element.Substring(0, 2).Equals("CH");
         }
 

@@ -1,6 +1,5 @@
 using EvteRexLogger;
 using Microsoft.Extensions.DependencyInjection;
-using MyConfiguration;
 using MySqlConnector;
 using System;
 using System.Collections.Generic;
