@@ -110,7 +110,18 @@ namespace PluginInterface
                 // LoadFrom keeps the assembly loaded in the current domain; disposing the plugin
                 // does not unload it.
                 var assemblyFile = Assembly.LoadFrom(pluginPath);
-                var assemblyTypes = new List<Type>(assemblyFile.GetTypes());
+                Type[] loadedTypes;
+                try
+                {
+                    loadedTypes = assemblyFile.GetTypes();
+                }
+                catch (ReflectionTypeLoadException typeLoadException)
+                {
+                    // Types whose base lies in an assembly this runtime lacks (a WPF window under
+                    // Mono) stay out; the types that did load are still searched for plugins.
+                    loadedTypes = typeLoadException.Types.Where(type => type != null).ToArray();
+                }
+                var assemblyTypes = new List<Type>(loadedTypes);
 
                 foreach (var assemblyType in assemblyTypes)
                 {
