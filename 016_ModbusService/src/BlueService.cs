@@ -175,7 +175,7 @@ namespace ModbusService
         /// </summary>
         private static void LoadConfiguration()//✅
         {
-            ConfigFilePath = AppDomain.CurrentDomain.BaseDirectory + "BlueServiceConfig.xml";
+            ConfigFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BlueServiceConfig.xml");
             globalVariables = new Globalvars();
 
             if (File.Exists(ConfigFilePath))
@@ -237,7 +237,7 @@ namespace ModbusService
             {
                 // Plugins receive globalVariables by ref, so this must run after the configuration
                 // is loaded.
-                PluginInterface.Global.Plugins.FindPlugins($"{AppDomain.CurrentDomain.BaseDirectory}Plugins", ref globalVariables);
+                PluginInterface.Global.Plugins.FindPlugins(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins"), ref globalVariables);
                 gPlugins = new AvailablePlugin[PluginInterface.Global.Plugins.PluginCollection.Count];
                 Log.Information($"The following plugins were loaded:");
                 var i = 0;

@@ -68,7 +68,10 @@ namespace ModbusService
             Log.Debug("Create new NamedPipeServerStream");
             try
             {
-                var ps1 = new NamedPipeServerStream("BlueInOnePipe", PipeDirection.InOut, -1, PipeTransmissionMode.Message, PipeOptions.Asynchronous, 0, 0, ps);
+                // Off Windows there are no pipe ACLs and no message mode; the messages are length-framed.
+                var ps1 = Environment.OSVersion.Platform == PlatformID.Win32NT
+                    ? new NamedPipeServerStream("BlueInOnePipe", PipeDirection.InOut, -1, PipeTransmissionMode.Message, PipeOptions.Asynchronous, 0, 0, ps)
+                    : new NamedPipeServerStream("BlueInOnePipe", PipeDirection.InOut, -1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 0, 0);
 
                 ps1.BeginWaitForConnection(this.WaitForConnectionCallBack, ps1);
             }
