@@ -306,9 +306,9 @@ namespace BlueVisExport
         private bool ValidateDates()
         {
             // Only the date part comes from the date picker and only the time part from the time
-            // picker; both are marked UTC without any conversion.
-            From = new DateTime(dateTimePickerStartDate.Value.Year, dateTimePickerStartDate.Value.Month, dateTimePickerStartDate.Value.Day, dateTimePickerStartTime.Value.Hour, dateTimePickerStartTime.Value.Minute, dateTimePickerStartTime.Value.Second, DateTimeKind.Utc);
-            To = new DateTime(dateTimePickerEndDate.Value.Year, dateTimePickerEndDate.Value.Month, dateTimePickerEndDate.Value.Day, dateTimePickerEndTime.Value.Hour, dateTimePickerEndTime.Value.Minute, dateTimePickerEndTime.Value.Second, DateTimeKind.Utc);
+            // picker; both are the local wall-clock times that the pickers show.
+            From = new DateTime(dateTimePickerStartDate.Value.Year, dateTimePickerStartDate.Value.Month, dateTimePickerStartDate.Value.Day, dateTimePickerStartTime.Value.Hour, dateTimePickerStartTime.Value.Minute, dateTimePickerStartTime.Value.Second, DateTimeKind.Local);
+            To = new DateTime(dateTimePickerEndDate.Value.Year, dateTimePickerEndDate.Value.Month, dateTimePickerEndDate.Value.Day, dateTimePickerEndTime.Value.Hour, dateTimePickerEndTime.Value.Minute, dateTimePickerEndTime.Value.Second, DateTimeKind.Local);
             // An equal start and end counts as invalid, so the range must span at least one
             // second.
             return DateTime.Compare(From, To) < 0;
