@@ -188,11 +188,15 @@ namespace OpcClientWrapper
             // that uses it.
             OpcClient opcClient = new OpcClient(pipeServerParameter.OpcServerPath);
 
+            NamedPipeServerStream lastPipe = null;
+
             while (run)
             {
-                // At most one instance, so requests are served one connection at a time, and a new
-                // pipe is made per request.
-                NamedPipeServerStream serverPipe = new NamedPipeServerStream(pipeServerParameter.PipeName, PipeDirection.InOut, 1);
+                // Requests are served one connection at a time, and a new pipe is made per request.
+                // The last request's pipe closes only once this one exists: on Unix the pipe's
+                // socket closes with its last instance and would drop a client already connecting.
+                NamedPipeServerStream serverPipe = new NamedPipeServerStream(pipeServerParameter.PipeName, PipeDirection.InOut, 2);
+                lastPipe?.Close();
 
                 serverPipe.WaitForConnection();
 
@@ -224,8 +228,10 @@ namespace OpcClientWrapper
                 }
 
                 // Closed after each request, so clients must reconnect for every read.
-                serverPipe.Close();
+                lastPipe = serverPipe;
             }
+
+            lastPipe.Close();
         }
         #endregion pipe interface
 

@@ -79,9 +79,11 @@ namespace NDI.SLIKDA.Interop
 
         public ISLIKTag Add(string name, int accessPermissions, object value, short quality, DateTime timeStamp, object accessPaths)
         {
-            var tag = new SLIKTag { Name = name, AccessPermissions = accessPermissions };
+            // A name added again keeps its one tag and takes the new settings.
+            SLIKTag tag;
+            lock (tags) if (!tags.TryGetValue(name, out tag)) tags.Add(name, tag = new SLIKTag { Name = name });
+            tag.AccessPermissions = accessPermissions;
             tag.SetVQT(value, quality, timeStamp);
-            lock (tags) tags.Add(name, tag);
             return tag;
         }
 
