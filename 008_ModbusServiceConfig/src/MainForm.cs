@@ -632,15 +632,7 @@ namespace ModbusServiceConfig
                     // Get sensor type
                     if (listViewSensors.Items[0].ListView.SelectedItems[0].SubItems[4].Text.Contains("Custom Modbus"))
                     {
-                        var editView = new MainView(
-                            new CustomModbusFromGlobal(this.gV, customModBusOverlay.IsEditing),
-                            customModBusOverlay);
-
-                        // Sets the WinForms handle as owner of the WPF window, so the modal editor
-                        // stays above this form.
-                        var helper = new WindowInteropHelper(editView);
-                        helper.Owner = this.Handle;
-                        editView.ShowDialog();
+                        EditCustomModbus(customModBusOverlay);
                     }
                     else
                     {
@@ -661,6 +653,23 @@ namespace ModbusServiceConfig
                 Log.Warning("Unexpected Exception", ex);
                 throw;
             }
+        }
+
+        /// <summary>
+        /// The WPF editor stands in its own method, so that ButtonEditSensorClick compiles and runs
+        /// where WPF is missing (Mono) for every other kind of sensor.
+        /// </summary>
+        private void EditCustomModbus(ConfigHeader customModBusOverlay)
+        {
+            var editView = new MainView(
+                new CustomModbusFromGlobal(this.gV, customModBusOverlay.IsEditing),
+                customModBusOverlay);
+
+            // Sets the WinForms handle as owner of the WPF window, so the modal editor
+            // stays above this form.
+            var helper = new WindowInteropHelper(editView);
+            helper.Owner = this.Handle;
+            editView.ShowDialog();
         }
 
         /// <summary>

@@ -2867,6 +2867,9 @@ namespace ModbusServiceConfig
                 if (select != -1)
                 {
                     gPlugins[select].Instance.ShowConfigWindow.ShowDialog();
+                    // The plug-in windows end their dialog with Hide(); Mono then leaves this form
+                    // disabled.
+                    Enabled = true;
                     // The plugin reports the slot it used. The dialog's name is copied into it so
                     // that Save and the name search find the same slot.
                     index = gPlugins[select].Instance.giSensor;
