@@ -147,7 +147,7 @@ namespace BlueVIS_GUI
                     e.Column.MinWidth = 50;
                     break;
 
-                case "Clear":
+                case "Cleared":
                     e.Column.Header = Translation.translate(e.PropertyName);
                     e.Column.Width = DataGridLength.SizeToHeader;
 

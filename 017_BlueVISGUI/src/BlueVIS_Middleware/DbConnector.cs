@@ -727,7 +727,7 @@ namespace BlueVIS_Middleware
             }
             string[] arr = {Utilities.QuoteString(_alert.AffectedSensor.ID.ToString()),
                             Utilities.QuoteString(@"Min/Max failed"),
-                            Utilities.QuoteString(val),
+                            val == "NULL" ? val : Utilities.QuoteString(val),
                             Utilities.QuoteString(((float)_alert.MinValue).ToString()).Replace(",", "."),
                             Utilities.QuoteString(((float)_alert.MaxValue).ToString()).Replace(",", "."),
                             Utilities.QuoteString("00"),
