@@ -889,10 +889,9 @@ namespace ModbusServiceConfig
             foreach (var plugin in gPlugins)
             {
                 var cSensor = new Softsensor();
-                // Plugins are matched by file name only. The text after the last backslash of
-                // AssemblyPath is compared with stPlugin.
-                var buf = plugin.AssemblyPath.Split('\\');
-                if (buf[buf.Length - 1] == localvars.gSoftsensor[giSensor].stPlugin)
+                // Plugins are matched by file name only. The file name of AssemblyPath is
+                // compared with stPlugin.
+                if (Path.GetFileName(plugin.AssemblyPath) == localvars.gSoftsensor[giSensor].stPlugin)
                 {
                     plugin.Instance.GetSensorinfo(ref cSensor);
                     comboBoxPluginSoftsensor.Text = cSensor.stType;
@@ -2756,8 +2755,7 @@ namespace ModbusServiceConfig
                         // to the slot the plugin chose.
                         Clone(plugin.Instance.gv.gSoftsensor[giSensor],
                             ref localvars.gSoftsensor[giSensor]);
-                        var chunks = plugin.AssemblyPath.Split('\\');
-                        localvars.gSoftsensor[giSensor].stPlugin = chunks.Last();
+                        localvars.gSoftsensor[giSensor].stPlugin = Path.GetFileName(plugin.AssemblyPath);
                         InEditMode = true;
                         plugin.Instance.Dispose();
                         Log.Verbose("Saving Softsensor End");

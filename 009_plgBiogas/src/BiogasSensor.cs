@@ -165,9 +165,9 @@ namespace plgBiogas
 				// https://en.wikipedia.org/wiki/Arden_Buck_equation again under polynomial expression
 				// Original input is temperature in K, converted to degrees C.
 				double tempInDegC = Temperature - 273.15;
-				// At 20 °C the polynomial gives about 23.4, so this value looks like hPa while
-				// Pressure is set in Pa.
-				return Polynom(TempFunctionCoefficients, tempInDegC);
+				// The polynomial gives hPa (about 23.4 at 20 °C); * 100 turns it into Pa, the unit
+				// of Pressure.
+				return Polynom(TempFunctionCoefficients, tempInDegC) * 100;
 			}
 		}
 

@@ -404,9 +404,9 @@ namespace ModbusService
                                     // the other plugins or sensors in this tick.
                                     try
                                     {
-                                        // Matched on the file name after the last backslash,
-                                        // compared exactly and case-sensitively with stPlugin.
-                                        if (plugin.AssemblyPath.Split('\\').Last() == Softsensor.stPlugin)
+                                        // Matched on the file name of AssemblyPath, compared
+                                        // exactly and case-sensitively with stPlugin.
+                                        if (Path.GetFileName(plugin.AssemblyPath) == Softsensor.stPlugin)
                                         {
                                             var Sample = plugin.Instance;
 
