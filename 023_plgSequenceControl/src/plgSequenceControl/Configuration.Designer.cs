@@ -15,8 +15,6 @@ namespace plgSequenceControl
 
         private void InitializeComponent()
         {
-            System.Windows.Forms.DataVisualization.Charting.ChartArea chartArea = new System.Windows.Forms.DataVisualization.Charting.ChartArea();
-            System.Windows.Forms.DataVisualization.Charting.Legend legend = new System.Windows.Forms.DataVisualization.Charting.Legend();
             this.panelFile = new System.Windows.Forms.FlowLayoutPanel();
             this.btnNew = new System.Windows.Forms.Button();
             this.btnLoad = new System.Windows.Forms.Button();
@@ -26,14 +24,12 @@ namespace plgSequenceControl
             this.numOutputs = new System.Windows.Forms.NumericUpDown();
             this.labelFile = new System.Windows.Forms.Label();
             this.gridSteps = new System.Windows.Forms.DataGridView();
-            this.chartProfile = new System.Windows.Forms.DataVisualization.Charting.Chart();
             this.tableSwitches = new System.Windows.Forms.TableLayoutPanel();
             this.panelButtons = new System.Windows.Forms.FlowLayoutPanel();
             this.btnOK = new System.Windows.Forms.Button();
             this.btnCancel = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.numOutputs)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.gridSteps)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.chartProfile)).BeginInit();
             this.panelFile.SuspendLayout();
             this.panelButtons.SuspendLayout();
             this.SuspendLayout();
@@ -73,17 +69,6 @@ namespace plgSequenceControl
             // 
             this.gridSteps.Dock = System.Windows.Forms.DockStyle.Fill;
             this.gridSteps.Name = "gridSteps";
-            this.gridSteps.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(this.GridSteps_CellEndEdit);
-            // 
-            // chartProfile: the outputs over the minutes of the run
-            // 
-            chartArea.Name = "Profile";
-            chartArea.AxisX.Title = "min";
-            this.chartProfile.ChartAreas.Add(chartArea);
-            this.chartProfile.Legends.Add(legend);
-            this.chartProfile.Dock = System.Windows.Forms.DockStyle.Right;
-            this.chartProfile.Width = 380;
-            this.chartProfile.Name = "chartProfile";
             // 
             // tableSwitches: Start, Pause, Cancel and Reset, each active flag, sensor, value, comparer, compare value
             // 
@@ -112,7 +97,6 @@ namespace plgSequenceControl
             this.CancelButton = this.btnCancel;
             this.ClientSize = new System.Drawing.Size(900, 520);
             this.Controls.Add(this.gridSteps);
-            this.Controls.Add(this.chartProfile);
             this.Controls.Add(this.tableSwitches);
             this.Controls.Add(this.panelButtons);
             this.Controls.Add(this.panelFile);
@@ -120,7 +104,6 @@ namespace plgSequenceControl
             this.Text = "Sequence Control";
             ((System.ComponentModel.ISupportInitialize)(this.numOutputs)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.gridSteps)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.chartProfile)).EndInit();
             this.panelFile.ResumeLayout(false);
             this.panelFile.PerformLayout();
             this.panelButtons.ResumeLayout(false);
@@ -136,7 +119,6 @@ namespace plgSequenceControl
         private System.Windows.Forms.NumericUpDown numOutputs;
         private System.Windows.Forms.Label labelFile;
         private System.Windows.Forms.DataGridView gridSteps;
-        private System.Windows.Forms.DataVisualization.Charting.Chart chartProfile;
         private System.Windows.Forms.TableLayoutPanel tableSwitches;
         private System.Windows.Forms.FlowLayoutPanel panelButtons;
         private System.Windows.Forms.Button btnOK;

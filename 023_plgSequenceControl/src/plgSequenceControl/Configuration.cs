@@ -1,7 +1,6 @@
 using BlueVis.SequencerPlugin;
 using EvteRexLogger;
 using ExtensionMethods;
-using FormInvokation;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
@@ -9,14 +8,13 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using System.Windows.Forms.DataVisualization.Charting;
 using VeldaDor;
 
 namespace plgSequenceControl
 {
     /// <summary>
-    /// Sequence editor that the configuration tool shows modally: the steps (duration and one
-    /// column per output) in a table with a chart of the output profile, the four switches (source
+    /// Sequence editor that the configuration tool shows modally: the steps (duration in minutes and
+    /// one column per output) in a table, the four switches (source
     /// sensor, comparer, compare value) and the sequence file in SequenceControl.DataDirectory
     /// (New, Load, Save, Save as). OK saves the file and writes the soft sensor slot.
     /// </summary>
@@ -127,7 +125,6 @@ namespace plgSequenceControl
                 entry.Value.Comparer.SelectedItem = es.ComparedToParameter.ToString();
                 entry.Value.CompareValue.Value = Convert.ToDecimal(es.CompareValue);
             }
-            UpdateChart();
         }
 
         /// <summary>
@@ -170,28 +167,6 @@ namespace plgSequenceControl
             sequence.UpdateParameterEventMap(false);
         }
 
-        private void UpdateChart()
-        {
-            chartProfile.InvokeIfRequired(chart =>
-            {
-                chart.Series.Clear();
-                for (int i = 1; i < steps.Columns.Count; i++)
-                {
-                    var series = new Series(steps.Columns[i].ColumnName) { ChartType = SeriesChartType.StepLine };
-                    foreach (var step in sequence.Steps)
-                    {
-                        series.Points.AddXY(step.TotalDuration().TotalMinutes, i - 1 < step.Output.Count ? step.Output[i - 1] : 0.0);
-                    }
-                    var last = sequence.Steps.LastOrDefault();
-                    if (last != null)
-                    {
-                        series.Points.AddXY((last.TotalDuration() + last.Duration()).TotalMinutes, 0.0);
-                    }
-                    chart.Series.Add(series);
-                }
-            });
-        }
-
         private void NumOutputs_ValueChanged(object sender, EventArgs e)
         {
             while (steps.Columns.Count - 1 < numOutputs.Value)
@@ -202,12 +177,6 @@ namespace plgSequenceControl
             {
                 steps.Columns.RemoveAt(steps.Columns.Count - 1);
             }
-        }
-
-        private void GridSteps_CellEndEdit(object sender, DataGridViewCellEventArgs e)
-        {
-            ReadSequence();
-            UpdateChart();
         }
 
         private void BtnNew_Click(object sender, EventArgs e)
@@ -270,8 +239,7 @@ namespace plgSequenceControl
                 Directory.CreateDirectory(SequenceControl.DataDirectory);
                 Sequence.Serialize(fileName, sequence);
                 labelFile.Text = Path.GetFileName(fileName);
-                UpdateChart();
-                return true;
+                    return true;
             }
             catch (Exception ex)
             {
