@@ -12,7 +12,7 @@ namespace Tests.Gui
     /// <summary>
     /// Starts the GUI's middleware once, as the splash screen does (ControllerMain.GetInstance), against the
     /// MariaDB of .ci/mariadb. main.conf puts it in its demo mode (useDummyValues/createDummyValues), so the
-    /// acquisition runs without the service's pipe; the file the machine had is put back at the end.
+    /// acquisition runs without the service's pipe; the file the machine had is put back once it has started.
     /// </summary>
     public class MiddlewareFixture : IDisposable
     {
@@ -28,17 +28,24 @@ namespace Tests.Gui
             var password = Convert.ToBase64String(Encoding.UTF8.GetBytes("<db-password>"));
             File.WriteAllText(confPath, "<Configuration><_dbType>mysql2</_dbType><_dbServer>127.0.0.1</_dbServer><_dbPort>3306</_dbPort>" +
                 "<_dbUser>BlueVis</_dbUser><_dbPassword>" + password + "</_dbPassword><_dbName>bluevis</_dbName>" +
-                "<_intervalRefreshValues>1000</_intervalRefreshValues><useDummyValues>True</useDummyValues><createDummyValues>True</createDummyValues>" +
+                "<_intervalRefreshValues>2000</_intervalRefreshValues><useDummyValues>True</useDummyValues><createDummyValues>True</createDummyValues>" +
                 "<_setDefault>False</_setDefault><_ConfigurationVersion>1</_ConfigurationVersion><_language>english</_language>" +
                 "<_setDefaults>False</_setDefaults><_decimalToUse>5</_decimalToUse></Configuration>");
-            Controller = ControllerMain.GetInstance(new ProgressState());
+            try
+            {
+                Controller = ControllerMain.GetInstance(new ProgressState());
+            }
+            finally
+            {
+                // main.conf is read and written only while the middleware starts
+                if (savedConf != null) File.WriteAllText(confPath, savedConf);
+                else File.Delete(confPath);
+            }
         }
 
         public void Dispose()
         {
             Controller.GracefulShutDown();
-            if (savedConf != null) File.WriteAllText(confPath, savedConf);
-            else File.Delete(confPath);
         }
     }
 
