@@ -1,13 +1,13 @@
-// DataGenerator reads the service's data as statics of BlueService.globalVariables. They forward to
-// the current ModbusService.BlueService.globalVariables, which EraseAll and LoadConfiguration replace.
+// DataGenerator reads the service's data as statics. They forward to the current
+// BlueService.globalVariables, which EraseAll and LoadConfiguration replace.
 using System.Collections.Generic;
 using VeldaDor;
 
-namespace BlueService
+namespace ModbusService
 {
-    internal static class globalVariables
+    internal static class CurrentGlobalvars
     {
-        private static Globalvars Gv => ModbusService.BlueService.globalVariables;
+        private static Globalvars Gv => BlueService.globalVariables;
         public static List<ComLine> ComLines => Gv.ComLines;
         public static int NO_OF_BACCOM => Gv.NO_OF_BACCOM;
         public static int NO_OF_BLUEINONE => Gv.NO_OF_BLUEINONE;

@@ -1,11 +1,10 @@
 using VeldaDor;
 using static VeldaDor.PipeAgreement;
-using BlueService;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using static BlueService.globalVariables;
+using static ModbusService.CurrentGlobalvars;
 
 namespace ModbusService
 {
