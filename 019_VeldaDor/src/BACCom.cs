@@ -296,7 +296,7 @@ namespace VeldaDor
 
                 // Leftover input is read and thrown away so that the reply parsed below belongs to
                 // the command sent next.
-                string stReturn = UartPort.ReadExisting();
+                string stReturn = UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
 
                 UartPort.WriteLine("###");
@@ -343,7 +343,7 @@ namespace VeldaDor
                 UartPort.ReadTimeout = giTimecout;
                 UartPort.WriteTimeout = giTimecout;
                 UartPort.NewLine = byNewLine;
-                string stReturn = UartPort.ReadExisting();
+                string stReturn = UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
 
                 // A single "#" is sent and its reply read before the ROUTE command.
@@ -403,7 +403,7 @@ namespace VeldaDor
                 UartPort.ReadTimeout = giTimecout;
                 UartPort.WriteTimeout = giTimecout;
                 UartPort.NewLine = byNewLine;
-                string stReturn = UartPort.ReadExisting();
+                string stReturn = UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
 
                 UartPort.WriteLine("VERSION");
@@ -470,7 +470,7 @@ namespace VeldaDor
                 UartPort.WriteTimeout = giTimecout;
                 UartPort.ReadTimeout = giTimecout;
                 UartPort.NewLine = byNewLine;
-                string stReturn = UartPort.ReadExisting();
+                string stReturn = UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
 
                 UartPort.WriteLine("DRUCK");

@@ -776,7 +776,7 @@ namespace VeldaDor
                     }
                     // Pending input is read and discarded before the command, so the next answer
                     // belongs to this request.
-                    UartPort.ReadExisting();
+                    UartPort.ReadWaiting();
                     stAnswer = "";
                     UartPort.DiscardInBuffer();
                     UartPort.WriteLine("&e");
@@ -832,7 +832,7 @@ namespace VeldaDor
                 {
                     fResult[i] = -1;
                 }
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 var stAnswer = "";
                 retryCoundter = 0;
 
@@ -934,7 +934,7 @@ namespace VeldaDor
                 {
                     fResult[i] = -1;
                 }
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 var stAnswer = "";
                 UartPort.DiscardInBuffer();
                 UartPort.WriteLine("&e");
@@ -997,7 +997,7 @@ namespace VeldaDor
                     {
                         fResult[i] = -1;
                     }
-                    UartPort.ReadExisting();
+                    UartPort.ReadWaiting();
                     var stAnswer = "";
                     UartPort.DiscardInBuffer();
                     // The counter number is sent as uppercase hex after "E", so counter 10 goes
@@ -1074,7 +1074,7 @@ namespace VeldaDor
                 {
                     fResult[i] = -1;
                 }
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 var stAnswer = "";
                 UartPort.DiscardInBuffer();
                 // Clearing uses "Z" plus the hex counter number, and only an answer containing
@@ -1126,7 +1126,7 @@ namespace VeldaDor
                 {
                     iResult[i] = -1;
                 }
-                var stAnswer = UartPort.ReadExisting();
+                var stAnswer = UartPort.ReadWaiting();
                 stAnswer = "";
                 UartPort.DiscardInBuffer();
                 UartPort.WriteLine("&i");
@@ -1189,7 +1189,7 @@ namespace VeldaDor
                 {
                     iResult[i] = -1;
                 }
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 var stAnswer = "";
                 UartPort.DiscardInBuffer();
                 UartPort.WriteLine("&i");
@@ -1241,7 +1241,7 @@ namespace VeldaDor
                 {
                     iResult[i] = -1;
                 }
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 var stAnswer = "";
                 UartPort.DiscardInBuffer();
                 UartPort.WriteLine("&i");
@@ -1299,7 +1299,7 @@ namespace VeldaDor
             {
                 UartPort.ReadTimeout = giTimecout;
                 UartPort.WriteTimeout = giTimecout;
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 UartPort.WriteLine("&s");
                 var stAnswer = "";
@@ -1352,7 +1352,7 @@ namespace VeldaDor
             {
                 UartPort.ReadTimeout = giTimecout;
                 UartPort.WriteTimeout = giTimecout;
-                stAnswer = UartPort.ReadExisting();
+                stAnswer = UartPort.ReadWaiting();
                 stAnswer = "";
                 UartPort.DiscardInBuffer();
                 UartPort.WriteLine("&s");
@@ -1540,7 +1540,7 @@ namespace VeldaDor
             {
                 UartPort.ReadTimeout = giTimecout;
                 UartPort.WriteTimeout = giTimecout;
-                stAnswer = UartPort.ReadExisting();
+                stAnswer = UartPort.ReadWaiting();
                 stAnswer = "";
                 UartPort.DiscardInBuffer();
                 UartPort.WriteLine("&b");
@@ -1596,7 +1596,7 @@ namespace VeldaDor
                 UartPort.ReadTimeout = giTimecout;
                 UartPort.WriteTimeout = giTimecout;
                 
-                stAnswer = UartPort.ReadExisting();
+                stAnswer = UartPort.ReadWaiting();
                 stAnswer = "";
                 UartPort.DiscardInBuffer();
                 // "&k" starts the 1-point calibration, and the answer is read until "OK" appears
@@ -1640,7 +1640,7 @@ namespace VeldaDor
                 UartPort.ReadTimeout = giTimecout;
                 UartPort.WriteTimeout = giTimecout;
                 
-                stAnswer = UartPort.ReadExisting();
+                stAnswer = UartPort.ReadWaiting();
                 stAnswer = "";
                 UartPort.DiscardInBuffer();
                 UartPort.WriteLine("&2");
@@ -1693,7 +1693,7 @@ namespace VeldaDor
                 UartPort.ReadTimeout = giTimecout;
                 UartPort.WriteTimeout = giTimecout;
                 
-                stAnswer = UartPort.ReadExisting();
+                stAnswer = UartPort.ReadWaiting();
                 stAnswer = "";
                 UartPort.DiscardInBuffer();
                 // Channels 1 to 3 map to "&1" to "&3". Any other number sends no command, but the

@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Globalization;
 using System.Collections.Generic;
+using VeldaDor.Extensions;
 
 namespace VeldaDor
 {
@@ -268,7 +269,7 @@ namespace VeldaDor
                 UartPort.ReadTimeout = giTimecout;
                 for (int j = 0; j < 10; j++)
                     dfVals[j] = -1.0f;
-                stTemp = UartPort.ReadExisting();
+                stTemp = UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 stTemp = "testbefehl";
                 UartPort.WriteLine(stTemp);
@@ -332,7 +333,7 @@ namespace VeldaDor
                         // The port is opened for this single exchange and closed right after, so
                         // it is free for other devices on the same interface.
                         UartPort.Open();
-                        UartPort.ReadExisting();
+                        UartPort.ReadWaiting();
                         UartPort.DiscardInBuffer();
                         UartPort.Write(stTemp);
                         stTemp = "";
@@ -562,7 +563,7 @@ namespace VeldaDor
                             UartPort.ReadTimeout = giTimecout;
 
                             UartPort.Open();
-                            UartPort.ReadExisting();
+                            UartPort.ReadWaiting();
                             UartPort.DiscardInBuffer();
                             UartPort.Write(stTemp);
                             stTemp = "";
@@ -736,7 +737,7 @@ namespace VeldaDor
             UartPort.NewLine = byNewLine;
             UartPort.ReadTimeout = giTimecout;
 
-            UartPort.ReadExisting();
+            UartPort.ReadWaiting();
             UartPort.DiscardInBuffer();
             UartPort.Write(stTemp);
             stTemp = "";
@@ -928,7 +929,7 @@ namespace VeldaDor
                 UartPort.ReadTimeout = giTimecout;
                 for (int j = 0; j < 10; j++)
                     dfVals[j] = -1.0f;
-                stTemp = UartPort.ReadExisting();
+                stTemp = UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
 
                 stTemp = "testbefehl";

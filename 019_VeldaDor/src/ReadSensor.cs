@@ -789,8 +789,8 @@ namespace VeldaDor
         }
 
         /// <summary>
-        /// Every shown caller sizes wOutput from the data type. The low byte comes first in each
-        /// word, as with CDAB.
+        /// Every shown caller sizes wOutput from the data type (2 registers for Single). The low
+        /// byte comes first in each word, as with CDAB.
         /// </summary>
         public static void CnvSingle2Bin(float flValue, ref short[] wOutput)
         {
@@ -801,10 +801,6 @@ namespace VeldaDor
             wOutput[0] += (short)(b[1] << 8);
             wOutput[1] = b[2];
             wOutput[1] += (short)(b[3] << 8);
-            wOutput[2] = b[4];
-            wOutput[2] += (short)(b[5] << 8);
-            wOutput[3] = b[6];
-            wOutput[3] += (short)(b[7] << 8);
 
         }
 

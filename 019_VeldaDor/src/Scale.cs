@@ -5,6 +5,7 @@ using System.IO.Ports;
 using System.Runtime.InteropServices;
 using EvteRexLogger;
 using Microsoft.Extensions.DependencyInjection;
+using VeldaDor.Extensions;
 
 namespace VeldaDor
 {
@@ -214,7 +215,7 @@ namespace VeldaDor
 					port.Open();
 					// Drops stale bytes so the reply that follows belongs to the command sent
 					// below.
-					port.ReadExisting();
+					port.ReadWaiting();
 					port.DiscardInBuffer();
 					// Types other than Scale_Kern_PCD write an empty string. The code then only
 					// reads whatever the scale sends unprompted.

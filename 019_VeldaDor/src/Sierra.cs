@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using EvteRexLogger;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
+using VeldaDor.Extensions;
 
 namespace VeldaDor
 {
@@ -31,6 +32,7 @@ namespace VeldaDor
 		private const int Timeout = 2000;
 		private const int Retries = 5;
 		private const string NewLine = "\n";
+		private static readonly CultureInfo DecimalComma = CultureInfo.GetCultureInfo("de-DE");
 		private IntPtr handle;
 
 		/// <summary>
@@ -281,7 +283,7 @@ namespace VeldaDor
 		/// </summary>
 		private static string SendAndRead(string cmdName, SerialPort serialPort)
 		{
-			serialPort.ReadExisting();
+			serialPort.ReadWaiting();
 			serialPort.DiscardInBuffer();
 			string command = GetReadCommand(cmdName);
 			serialPort.Write(command);
@@ -314,11 +316,10 @@ namespace VeldaDor
 			switch (result)
 			{
 				case "Flow":
-					// '.' becomes ',' before float.TryParse runs with the current culture, so the
-					// result depends on that culture's separators. A failed parse leaves the value
-					// and state unchanged.
+					// '.' becomes ',' and is read as the decimal comma whatever the machine's culture
+					// is. A failed parse leaves the value and state unchanged.
 					value = value.Replace('.', ',');
-					if (float.TryParse(value, out var pfl))
+					if (float.TryParse(value, NumberStyles.Float, DecimalComma, out var pfl))
 					{
 						sierra.FlowValue = pfl;
 						sierra.SensorState = DeviceState.OK;
@@ -328,7 +329,7 @@ namespace VeldaDor
 				// "Setr" answers the SetpointRam query.
 				case "Setr":
 					value = value.Replace('.', ',');
-					if (float.TryParse(value, out var pfl2))
+					if (float.TryParse(value, NumberStyles.Float, DecimalComma, out var pfl2))
 					{
 						sierra.SetPointRam = pfl2;
 						sierra.SensorState = DeviceState.OK;
@@ -337,7 +338,7 @@ namespace VeldaDor
 					break;
 				case "Fscl":
 					value = value.Replace('.', ',');
-					if (float.TryParse(value, out var pfl3))
+					if (float.TryParse(value, NumberStyles.Float, DecimalComma, out var pfl3))
 					{
 						sierra.FullScale = pfl3;
 						sierra.SensorState = DeviceState.OK;

@@ -1,4 +1,5 @@
 using System;
+using VeldaDor.Extensions;
 
 namespace VeldaDor
 {
@@ -39,7 +40,7 @@ namespace VeldaDor
                     M_Port.Open();
                     // Both calls are kept so that bytes already received and bytes still in the
                     // driver buffer are dropped before the first command.
-                    M_Port.ReadExisting();    //buffer leeren
+                    M_Port.ReadWaiting();    //buffer leeren
                     M_Port.DiscardInBuffer(); //buffer leeren
 
                 }
@@ -87,7 +88,7 @@ namespace VeldaDor
                     int iTry = 0;
                     // Clearing before each command keeps a late reply to the previous command from
                     // being parsed as this one.
-                    M_Port.ReadExisting();    //buffer leeren
+                    M_Port.ReadWaiting();    //buffer leeren
                     M_Port.DiscardInBuffer(); //buffer leeren
                     M_Port.Write(stTemp);
                     stTemp = "";
@@ -110,7 +111,7 @@ namespace VeldaDor
                 try
                 {
                     int iTry = 0;
-                    M_Port.ReadExisting();    //buffer leeren
+                    M_Port.ReadWaiting();    //buffer leeren
                     M_Port.DiscardInBuffer(); //buffer leeren
                     M_Port.Write(stTemp);
                     stTemp = "";
@@ -152,7 +153,7 @@ namespace VeldaDor
                     try
                     {
                         int iTry = 0;
-                        M_Port.ReadExisting();    //buffer leeren
+                        M_Port.ReadWaiting();    //buffer leeren
                         M_Port.DiscardInBuffer(); //buffer leeren
                         M_Port.Write(stTemp);
                         stTemp = "";
@@ -175,7 +176,7 @@ namespace VeldaDor
                 try
                 {
                     int iTry = 0;
-                    M_Port.ReadExisting();    //buffer leeren
+                    M_Port.ReadWaiting();    //buffer leeren
                     M_Port.DiscardInBuffer(); //buffer leeren
                     M_Port.Write(stTemp);
                     stTemp = "";

@@ -1,6 +1,7 @@
 using System;
 using System.IO.Ports;
 using System.Linq;
+using VeldaDor.Extensions;
 
 namespace VeldaDor
 {
@@ -39,7 +40,7 @@ namespace VeldaDor
                     UartPort.Open();
                     // Any bytes left from an earlier exchange are dropped so the first reply is
                     // not mixed with them.
-                    UartPort.ReadExisting();
+                    UartPort.ReadWaiting();
                     UartPort.DiscardInBuffer();
                     stRetVal += "Port Opened\n";
                 }
@@ -166,7 +167,7 @@ namespace VeldaDor
             try
             {
                 iCount = 0;
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 UartPort.Write(stResult);
                 stResult = "";
@@ -194,7 +195,7 @@ namespace VeldaDor
             try
             {
                 iCount = 0;
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 UartPort.Write(stResult);
                 stResult = "";
@@ -220,7 +221,7 @@ namespace VeldaDor
             try
             {
                 iCount = 0;
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 UartPort.Write(stResult);
                 stResult = "";
@@ -243,7 +244,7 @@ namespace VeldaDor
             try
             {
                 iCount = 0;
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 UartPort.Write(stResult);
                 stResult = "";
@@ -269,7 +270,7 @@ namespace VeldaDor
             try
             {
                 iCount = 0;
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 UartPort.Write(stResult);
                 stResult = "";
@@ -292,7 +293,7 @@ namespace VeldaDor
             try
             {
                 iCount = 0;
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 UartPort.Write(stResult);
                 stResult = "";
@@ -318,7 +319,7 @@ namespace VeldaDor
             try
             {
                 iCount = 0;
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 UartPort.Write(stResult);
                 stResult = "";
@@ -337,7 +338,7 @@ namespace VeldaDor
             try
             {
                 iCount = 0;
-                UartPort.ReadExisting();
+                UartPort.ReadWaiting();
                 UartPort.DiscardInBuffer();
                 UartPort.Write(stResult);
                 stResult = "";

@@ -55,6 +55,15 @@ namespace VeldaDor.Extensions
         }
 
         /// <summary>
+        /// What is waiting in the input buffer, or "" when nothing is. Mono's ReadExisting waits
+        /// ReadTimeout on an empty buffer and then throws TimeoutException.
+        /// </summary>
+        public static string ReadWaiting(this SerialPort serialPort)
+        {
+            return serialPort.BytesToRead > 0 ? serialPort.ReadExisting() : string.Empty;
+        }
+
+        /// <summary>
         /// Returns the initialized port of the first interface whose config names comPort, or null
         /// if none matches.
         /// </summary>

@@ -1,0 +1,102 @@
+using System;
+using System.Threading;
+using VeldaDor;
+using WSMBS;
+using WSMBT;
+using Xunit;
+
+namespace Tests.Devices
+{
+    [Collection("Devices")]
+    public class ModbusDeviceTests
+    {
+        private static WSMBSControl Rtu(StandIn dev)
+        {
+            var rtu = new WSMBSControl { PortName = dev.Port, BaudRate = 9600, ResponseTimeout = 200 };
+            Assert.Equal(WSMBS.Result.SUCCESS, rtu.Open());
+            return rtu;
+        }
+
+        [Fact]
+        public void BlueInOneOverRtuDecodesItsCdabFloatsWritesACalibValueAndTimesOutWhenSilent()
+        {
+            using (var dev = StandIn.Modbus("5 h 4096 21.5/CDAB\n5 h 4128 0.75/CDAB\n5 h 4160 3.25/CDAB\n5 h 4192 99.5/CDAB 45.5/CDAB 12.25/CDAB 37/CDAB\n5 h 4521 3\n5 h 4228 0 42 7\n"))
+            using (var rtu = Rtu(dev))
+            {
+                var bio = new BlueInOne();
+                bio.Preferences.iModbusID = 5;
+                ReadSensor.ReadSensorData(ref bio, rtu);
+                Assert.Equal(BlueInOneModbusStates.OK, bio.Preferences.ModState);
+                Assert.Equal(new[] { 21.5f, 0.75f, 3.25f }, Array.ConvertAll(bio.Data.BlueChannel, c => c.flSignalResult));
+                Assert.Equal(99.5f, bio.Data.flPressure);
+                Assert.Equal(45.5f, bio.Data.flHumidityRel);
+                Assert.Equal(12.25f, bio.Data.flHumidityAbs);
+                Assert.Equal(37f, bio.Data.flTemperature);
+                Assert.Equal(3, bio.Data.iState);
+                Assert.Equal(42, bio.Data.iMeasureCounter);
+
+                bio.Data.BlueChannel[1].fl2PointCalibValue_new = 2.5f;
+                Assert.Equal(0, ReadSensor.WriteTwoPointCalib(bio, rtu, 1));
+                Thread.Sleep(200);
+                Assert.Contains("unit 5 h 16 = 0 16416", dev.Output);
+
+                dev.StopDevice();
+                ReadSensor.ReadSensorData(ref bio, rtu);
+                Assert.Equal(BlueInOneModbusStates.Timeout, bio.Preferences.ModState);
+            }
+        }
+
+        [Fact]
+        public void VCountOverRtuDecodesDcbaFloatsAndItsId()
+        {
+            using (var dev = StandIn.Modbus("7 h 13 1234\n7 h 5 1013.25/DCBA\n7 h 9 25.5/DCBA\n7 h 1 1500.5/DCBA\n"))
+            using (var rtu = Rtu(dev))
+            {
+                var vcount = new BlueVCount { iModbusAddress = 7 };
+                Assert.Equal(WSMBS.Result.Done, VCountModbus.ReadVCount(ref vcount, rtu));
+                Assert.Equal(1234, vcount.iID);
+                Assert.Equal(1013.25f, vcount.flPressure);
+                Assert.Equal(25.5f, vcount.flTemperature);
+                Assert.Equal(1500.5f, vcount.flVolume);
+            }
+        }
+
+        [Fact]
+        public void HamiltonOverRtuReadsTheChannelsItsMaskNames()
+        {
+            // Channel mask 1: PMC1 only; its value block is unit, value, state, minimum, maximum.
+            using (var dev = StandIn.Modbus("3 i 1279 0x4850 0x3120\n3 i 2047 1 0\n3 i 2079 0x4870\n3 i 2089 16 0 7.02/CDAB 0 0 0/CDAB 14/CDAB\n"))
+            using (var rtu = Rtu(dev))
+            {
+                var probe = new Hamilton { iModbusAddress = 3 };
+                Assert.Equal(WSMBS.Result.SUCCESS, HamiltonModbus.ReadHamilton(probe, rtu));
+                Assert.Equal("PH 1", probe.stPartNumber.TrimEnd('\0'));
+                Assert.Equal("pH", probe.Values[0].stName.TrimEnd('\0'));
+                Assert.Equal(16u, probe.Values[0].wUnit);
+                Assert.Equal(7.02f, probe.Values[0].dfErg);
+                Assert.Equal(14f, probe.Values[0].dfmax);
+            }
+        }
+
+        [Fact]
+        public void TraceOverTcpConnectsReadsGlucoseAndLactateAndFailsWhenSilent()
+        {
+            using (var dev = StandIn.Modbus("1 h 31 1\n1 h 3 2.5/CDAB 0.75/CDAB\n1 h 25 36.6/CDAB\n"))
+            {
+                var trace = new Trace { stIP = "127.0.0.1", iPort = dev.TcpPort, Tracetype = Trace.Type.Sensor };
+                var gv = new Globalvars();
+                Tracecom.readTrace(ref trace, gv);
+                Assert.Equal(WSMBT.Result.OK, trace.ModbusTCPState);
+                Assert.Equal((Trace.Main_Status)1, trace.Mainstate);
+                Assert.Equal(2.5f, trace.MultiSensor[0].flGlucose);
+                Assert.Equal(0.75f, trace.MultiSensor[0].flLactate);
+                Assert.Equal(36.6f, trace.flTemperature);
+
+                dev.StopDevice();
+                trace.Connector.ResponseTimeout = 300;
+                Assert.Throws<Exception>(() => Tracecom.readTrace(ref trace, gv));
+                Assert.NotEqual(WSMBT.Result.OK, trace.ModbusTCPState);
+            }
+        }
+    }
+}
