@@ -8,6 +8,7 @@ using VeldaDor.Interfaces;
 using EvteRexLogger;
 using Microsoft.Extensions.DependencyInjection;
 using WSMBS;
+using VeldaDor.Extensions;
 
 namespace ModbusService;
 
@@ -290,11 +291,11 @@ public class ModbusThread
 
     /// <summary>
     /// Makes a single read to bring an out-of-order sensor back. It does nothing when there is no
-    /// control or when the port name does not contain "COM".
+    /// control or when the port name is not a serial port's.
     /// </summary>
     private static void ResetForeignSensor(Fremdsensor fremdsensor, InterfaceProperty config, WSMBSControl modbusRtuControl)
     {
-        if (modbusRtuControl == null || !modbusRtuControl.PortName.Contains("COM"))
+        if (modbusRtuControl == null || !modbusRtuControl.PortName.IsSerialPortName())
         {
             return;
         }
@@ -579,7 +580,7 @@ public class ModbusThread
     /// </summary>
     private static void ResetModbusSensor(IModbusSensor modbusSensor,InterfaceProperty config, WSMBSControl modbusRtuControl)
     {
-        if (modbusRtuControl == null || !modbusRtuControl.PortName.Contains("COM"))
+        if (modbusRtuControl == null || !modbusRtuControl.PortName.IsSerialPortName())
             return;
         try
         {

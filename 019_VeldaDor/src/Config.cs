@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using VeldaDor.Extensions;
 
 namespace VeldaDor
 {
@@ -407,7 +408,7 @@ namespace VeldaDor
 
         private void InitializeComLine(Globalvars globalVars, IComLine deviceWithLine)
         {
-            if (deviceWithLine.ComLineNumber == 0 && deviceWithLine.ComPort.Contains("COM"))
+            if (deviceWithLine.ComLineNumber == 0 && deviceWithLine.ComPort.IsSerialPortName())
             {
                 if (globalVars.ComLines.Any(l => l.ComPort == deviceWithLine.ComPort))
                 {

@@ -55,6 +55,15 @@ namespace VeldaDor.Extensions
         }
 
         /// <summary>
+        /// True for a serial port's name: COMn on Windows, a device path such as /dev/ttyS0 or
+        /// /dev/pts/3 elsewhere.
+        /// </summary>
+        public static bool IsSerialPortName(this string portName)
+        {
+            return portName.Contains("COM") || portName.StartsWith("/dev/");
+        }
+
+        /// <summary>
         /// What is waiting in the input buffer, or "" when nothing is. Mono's ReadExisting waits
         /// ReadTimeout on an empty buffer and then throws TimeoutException.
         /// </summary>
