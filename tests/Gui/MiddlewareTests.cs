@@ -130,12 +130,12 @@ namespace Tests.Gui
             var sensors = C.Sensors.Take(3).ToList();
             var group = new Group { Name = Unique("group") };
             group.addSensor(sensors);
+            sensors[1].AddFavoriteGroup(group.ID); // as the group editor marks a favourite in a new group
             C.SaveUpdateGroup(group);
             Assert.True(group.ID > 0);
 
-            // edit: one sensor out, a favourite and a colour of its own for another
+            // edit: one sensor out, a colour of its own for another
             group.Sensors.Remove(sensors[0]);
-            sensors[1].AddFavoriteGroup(group.ID);
             sensors[2].SetColorForGroup("#123456", group.ID);
             C.SaveUpdateGroup(group);
 

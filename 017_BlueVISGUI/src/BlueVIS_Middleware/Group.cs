@@ -10,6 +10,7 @@ namespace BlueVIS_Middleware
     public class Group : INotifyPropertyChanged
     {
         private string _name;
+        private int _id = -1;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -31,8 +32,31 @@ namespace BlueVIS_Middleware
             addSensor(sensors);
         }
 
-        /// <summary>Row ID in SensorGroup; -1 until the group is stored.</summary>
-        public int ID { get; set; }
+        /// <summary>
+        /// Row ID in SensorGroup; -1 until the group is stored. The favourites and colours that the
+        /// group editor gave the sensors of a new group under -1 move to the ID it gets.
+        /// </summary>
+        public int ID
+        {
+            get => _id;
+            set
+            {
+                if (_id < 0 && value >= 0 && Sensors != null)
+                {
+                    foreach (var sensor in Sensors)
+                    {
+                        if (sensor.GetIsFavoriteInGroup(_id))
+                        {
+                            sensor.AddFavoriteGroup(value);
+                            sensor.RemFavoriteGroup(_id);
+                        }
+                        sensor.SetColorForGroup(sensor.GetColor(_id, true), value);
+                        sensor.SetColorForGroup("no", _id);
+                    }
+                }
+                _id = value;
+            }
+        }
 
         public string Name
         {
