@@ -16,7 +16,7 @@ namespace Tests.Plugins
         public static IPlugin Load(string dll, Globalvars gv)
         {
             var host = new PluginServices();
-            host.AddPlugin(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), ref gv);
+            host.AddPlugin(Path.Combine(Path.GetDirectoryName(typeof(ServiceTick).Assembly.Location), dll), ref gv);
             return host.PluginCollection.Cast<AvailablePlugin>().Single().Instance;
         }
 
