@@ -1,0 +1,88 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using ModbusService;
+using Tests.Service;
+using VeldaDor;
+using Xunit;
+using ConfigForm = ModbusServiceConfig.Config;
+
+namespace Tests.ConfigTool
+{
+    /// <summary>
+    /// The configuration tool's sensor dialog: its input checks and its save path (the checks, then
+    /// UpdateSensors, which writes the sensor over the pipe) into the service's own pipe server.
+    /// </summary>
+    [Collection("ServicePipe")]
+    public class ConfigToolTests
+    {
+        private static T Field<T>(ConfigForm form, string name) =>
+            (T)typeof(ConfigForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
+
+        private static object Call(ConfigForm form, string name, params object[] args) =>
+            typeof(ConfigForm).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+
+        /// <summary>A new "Different Sensor via Modbus TCP", filled in as a user would.</summary>
+        private static ConfigForm NewTcpSensorForm(Globalvars gv, string name, string port = "5020", string max = "100")
+        {
+            var form = new ConfigForm(ref gv, false, "");
+            Field<TextBox>(form, "textBoxName").Text = name;
+            Field<ComboBox>(form, "comboBoxInterfaceType").SelectedItem = "Different Sensor via Modbus TCP";
+            Field<ComboBox>(form, "comboBoxFermenter").SelectedItem = "Fermenter01";
+            Field<ComboBox>(form, "comboBoxFunction").SelectedItem = "Ingas";
+            Field<ComboBox>(form, "comboBoxDataTypeModbus").SelectedItem = "Short";
+            Field<TextBox>(form, "txtServer").Text = "localhost";
+            Field<TextBox>(form, "txtPort").Text = port;
+            Field<TextBox>(form, "txtMax").Text = max;
+            Field<TextBox>(form, "txtUnit").Text = "mbar";
+            return form;
+        }
+
+        private static string Check(ConfigForm form) =>
+            (string)Call(form, "AnalyzeSensorErrors", (string)Call(form, "AnalyzeGUIforInputErrors"));
+
+        [Fact]
+        public void SavingANewSensorWritesItIntoTheService()
+        {
+            var served = new Globalvars();
+            BlueService.globalVariables = served;
+            ServicePipe.Start();
+
+            using (var form = NewTcpSensorForm(new Globalvars(), "cfgTcp1"))
+            {
+                Assert.Equal("", Check(form));
+                Call(form, "UpdateSensors");
+            }
+            // The dialog keeps its pipe open for the next save; closed here, the service's handler
+            // of this client ends.
+            var usedPipe = typeof(ConfigForm).GetField("UsedPipe", BindingFlags.Static | BindingFlags.NonPublic);
+            ((IDisposable)usedPipe.GetValue(null))?.Dispose();
+
+            var index = Fremdsensor.SearchFremdSensor(served.gFremdsensor, served.NO_OF_FREMDSENSOREN, "cfgTcp1");
+            Assert.True(index >= 0);
+            var sensor = served.gFremdsensor[index];
+            Assert.Equal(Fremdsensor.ForeignType.ModbusTCP, sensor.Sensortyp);
+            Assert.Equal("localhost", sensor.stMachine);
+            Assert.Equal(5020, sensor.iPort);
+            Assert.Equal(100f, sensor.flMaximum);
+            Assert.Equal("mbar", sensor.stUnit);
+            Assert.Equal("Fermenter01", sensor.stFermenter);
+            Assert.Equal(Sensortype.Ingas, sensor.Sensortype);
+        }
+
+        [Theory]
+        [InlineData("", "100", "5020", "please enter a valid name")]
+        [InlineData("two words", "100", "5020", "no whitespaces allowed in name")]
+        [InlineData("a.b", "100", "5020", "no dots allowed in name")]
+        [InlineData("taken", "100", "5020", "Sensorname already in use")]
+        [InlineData("free", "lots", "5020", "please enter a valid maximum value")]
+        [InlineData("free", "100", "port", "Please enter a valid TCP Port")]
+        public void TheDialogRefusesInvalidInput(string name, string max, string port, string message)
+        {
+            var gv = new Globalvars();
+            gv.gSinglesensor[0].stName = "taken";
+            using (var form = NewTcpSensorForm(gv, name, port, max))
+                Assert.Contains(message, Check(form));
+        }
+    }
+}
