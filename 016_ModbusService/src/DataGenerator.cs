@@ -133,7 +133,7 @@ namespace ModbusService
                 stResponse += "Name: " + gTrace[iSensor].stName + "\n";
                 if (gTrace[iSensor].stName != "")
                 {
-                    stResponse += "Mainstate: " + (int)gTrace[iSensor].Mainstate + "\n";
+                    stResponse += "Mainstatus: " + (int)gTrace[iSensor].Mainstate + "\n";
                     stResponse += "Status1: " + (int)gTrace[iSensor].Status1 + "\n";
                     stResponse += "Status2: " + (int)gTrace[iSensor].Status2 + "\n";
                     stResponse += "Status3: " + (int)gTrace[iSensor].Status3 + "\n";
@@ -314,7 +314,7 @@ namespace ModbusService
                     stResponse += "Sensor Value: " + gSinglesensor[iSensor].flSignalResult.ToString(invariantCulture) + "\n";
                     stResponse += "Sensor Pressure: " + gSinglesensor[iSensor].flPressure.ToString(invariantCulture) + "\n";
                     stResponse += "Sensor Relative: " + gSinglesensor[iSensor].flSignalRealative.ToString(invariantCulture) + "\n";
-                    stResponse += "Sensor Offset: " + gSinglesensor[iSensor].flPressureOffset.ToString(invariantCulture) + "\n";
+                    stResponse += "Sensor Pressure Offset: " + gSinglesensor[iSensor].flPressureOffset.ToString(invariantCulture) + "\n";
                     stResponse += "Sensor Temperature: " + gSinglesensor[iSensor].flTemperature.ToString(invariantCulture) + "\n";
                     stResponse += "Sensor Pressure Source: " + gSinglesensor[iSensor].iPressureSource.ToString(invariantCulture) + "\n";
                     stResponse += "Sensor Baudrate 232: " + gSinglesensor[iSensor].iBaudrate232.ToString(invariantCulture) + "\n";
@@ -440,6 +440,9 @@ namespace ModbusService
                 {
                     response.Add(ForeignParameter.Type.ToString() + separator + foreignSensor.Sensortyp.ToString());
                     response.Add(ForeignParameter.Datatype.ToString() + separator + foreignSensor.Datentyp.ToString());
+                    response.Add(ForeignParameter.DatatypeId.ToString() + separator + foreignSensor.DatentypID.ToString());
+                    response.Add(ForeignParameter.TagId.ToString() + separator + foreignSensor.stTagID);
+                    response.Add(ForeignParameter.ModbusRegisterId.ToString() + separator + foreignSensor.iModbusRegisterID.ToString());
                     response.Add(ForeignParameter.Server.ToString() + separator + foreignSensor.stServer);
                     response.Add(ForeignParameter.Id.ToString() + separator + foreignSensor.stID);
                     response.Add(ForeignParameter.Machine.ToString() + separator + foreignSensor.stMachine);
@@ -514,7 +517,7 @@ namespace ModbusService
                     stResponse += "Sensor ModState: " + (int)gHamilton[iSensor].ModbusRTUState + "\n";
                     stResponse += "Sensor ModAdd: " + gHamilton[iSensor].iModbusAddress + "\n";
                     stResponse += "Sensor RFID: " + gHamilton[iSensor].lrfAddress + "\n";
-                    stResponse += "Comport: " + gHamilton[iSensor].stComPort + "\n";
+                    stResponse += "Sensor Comport: " + gHamilton[iSensor].stComPort + "\n";
                     stResponse += "ComLine: " + gHamilton[iSensor].ComLineNumber + "\n";
                     stResponse += "Sensor Type: " + (int)gHamilton[iSensor].Type + "\n";
                     stResponse += "Sensor Fermenter: " + gHamilton[iSensor].stFermenter + "\n";
@@ -737,6 +740,9 @@ namespace ModbusService
                     stResponse += "Port: " + gBlueInOne[iSensor].Preferences.stPort + "\n";
                     stResponse += "ComLine: " + gBlueInOne[iSensor].Preferences.ComLineNumber + "\n";
                     stResponse += "Fermenter: " + gBlueInOne[iSensor].Preferences.stFermenter + "\n";
+                    stResponse += "min: " + gBlueInOne[iSensor].Preferences.flMinimum.ToString(invariantCulture) + "\n";
+                    stResponse += "max: " + gBlueInOne[iSensor].Preferences.flMaximum.ToString(invariantCulture) + "\n";
+                    stResponse += "Unit: " + gBlueInOne[iSensor].Preferences.stUnit + "\n";
                     stResponse += "CO2: " + gBlueInOne[iSensor].Data.BlueChannel[0].flSignalResult.ToString(invariantCulture) + "\n";
                     stResponse += "O2: " + gBlueInOne[iSensor].Data.BlueChannel[1].flSignalResult.ToString(invariantCulture) + "\n";
                     stResponse += "Absolute Humidity: " + gBlueInOne[iSensor].Data.flHumidityAbs.ToString(invariantCulture) + "\n";
@@ -836,6 +842,9 @@ namespace ModbusService
                     stResponse += "Port: " + controller.stPort + "\n";
                     stResponse += "ComLine: " + controller.ComLineNumber + "\n";
                     stResponse += "Fermenter: " + controller.stFermenter + "\n";
+                    stResponse += "min: " + controller.flMinimum.ToString(invariantCulture) + "\n";
+                    stResponse += "max: " + controller.flMaximum.ToString(invariantCulture) + "\n";
+                    stResponse += "Unit: " + controller.stUnit + "\n";
                     stResponse += "Absolute Humidity: " + controller.flHumidityAbs.ToString(invariantCulture) + "\n";
                     stResponse += "Relative Humidity: " + controller.flHumidityRel.ToString(invariantCulture) + "\n";
                     stResponse += "Pressure: " + controller.flPressure.ToString(invariantCulture) + "\n";
@@ -877,7 +886,7 @@ namespace ModbusService
                     stResponse += "Address Humidity: " + controller.iAddressHumidity.ToString(invariantCulture) + "\n";
                     stResponse += "Config Humidity: " + controller.iConfigHumidity.ToString(invariantCulture) + "\n";
                     stResponse += "Operation Hours: " + controller.iOperationHours.ToString(invariantCulture) + "\n";
-                    stResponse += "Last FactoryVisit: " + controller.iLastFactoryVisit.ToString(invariantCulture) + "\n";
+                    stResponse += "Last Factory Visit: " + controller.iLastFactoryVisit.ToString(invariantCulture) + "\n";
                     stResponse += "Function: " + (int)controller.Sensortype + "\n";
                     stResponse += "ColorHumAbs: " + controller.stColorAbsHum + "\n";
                     stResponse += "ColorHumRel: " + controller.stColorRelHum + "\n";

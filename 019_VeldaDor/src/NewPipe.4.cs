@@ -501,6 +501,18 @@ namespace VeldaDor
                             gv.gBlueVary[i].Controller.stFermenter = p[1];
                             c = true;
                             break;
+                        case "min":
+                            gv.gBlueVary[i].Controller.flMinimum = Convert.ToSingle(p[1], numberFormatInfo);
+                            c = true;
+                            break;
+                        case "max":
+                            gv.gBlueVary[i].Controller.flMaximum = Convert.ToSingle(p[1], numberFormatInfo);
+                            c = true;
+                            break;
+                        case "Unit":
+                            gv.gBlueVary[i].Controller.stUnit = p[1];
+                            c = true;
+                            break;
                         case "ComLine":
                             
                             // Unlike the InOne reader, a non-numeric ComLine is skipped here

@@ -519,6 +519,10 @@ namespace VeldaDor
               gv.gVCount[i].stColTemperature = par[1];
               bWork = true;
               break;
+            case "Sensor Unit":
+              gv.gVCount[i].stUnit = par[1];
+              bWork = true;
+              break;
           }
         }
       }
@@ -621,6 +625,14 @@ namespace VeldaDor
               break;
             case "Unit":
               gv.gKryo[i].stUnit = par[1];
+              bWork = true;
+              break;
+            case "ColorSetpoint":
+              gv.gKryo[i].stColSetpoint = par[1];
+              bWork = true;
+              break;
+            case "ColorValue":
+              gv.gKryo[i].stColValue = par[1];
               bWork = true;
               break;
             case "Function":

@@ -804,6 +804,18 @@ namespace VeldaDor
                             gv.gStirrer[i].stUnit = p[1];
                             c = true;
                             break;
+                        case "ColorSet":
+                            gv.gStirrer[i].stColSetpoint = p[1];
+                            c = true;
+                            break;
+                        case "ColorSetReal":
+                            gv.gStirrer[i].stColSetpointReal = p[1];
+                            c = true;
+                            break;
+                        case "ColorStirrate":
+                            gv.gStirrer[i].stColStirrate = p[1];
+                            c = true;
+                            break;
 
                         case "Function":
                             gv.gStirrer[i].Sensortype = (Sensortype)Convert.ToInt32(p[1], this.numberFormatInfo);

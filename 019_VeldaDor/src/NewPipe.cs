@@ -323,6 +323,15 @@ namespace VeldaDor
 								case PipeAgreement.ForeignParameter.Color:
 									fremdsensor.stColValue = stSet;
 									break;
+								case PipeAgreement.ForeignParameter.DatatypeId:
+									fremdsensor.DatentypID = (Fremdsensor.Datatype)Enum.Parse(typeof(Fremdsensor.Datatype), stSet);
+									break;
+								case PipeAgreement.ForeignParameter.TagId:
+									fremdsensor.stTagID = stSet;
+									break;
+								case PipeAgreement.ForeignParameter.ModbusRegisterId:
+									fremdsensor.iModbusRegisterID = ushort.Parse(stSet);
+									break;
 							}
 						}
 					}
