@@ -26,7 +26,7 @@ namespace Tests.Export
 
         public ExportTests()
         {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(ExportTests).Assembly.Location));
             while (!Directory.Exists(Path.Combine(dir.FullName, "017_BlueVISGUI"))) dir = dir.Parent;
             var initDb = File.ReadAllText(Path.Combine(dir.FullName, "017_BlueVISGUI", "src", "BlueVIS_Middleware", "DbConnectorMySQL2.cs"));
             foreach (var table in new[] { "Sensor", "SensorValues" })
