@@ -98,5 +98,30 @@ namespace Tests.Devices
                 Assert.NotEqual(WSMBT.Result.OK, trace.ModbusTCPState);
             }
         }
+            [Fact]
+        public void BlueVaryOverTcpReadsItsChannelsAndEnvironmentAndGoesToErrorWhenSilent()
+        {
+            using (var dev = StandIn.Modbus("2 i 4096 1.25/CDAB\n2 i 4128 2.5/CDAB\n2 i 4192 1013/CDAB 55.5/CDAB 11/CDAB 30.5/CDAB\n"))
+            {
+                var gv = new Globalvars();
+                gv.gBlueVary[0].Controller.stName = "Vary1";
+                gv.gBlueVary[0].Controller.stPort = "127.0.0.1";
+                gv.gBlueVary[0].Controller.iPort = (ushort)dev.TcpPort;
+                gv.gBlueVary[0].Controller.iModbusID = 2;
+                BlueVaryCommunication.ReadValuesTCP(ref gv, "Vary1");
+                Assert.Equal(WSMBT.Result.OK, gv.gBlueVary[0].Controller.TCPModState);
+                Assert.Equal(BlueInOneModbusStates.OK, gv.gBlueVary[0].Controller.State);
+                Assert.Equal(1.25f, gv.gBlueVary[0].Sensors[0].flSignalResult);
+                Assert.Equal(2.5f, gv.gBlueVary[0].Sensors[1].flSignalResult);
+                Assert.Equal(1013f, gv.gBlueVary[0].Controller.flPressure);
+                Assert.Equal(55.5f, gv.gBlueVary[0].Controller.flHumidityRel);
+                Assert.Equal(30.5f, gv.gBlueVary[0].Controller.flTemperature);
+
+                dev.StopDevice();
+                BlueVaryCommunication.ReadValuesTCP(ref gv, "Vary1");
+                Assert.NotEqual(BlueInOneModbusStates.OK, gv.gBlueVary[0].Controller.State);
+                Assert.True(float.IsNaN(gv.gBlueVary[0].Sensors[0].flSignalResult));
+            }
+        }
     }
 }
