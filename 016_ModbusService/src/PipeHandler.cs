@@ -599,6 +599,7 @@ namespace ModbusService
 
 
                     case Commands.CLOSE: // Zum schliessen des streamservers
+                        streamStringServer.WriteString(NamedPipeStreamResult.OK.ToString());
                         CloseServerStream = true;
 
                         break;

@@ -1114,7 +1114,7 @@ namespace VeldaDor
 		#region Reglo
 		public bool WriteReglofeed(int iReglo, int iReglohead, float flFeed)
 		{
-			string stCommand = "REGLOCONFIG" + separator + iReglo + "REGLOFEED" + separator + iReglohead + separator + "SETPOINT" + separator + flFeed;
+			string stCommand = "REGLOCONFIG" + separator + iReglo + separator + "REGLOFEED" + separator + iReglohead + separator + "SETPOINT" + separator + flFeed;
 			stCommand = ComPipe(stCommand);
 			bool bResult = stCommand == OK;
 
@@ -1138,7 +1138,7 @@ namespace VeldaDor
 		#region Softsensor
 		public bool Softsensorparameter(int iSensor, int iParameter, float flValue)
 		{
-			string stCommand = "SOFTSENSORCONFIG" + separator + iSensor + separator + "PARAMETER" + separator + iParameter + separator + "VALUE" + flValue;
+			string stCommand = "SOFTSENSORCONFIG" + separator + iSensor + separator + "PARAMETER" + separator + iParameter + separator + "VALUE" + separator + flValue;
 			stCommand = ComPipe(stCommand);
 			bool bResult = stCommand == OK;
 
