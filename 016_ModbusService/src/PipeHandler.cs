@@ -1038,7 +1038,7 @@ namespace ModbusService
         private static void StopSoftSensor(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            string result = "";
+            string result = NamedPipeStreamResult.OK.ToString();
 
             try
             {

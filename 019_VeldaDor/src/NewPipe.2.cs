@@ -515,10 +515,9 @@ namespace VeldaDor
 
         public bool TwoCalibValue(string stSensor, int iChannel, float fValue)
         {
-            // The " " argument sits between two separator chars, so the channel and the value are
-            // separated by three spaces: "TWOCALIBVALUE S1 2   1.5". The float is formatted in the
-            // current culture.
-            string str = string.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}", "TWOCALIBVALUE", ' ', stSensor, ' ', iChannel, ' ', " ", ' ', fValue);
+            // "TWOCALIBVALUE S1 2 1.5": the service reads the value as the fourth word. The float is
+            // formatted in the current culture.
+            string str = string.Format("{0}{1}{2}{3}{4}{5}{6}", "TWOCALIBVALUE", ' ', stSensor, ' ', iChannel, ' ', fValue);
             str = ComPipe(str);
             return str == OK;
 

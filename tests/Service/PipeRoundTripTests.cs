@@ -148,6 +148,20 @@ namespace Tests.Service
         }
 
         [Fact]
+        public void CalibrationCountersAndMaintenanceCommands()
+        {
+            var gv = new Globalvars();
+            gv.gBlueInOne[0].Preferences.stName = "B0"; gv.gSoftsensor[0].stName = "Soft0";
+            gv.gCounterbox[0].stName = "CB0"; gv.gCounterbox[0].stComport = "/dev/ttyS1";
+            var read = RoundTrip(gv, c => c.WriteBlueInOne(0, ref gv), c => c.WriteSoftsensor(0, ref gv), c => c.WriteCounterbox(0, ref gv),
+                c => c.CalibSensor("B0"), c => c.TwoCalibSensor("B0", 1), c => c.TwoCalibValue("B0", 1, 2.5f), c => c.ChangeID("B0", 12),
+                c => c.ResetCounterAll("CB0"), c => c.ResetCounterSingle("CB0", 3), c => c.ResetSensor("B0"), c => c.StopSoft("Soft0"),
+                c => c.WriteX86Path());
+            Assert.Equal(2.5f, read.gBlueInOne[0].Data.BlueChannel[1].fl2PointCalibValue);
+            Assert.Equal(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location), read.gKeyState.stX86Path);
+        }
+
+        [Fact]
         public void DeleteEraseAndClose()
         {
             var gv = new Globalvars();
