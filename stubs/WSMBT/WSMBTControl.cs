@@ -133,6 +133,11 @@ namespace WSMBT
             int got = 0;
             while (got < count)
             {
+                // The socket's receive timeout is not kept on every Mono socket: wait here instead.
+                if (!client.Client.Poll(ResponseTimeout * 1000, SelectMode.SelectRead))
+                {
+                    throw new TimeoutException();
+                }
                 int n = stream.Read(buffer, got, count - got);
                 if (n == 0)
                 {
