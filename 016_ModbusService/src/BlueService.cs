@@ -133,6 +133,7 @@ namespace ModbusService
         protected override void OnStop() // ✅
         {
             Enabled = false;
+            PipeHandler.CloseAll();
             // Timer werden angehalten.
             StopTimer();
 

@@ -42,6 +42,18 @@ namespace ModbusService
         
         private static ILog<PipeHandler> Log { get; } = LogProvider.GetLogger().GetService<ILog<PipeHandler>>();
 
+        /// <summary>Handlers with a connected client; OnStop closes their streams, so that no thread
+        /// stays blocked in a read (Mono does not end a process while one does).</summary>
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<PipeHandler, bool> Connected =
+            new System.Collections.Concurrent.ConcurrentDictionary<PipeHandler, bool>();
+
+        public static void CloseAll()
+        {
+            foreach (var handler in Connected.Keys) {
+                handler.CloseServerStream = true;
+            }
+        }
+
         public PipeHandler()
         {
                 Log.Debug("NewInstance of PipeHandler");
@@ -84,6 +96,7 @@ namespace ModbusService
             var incomingStreamString = string.Empty;
             int emptyStreamCounter = 0;
             serverStream = (NamedPipeServerStream) o;
+            Connected[this] = true;
 
             Log.Verbose("Entering PipeHandlerFunction");
             try {
@@ -125,6 +138,7 @@ namespace ModbusService
             catch (Exception e) {
                 Log.Error("PipeHandlerFunction triggered an Exception!", e);
             }
+            Connected.TryRemove(this, out _);
         }
 
         private void AnalyzeStream(string incomingStream, StreamStringServer streamStringServer)
