@@ -612,6 +612,10 @@ namespace ModbusService
                     #endregion
 
 
+                    case Commands.SENSORCONFIG: // "SENSORCONFIG <BlueInOne index> RESET"
+                        SensorReset(streamStringServer, firstSplitArray);
+                        break;
+
                     case Commands.CLOSE: // Zum schliessen des streamservers
                         streamStringServer.WriteString(NamedPipeStreamResult.OK.ToString());
                         CloseServerStream = true;
@@ -1048,6 +1052,19 @@ namespace ModbusService
              }
              ss.WriteString(result);
         }                                       
+
+        /// <summary>Marks a BlueInOne for the reset that its Modbus thread sends to the device.</summary>
+        private static void SensorReset(StreamStringServer ss, string[] stCommand)
+        {
+            var result = NamedPipeStreamResult.Error.ToString();
+            if (stCommand.Length == 3 && int.TryParse(stCommand[1], out var i) && i >= 0 &&
+                i < BlueService.globalVariables.NO_OF_BLUEINONE && stCommand[2].ToUpper() == "RESET")
+            {
+                BlueService.globalVariables.gBlueInOne[i].Data.bReset = true;
+                result = NamedPipeStreamResult.OK.ToString();
+            }
+            ss.WriteString(result);
+        }
 
         private static void StopSoftSensor(StreamStringServer ss, string[] stCommand)
         {

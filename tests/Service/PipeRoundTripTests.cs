@@ -156,8 +156,9 @@ namespace Tests.Service
             var read = RoundTrip(gv, c => c.WriteBlueInOne(0, ref gv), c => c.WriteSoftsensor(0, ref gv), c => c.WriteCounterbox(0, ref gv),
                 c => c.CalibSensor("B0"), c => c.TwoCalibSensor("B0", 1), c => c.TwoCalibValue("B0", 1, 2.5f), c => c.ChangeID("B0", 12),
                 c => c.ResetCounterAll("CB0"), c => c.ResetCounterSingle("CB0", 3), c => c.ResetSensor("B0"), c => c.StopSoft("Soft0"),
-                c => c.WriteX86Path());
+                c => c.WriteX86Path(), c => c.WriteSensorReset(0));
             Assert.Equal(2.5f, read.gBlueInOne[0].Data.BlueChannel[1].fl2PointCalibValue);
+            Assert.True(ModbusService.BlueService.globalVariables.gBlueInOne[0].Data.bReset);
             Assert.Equal(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location), read.gKeyState.stX86Path);
         }
 
