@@ -59,7 +59,7 @@ namespace Tests.Export
 
         private string AddSensor(string fermenter, string name, string unit, params (int minute, double value)[] values)
         {
-            var id = Execute("INSERT INTO Sensor (Name, Element, Unit, Fermenter, Position, Sensor_Type, Status, Serial, Color) VALUES (@n, @n, @u, @f, '', '', 'ALIVE', @s, 'no')",
+            var id = Execute("INSERT INTO Sensor (Name, Element, Unit, Fermenter, myMinValue, myMaxValue, Position, Sensor_Type, Status, Serial, Color) VALUES (@n, @n, @u, @f, 0, 100, '', '', 'ALIVE', @s, 'no')",
                 ("@n", name), ("@u", unit), ("@f", fermenter), ("@s", marker + name));
             foreach (var (minute, value) in values)
             {
