@@ -151,7 +151,7 @@ namespace ModbusSlave
                             break;
                         }
                         var request = frame.GetRange(0, length).ToArray();
-                        if (Crc16(request, length - 2) != (request[length - 2] | request[length - 1] << 8))
+                        if (WSMBS.WSMBSControl.Crc16(request, length - 2) != (request[length - 2] | request[length - 1] << 8))
                         {
                             // Noise: drop a byte and look for a frame again.
                             frame.RemoveAt(0);
@@ -168,7 +168,7 @@ namespace ModbusSlave
                         var reply = new byte[answer.Length + 3];
                         reply[0] = request[0];
                         Array.Copy(answer, 0, reply, 1, answer.Length);
-                        var crc = Crc16(reply, reply.Length - 2);
+                        var crc = WSMBS.WSMBSControl.Crc16(reply, reply.Length - 2);
                         reply[reply.Length - 2] = (byte)crc;
                         reply[reply.Length - 1] = (byte)(crc >> 8);
                         answers.Write(reply, 0, reply.Length);
@@ -238,20 +238,6 @@ namespace ModbusSlave
                 }
             }
             return buffer;
-        }
-
-        private static ushort Crc16(byte[] data, int length)
-        {
-            ushort crc = 0xFFFF;
-            for (int i = 0; i < length; i++)
-            {
-                crc ^= data[i];
-                for (int bit = 0; bit < 8; bit++)
-                {
-                    crc = (crc & 1) != 0 ? (ushort)(crc >> 1 ^ 0xA001) : (ushort)(crc >> 1);
-                }
-            }
-            return crc;
         }
 
         public static void Main(string[] args)
