@@ -10,12 +10,14 @@ namespace WSMBT
     public enum Result
     {
         None = 0, OK = 0, Ok = 0, ok = 0,
-        NotInit = 1, NotInitialized = NotInit, TIMEOUT = 2, WSMBTCONTROL_NOT_CONNECTED = 3, TIMEOUT_ON_CONNECT = 4,
+        NotInit = 1, NotInitialized = NotInit, TIMEOUT_ON_CONNECT = 4,
         ConnectFailed = 5, ILLEGAL_FUNCTION = 7, ILLEGAL_DATA_ADDRESS = 8,
         ILLEGAL_DATA_VALUE = 9, SLAVE_DEVICE_FAILURE = 10, LicenseViolation = 11, ERROR = 12,
         /// <summary>A control that was never connected; the trace analyser's state starts at 200 and connects from it.</summary>
         InstanceNotExist = 200,
-        M301 = 301
+        /// <summary>Not connected (301) and no answer (307): the codes the service's foreign-sensor thread reconnects and waits on.</summary>
+        WSMBTCONTROL_NOT_CONNECTED = 301, M301 = WSMBTCONTROL_NOT_CONNECTED,
+        TIMEOUT = 307
     }
 
     public class WSMBTControl : IDisposable

@@ -98,6 +98,28 @@ namespace Tests.Devices
                 Assert.NotEqual(WSMBT.Result.OK, trace.ModbusTCPState);
             }
         }
+        [Fact]
+        public void ForeignSensorOverTcpConnectsThroughTheServiceThreadAndDecodesItsValue()
+        {
+            using (var dev = StandIn.Modbus("9 h 100 21.75/CDAB\n"))
+            {
+                ModbusService.BlueService.globalVariables = new Globalvars();
+                var gv = ModbusService.BlueService.globalVariables;
+                using (var security = new ModbusService.Security())
+                {
+                    gv.gKeyState = security.CheckDongle();   // no dongle: one fermenter
+                }
+                var f = gv.gFremdsensor[0];
+                f.stName = "ForeignTcp"; f.stFermenter = "Fermenter1"; f.Sensortype = Sensortype.Additional;
+                f.Sensortyp = Fremdsensor.ForeignType.ModbusTCP; f.stMachine = "127.0.0.1"; f.iPort = dev.TcpPort;
+                f.iModbusAddress = 9; f.iModbusRegister = 100; f.Datentyp = Fremdsensor.Datatype.Float; f.DataOrder = Fremdsensor.Dataorder.CDAB;
+                new ModbusService.ModbusTCPThread { iSensor = 0 }.ForeignModbusTCPThread();
+                Assert.Equal(Fremdsensor.State.OK, f.Sensorstate);
+                Assert.Equal(WSMBT.Result.OK, f.ModbusTCPState);
+                Assert.Equal(21.75, f.dfErg);
+            }
+        }
+
             [Fact]
         public void BlueVaryOverTcpReadsItsChannelsAndEnvironmentAndGoesToErrorWhenSilent()
         {
