@@ -4976,9 +4976,9 @@ namespace ModbusService
             fremdSensor.dfOutValue = float.Parse(outData[1]);
             ReadSensor.FremdsensorDataToRegister(ref fremdData, fremdSensor, ref gVars, false);
 
-            if (fremdSensor.ModbusRTUState == Result.Ok) {
-                var comIndex = InterfaceProperty.SearchInterface(gVars.gComInterface, gVars.NO_OF_INTERFACES,
-                    fremdSensor.stPort);
+            var comIndex = InterfaceProperty.SearchInterface(gVars.gComInterface, gVars.NO_OF_INTERFACES,
+                fremdSensor.stPort);
+            if (fremdSensor.ModbusRTUState == Result.Ok && comIndex >= 0) {
                 var modbusregs = Fremdsensor.DatatypeToModbusregisters(fremdSensor.Datentyp);
                 var interfaceData = gVars.gComInterface[comIndex];
                 var modbusConnector = interfaceData.Connector;
@@ -5024,6 +5024,9 @@ namespace ModbusService
 
                     modbusConnector.Close();
                 }
+            }
+            else {
+                streamStringServer.WriteString(NamedPipeStreamResult.Error.ToString());
             }
         }
 
