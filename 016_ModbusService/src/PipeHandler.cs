@@ -4989,10 +4989,10 @@ namespace ModbusService
                         modbusConnector.Parity = Parity.None;
                     }
                     else if (interfaceConfig.iParity == 1) {
-                        modbusConnector.Parity = Parity.Odd;
+                        modbusConnector.Parity = Parity.Even;
                     }
                     else if (interfaceConfig.iParity == 2) {
-                        modbusConnector.Parity = Parity.Even;
+                        modbusConnector.Parity = Parity.Odd;
                     }
 
                     if (interfaceConfig.iStoppbits == 0) {
@@ -5084,11 +5084,11 @@ namespace ModbusService
                     }
                     else if (interfaceConfig.iParity == 1)
                     {
-                        modbusConnector.Parity = Parity.Odd;
+                        modbusConnector.Parity = Parity.Even;
                     }
                     else if (interfaceConfig.iParity == 2)
                     {
-                        modbusConnector.Parity = Parity.Even;
+                        modbusConnector.Parity = Parity.Odd;
                     }
 
                     modbusConnector.StopBits = interfaceConfig.iStoppbits;
