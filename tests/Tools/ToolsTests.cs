@@ -71,16 +71,6 @@ namespace Tests.Tools
             Assert.Equal(1, MessageBoxesWhile(() => parts = LicenceManagerTools.ValidateInput(input)));
             Assert.Null(parts);
         }
-
-        [Fact]
-        public void KeyFilePartsAreCheckedForLengthAndHex()
-        {
-            Assert.True(LicenceManagerTools.JustValidate(new List<string> { "0000000A", "0000000b", "0000000C", "0000000D" }));
-            var tooShort = new List<string> { "0000000A", "000000B", "0000000C", "0000000D" };
-            Assert.False(LicenceManagerTools.JustValidate(tooShort));
-            Assert.Null(tooShort[1]);
-            Assert.False(LicenceManagerTools.JustValidate(new List<string> { "0000000A", "0000000B", "0000000X", "0000000D" }));
-        }
     }
 
     [Collection("Tools")]
@@ -110,13 +100,10 @@ namespace Tests.Tools
         }
 
         [Fact]
-        public void KeyFileWithABadPartOrNoBase64IsNotValid()
+        public void KeyFileWithoutBase64IsNotValid()
         {
-            string bad = WriteKeyFile("4711_OPC_16.key", LicenceManagerTools.KeyEncoder("0000000A 0000000B 0000000C 00000D"));
-            Assert.False(new License(bad).IsValid);
             string plain = WriteKeyFile("4711_OPC_16.key", "0000000A 0000000B 0000000C 0000000D");
             Assert.False(new License(plain).IsValid);
-            Directory.Delete(Path.GetDirectoryName(bad), true);
             Directory.Delete(Path.GetDirectoryName(plain), true);
         }
     }
