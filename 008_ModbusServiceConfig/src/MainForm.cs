@@ -1090,15 +1090,18 @@ namespace ModbusServiceConfig
         }
 
         /// <summary>
-        /// The file is read into gV outside the try block, so read errors are not caught here. Only
-        /// pushing the data to the service over the pipe is guarded.
+        /// The file is read outside the try block, so read errors are not caught here. Only
+        /// pushing the data to the service over the pipe is guarded. WriteAllData erases the
+        /// service first, so the file is read into a fresh Globalvars: the service then holds what
+        /// the file holds, and gV gets it with the next read from the service.
         /// </summary>
         void OpenFileDialogFileOk(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            VeldaDor.Config.ReadExternalConfigFile(openFileDialog.FileName, ref this.gV);
+            var imported = new Globalvars();
+            VeldaDor.Config.ReadExternalConfigFile(openFileDialog.FileName, ref imported);
             try
             {
-                FillVars.WriteAllData(ref this.gV, ref UsedPipe);
+                FillVars.WriteAllData(ref imported, ref UsedPipe);
             }
             catch (Exception ex)
             {

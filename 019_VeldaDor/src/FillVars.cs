@@ -364,6 +364,13 @@ namespace VeldaDor
                             ComPipe.WriteScale(iCounter, ref gv);
                         }
                     }
+                    for (int iCounter = 0; iCounter < gv.NO_OF_SIERRA; iCounter++) // SIERRA
+                    {
+                        if (gv.gSierra[iCounter].Name != "")
+                        {
+                            ComPipe.WriteSierra(iCounter, ref gv);
+                        }
+                    }
                     for (int iCounter = 0; iCounter < gv.NO_OF_VCOUNT; iCounter++) // VCOUNT (04.07.2022)
                     {
                         if (gv.gVCount[iCounter].stComPort != "")

@@ -1,4 +1,7 @@
 using System;
+using System.ComponentModel;
+using System.IO;
+using System.IO.Pipes;
 using System.Reflection;
 using System.Windows.Forms;
 using ModbusService;
@@ -6,6 +9,7 @@ using Tests.Service;
 using VeldaDor;
 using Xunit;
 using ConfigForm = ModbusServiceConfig.Config;
+using MainForm = ModbusServiceConfig.MainForm;
 
 namespace Tests.ConfigTool
 {
@@ -21,6 +25,12 @@ namespace Tests.ConfigTool
 
         private static object Call(ConfigForm form, string name, params object[] args) =>
             typeof(ConfigForm).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+
+        private static T MainFormField<T>(MainForm form, string name) =>
+            (T)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+        private static void MainFormCall(MainForm form, string name, params object[] args) =>
+            typeof(MainForm).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
 
         /// <summary>A new "Different Sensor via Modbus TCP", filled in as a user would.</summary>
         private static ConfigForm NewTcpSensorForm(Globalvars gv, string name, string port = "5020", string max = "100")
@@ -68,6 +78,40 @@ namespace Tests.ConfigTool
             Assert.Equal("mbar", sensor.stUnit);
             Assert.Equal("Fermenter01", sensor.stFermenter);
             Assert.Equal(Sensortype.Ingas, sensor.Sensortype);
+        }
+
+        [Fact]
+        public void ImportingTheExportedConfigurationLeavesEachSensorOnce()
+        {
+            var served = new Globalvars();
+            served.gFremdsensor[1].stName = "cfgForeign";
+            served.gBlueVary[0].Controller.stName = "cfgVary";
+            served.gSierra[0].Name = "cfgSierra";
+            BlueService.globalVariables = served;
+            ServicePipe.Start();
+            var gv = new Globalvars();
+            NamedPipeClientStream pipe = null;
+            FillVars.ReadAllItems = true;
+            Assert.True(FillVars.ReadData(ref gv, ref pipe));
+            var file = Path.GetTempFileName();
+            using (var form = new MainForm(ref gv))
+            {
+                MainFormField<SaveFileDialog>(form, "saveFileDialog").FileName = file;
+                MainFormCall(form, "SaveFileDialogFileOk", null, new CancelEventArgs());
+                using (var np = new NewPipe(ref pipe, 5000))
+                    Assert.True(np.DeleteSensor("cfgVary"));
+                Assert.True(FillVars.ReadData(ref gv, ref pipe));
+                MainFormField<OpenFileDialog>(form, "openFileDialog").FileName = file;
+                MainFormCall(form, "OpenFileDialogFileOk", null, new CancelEventArgs());
+            }
+            pipe.Dispose();
+            ((IDisposable)typeof(MainForm).GetField("UsedPipe", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.Dispose();
+            File.Delete(file);
+
+            var held = BlueService.globalVariables;
+            Assert.Single(held.gFremdsensor, f => f.stName == "cfgForeign");
+            Assert.Single(held.gBlueVary, b => b.Controller.stName == "cfgVary");
+            Assert.Single(held.gSierra, s => s.Name == "cfgSierra");
         }
 
         [Theory]
