@@ -9,7 +9,8 @@ namespace ModbusServiceConfig
 {
     /// <summary>
     /// Sends a new Modbus ID for a BlueInOne via Modbus or a BlueVCount to the service
-    /// (NewPipe.ChangeID) and shows it in the calling Config form.
+    /// (NewPipe.ChangeID) and shows it in the calling Config form. The service's NEWID takes the
+    /// IDs 1..243 and answers no other.
     /// </summary>
     public class NewID : Form
     {
@@ -28,7 +29,7 @@ namespace ModbusServiceConfig
             pipe = usedPipe;
             config = configform;
             InitializeComponent();
-            numNewId.Value = config.num_ModbusID.Value;
+            numNewId.Value = Math.Min(config.num_ModbusID.Value, numNewId.Maximum);
         }
 
         private void ButtonSendClick(object sender, EventArgs e)
@@ -59,7 +60,7 @@ namespace ModbusServiceConfig
         private void InitializeComponent()
         {
             var label = new Label { AutoSize = true, Location = new System.Drawing.Point(12, 15), Text = "New Modbus ID for " + gstSensorname + ":" };
-            numNewId = new NumericUpDown { Location = new System.Drawing.Point(15, 40), Size = new System.Drawing.Size(80, 20), Minimum = 1, Maximum = 247, Value = 1 };
+            numNewId = new NumericUpDown { Location = new System.Drawing.Point(15, 40), Size = new System.Drawing.Size(80, 20), Minimum = 1, Maximum = 243, Value = 1 };
             buttonSend = new Button { Location = new System.Drawing.Point(110, 38), Size = new System.Drawing.Size(75, 23), Text = "&Send" };
             buttonSend.Click += ButtonSendClick;
             Controls.Add(label);
