@@ -471,6 +471,7 @@ namespace ModbusService
                     response.Add(ForeignParameter.Unit.ToString() + separator + foreignSensor.stUnit);
                     response.Add(ForeignParameter.Sensortype.ToString() + separator + foreignSensor.Sensortype.ToString());
                     response.Add(ForeignParameter.Color.ToString() + separator + foreignSensor.stColValue);
+                    response.Add(ForeignParameter.OPCState.ToString() + separator + foreignSensor.iOPCState.ToString());
                 }
                 // The lines are joined with "\n" between them, so the output has no trailing
                 // newline. An out-of-range index goes to the InvalidSensor result below.

@@ -332,6 +332,9 @@ namespace VeldaDor
 								case PipeAgreement.ForeignParameter.ModbusRegisterId:
 									fremdsensor.iModbusRegisterID = ushort.Parse(stSet);
 									break;
+								case PipeAgreement.ForeignParameter.OPCState:
+									fremdsensor.iOPCState = int.Parse(stSet);
+									break;
 							}
 						}
 					}

@@ -170,6 +170,7 @@ public static class PipeAgreement
 		Value,
 		State,
 		Index,
-		ComLine
+		ComLine,
+		OPCState
 	}
 }

@@ -118,7 +118,7 @@ namespace Tests.Service
             so.stName = "Soft0"; so.iParameter = 2; so.stFermenter = "F1"; so.stPlugin = "plgAverage"; so.stUnit = "mg";
             var f = gv.gFremdsensor[1];
             f.stName = "Foreign2"; f.stFermenter = "F2"; f.Sensortyp = Fremdsensor.ForeignType.Modbus; f.Datentyp = Fremdsensor.Datatype.Float;
-            f.iModbusAddress = 5; f.iModbusRegister = 300; f.stTagID = "T7"; f.flMaximum = 80f; f.dfErg = 21.5;
+            f.iModbusAddress = 5; f.iModbusRegister = 300; f.stTagID = "T7"; f.flMaximum = 80f; f.dfErg = 21.5; f.iOPCState = 192;
             gv.gCustomModbus[1].Name = "Custom1"; gv.gCustomModbus[1].Fermenter = "F3";
             gv.gSierra[0].Name = "Sierra0"; gv.gSierra[0].Fermenter = "F4";
             var read = RoundTrip(gv, c => c.WriteSoftsensor(0, ref gv), c => c.WriteForeign(1, ref gv), c => c.WriteForeignValue(1, ref gv), c => c.WriteCustomModbus(1, ref gv), c => c.WriteSierra(0, ref gv), c => c.Softsensorparameter(0, 1, 4.5f));
@@ -127,7 +127,7 @@ namespace Tests.Service
             var rf = read.gFremdsensor[1];
             Assert.Equal(("Foreign2", "F2", Fremdsensor.ForeignType.Modbus, Fremdsensor.Datatype.Float, 5, 300, "T7", 80f),
                 (rf.stName, rf.stFermenter, rf.Sensortyp, rf.Datentyp, (int)rf.iModbusAddress, (int)rf.iModbusRegister, rf.stTagID, rf.flMaximum));
-            Assert.Equal(21.5, rf.dfErg);
+            Assert.Equal((21.5, 192), (rf.dfErg, rf.iOPCState));
             Assert.Equal(("Custom1", "F3"), (read.gCustomModbus[1].Name, read.gCustomModbus[1].Fermenter));
             Assert.Equal(("Sierra0", "F4"), (read.gSierra[0].Name, read.gSierra[0].Fermenter));
         }
