@@ -58,8 +58,9 @@ namespace BlueVisExport
                         // query.
                         IsCancellationRequested(ct);
                         OnExportProgressChanged(new ExportProgressChangedEventArgs($"Retrieving data from {tmpTimestamp} of {sensor.Name} - {sensor.Element}"));
-                        // The window ends one second before the next hour starts.
-                        sensor.ValueList.AddRange(BlueVisDatabase.GetValuesFromSensor(sensor, tmpTimestamp, tmpTimestamp.AddHours(1).AddSeconds(-1), tz));
+                        // The query excludes both bounds, so each window after the first starts one second
+                        // before its hour: the windows meet and every value comes out once.
+                        sensor.ValueList.AddRange(BlueVisDatabase.GetValuesFromSensor(sensor, tmpTimestamp == from ? from : tmpTimestamp.AddSeconds(-1), tmpTimestamp.AddHours(1), tz));
                     }
 
                     OnExportProgressChanged(new ExportProgressChangedEventArgs(null, (int)((totalHourCount - (to - tmpTimestamp).TotalHours) * 100.0d / totalHourCount)));
@@ -74,7 +75,7 @@ namespace BlueVisExport
                 {
                     IsCancellationRequested(ct);
                     OnExportProgressChanged(new ExportProgressChangedEventArgs($"Retrieving data from from {tmpTimestamp} of {sensor.Name} - {sensor.Element}"));
-                    sensor.ValueList.AddRange(BlueVisDatabase.GetValuesFromSensor(sensor, tmpTimestamp, to, tz));
+                    sensor.ValueList.AddRange(BlueVisDatabase.GetValuesFromSensor(sensor, tmpTimestamp == from ? from : tmpTimestamp.AddSeconds(-1), to, tz));
                 }
 
                 // Avoids dividing by zero when the range is shorter than one hour.

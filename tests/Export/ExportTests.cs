@@ -91,7 +91,7 @@ namespace Tests.Export
         {
             var fermenter = marker.Substring(0, 20);
             var ph = AddSensor(fermenter, "pH1", "pH", (15, 7.01), (45, 7.05), (90, 6.98));
-            var temp = AddSensor(fermenter, "Temp1", "degC", (15, 37.5), (45, 37.25));
+            var temp = AddSensor(fermenter, "Temp1", "degC", (15, 37.5), (45, 37.25), (60, 37.75));
             var file = Path.Combine(folder, "export.csv");
 
             new Exporter().StartExport(new List<Fermenter> { new Fermenter(fermenter) }, From, To, file, CancellationToken.None);
@@ -107,6 +107,7 @@ namespace Tests.Export
                 "UTC;LocalTime;",
                 Row(15, 7.01.ToString(), 37.5.ToString()),
                 Row(45, 7.05.ToString(), 37.25.ToString()),
+                Row(60, "", 37.75.ToString()),
                 Row(90, 6.98.ToString(), ""),
             }, File.ReadAllLines(file));
         }
