@@ -146,8 +146,8 @@ namespace ModbusServiceConfig
                         rs232Lines = GetComLinesByInterface(InterfaceType.EvteRex);
                         break;
                     default:
-                        // Types without a serial line here fall back to PCI lines so the box still
-                        // has a list.
+                        // Types without a serial line here fall back to the lines of no interface
+                        // type so the box still has a list.
                         rs232Lines = GetComLinesByInterface(InterfaceType.none);
                         break;
                 }

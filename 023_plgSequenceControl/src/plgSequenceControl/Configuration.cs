@@ -239,7 +239,7 @@ namespace plgSequenceControl
                 Directory.CreateDirectory(SequenceControl.DataDirectory);
                 Sequence.Serialize(fileName, sequence);
                 labelFile.Text = Path.GetFileName(fileName);
-                    return true;
+                return true;
             }
             catch (Exception ex)
             {
