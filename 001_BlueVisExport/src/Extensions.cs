@@ -60,9 +60,9 @@ namespace BlueVisExport
         public static string Filename(this SaveFileDialog saveFileDialog, string appendix)
         {
             string extension = Path.GetExtension(saveFileDialog.FileName);
-            // Replace hits every occurrence of the extension text, so "a.csv.csv" with suffix "x"
-            // becomes "a_x.csv_x.csv".
-            return saveFileDialog.FileName.Replace(extension, "_" + appendix + extension);
+            // The suffix goes only before the final extension, so "a.csv.csv" with suffix "x"
+            // becomes "a.csv_x.csv".
+            return saveFileDialog.FileName.Substring(0, saveFileDialog.FileName.Length - extension.Length) + "_" + appendix + extension;
         }
         public static int Progress(this Dictionary<Exporter, int> progressDictionary)
         {

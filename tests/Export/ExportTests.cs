@@ -177,5 +177,17 @@ namespace Tests.Export
             Assert.Equal(new[] { "C", "4.5" }, Columns(Path.Combine(folder, "multi_unassiged.csv"), c).Where((r, i) => i == 1 || i > 6));
             Assert.DoesNotContain(b, File.ReadAllLines(Path.Combine(folder, "multi_Fermenter11.csv"))[4].Split(';'));
         }
+
+        [Fact]
+        public void MultipleFilesModeKeepsAFolderWhoseNameHoldsTheExtension()
+        {
+            var a = AddSensor("Fermenter11", "A", "pH", (15, 1.5));
+            var sub = Directory.CreateDirectory(Path.Combine(folder, "exports.csv")).FullName;
+
+            ExportThroughMenu(Path.Combine(sub, "multi.csv"), true);
+
+            Assert.Equal(new[] { "exports.csv" }, Directory.GetFileSystemEntries(folder).Select(Path.GetFileName));
+            Assert.Equal(new[] { "A", "1.5" }, Columns(Path.Combine(sub, "multi_Fermenter11.csv"), a).Where((r, i) => i == 1 || i > 6));
+        }
     }
 }
