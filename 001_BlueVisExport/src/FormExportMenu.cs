@@ -266,11 +266,11 @@ namespace BlueVisExport
                     LastAutoExport = Properties.Settings.Default.LastAutoExport;
                 }
 
-                // An export already done today pushes the next one a full interval ahead; any
-                // older or missing date makes the next one due at once.
-                if (LastAutoExport == DateTime.Today)
+                // A previous export pushes the next one a full saved interval ahead of it; a
+                // missing date makes the next one due at once.
+                if (LastAutoExport > DateTime.MinValue)
                 {
-                    NextAutoExport = DateTime.Today.AddDays(AutoExportInterval);
+                    NextAutoExport = LastAutoExport.AddDays(Properties.Settings.Default.AutoExportInterval);
                 }
                 else
                 {
@@ -349,7 +349,8 @@ namespace BlueVisExport
             {
                 // The timer ticks every 10 minutes, so an export starts up to 10 minutes after
                 // NextAutoExport passes.
-                if(DateTime.Now > NextAutoExport)
+                // No new export starts while a previous one still holds the cancellation source.
+                if(DateTime.Now > NextAutoExport && Cts == null)
                 {
                     StartAutoExport();
                 }
