@@ -143,6 +143,7 @@ namespace plgAverage
                             // seed is 5*1024 + 1 = 5121.
                             Outvalues.CalcValues[0] = v.gSoftsensor[iSensor].Parameter[0].dfParameter * (Math.Pow(2, v.gSoftsensor[iSensor].Parameter[2].dfParameter));
                             Outvalues.CalcValues[0]++;
+                            Outvalues.CalcValues[62] = 1;
                         }
                         Outvalues.CalcValues[0] += v.gSoftsensor[iSensor].Parameter[0].dfParameter;
                         Outvalues.Values[0].dfValue = Convert.ToSingle(Outvalues.CalcValues[0] / Math.Pow(2, v.gSoftsensor[iSensor].Parameter[2].dfParameter));

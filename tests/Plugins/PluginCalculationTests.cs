@@ -35,6 +35,22 @@ namespace Tests.Plugins
             // always divided by the full depth: 3/3, (3+6)/3, (3+6+9)/3, then 3 drops out: (6+9+12)/3
             Assert.Equal(new float[] { 1, 3, 6, 9 }, seen);
         }
+
+        [Fact]
+        public void ExponentialAverageMovesTowardsANewInputByTheWeight()
+        {
+            var gv = new Globalvars();
+            var plugin = ServiceTick.Load("plgAverage.dll", gv);
+            // input 0, depth 3, interval 1 (every call, weight 1/2^1), method 2 (exponential)
+            var sensor = ServiceTick.Configure(gv, 0, "", 0, 3, 1, 2);
+            ServiceTick.Run(plugin, gv, 0);
+            Assert.Equal(0.5f, sensor.Values[0].dfValue);     // seeded with 0 * 2 + 1, half of the sum goes out
+            sensor.Parameter[0].dfParameter = 8;
+            ServiceTick.Run(plugin, gv, 0);
+            Assert.Equal(4.25f, sensor.Values[0].dfValue);    // (0.5 + 8) / 2, not seeded again
+            ServiceTick.Run(plugin, gv, 0);
+            Assert.Equal(6.125f, sensor.Values[0].dfValue);   // (4.25 + 8) / 2
+        }
     }
 
     [Collection("Plugins")]
