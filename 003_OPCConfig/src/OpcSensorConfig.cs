@@ -465,9 +465,10 @@ namespace OPC_Config
 
             if (server == string.Empty)
             {
-                // With no saved server the first entry is taken; this needs the browse result to
-                // contain at least one server.
-                comboBoxServer.SelectedIndex = 0;
+                // With no saved server the first entry is taken when the browse result contains
+                // at least one server.
+                if (serverDictionary.Count > 0)
+                    comboBoxServer.SelectedIndex = 0;
             }
             else
             {
@@ -516,7 +517,7 @@ namespace OPC_Config
 
             if (sensorName != string.Empty)
             {
-                comboBoxSensor.SelectedText = sensorName;
+                comboBoxSensor.SelectedValue = sensorDictionary[sensorName];
             }
             else
             {
@@ -571,7 +572,7 @@ namespace OPC_Config
 
             if (channelName != string.Empty)
             {
-                comboBoxSensorChannel.SelectedText = channelName;
+                comboBoxSensorChannel.SelectedValue = sensorChannelDictionary[channelName];
             }
             else
             {
@@ -840,7 +841,7 @@ namespace OPC_Config
                 // float range is lost.
                 fremdsensor.flMinimum = (float)Minimum;
                 fremdsensor.flMaximum = (float)Maximum;
-                fremdsensor.stUnit = Unit;
+                fremdsensor.stUnit = textBoxUnit.Text;
 
                 if (IsWritable)
                 {
@@ -859,7 +860,7 @@ namespace OPC_Config
                                 // InitializeWithSensorParameter splits it on '.' and only restores
                                 // the selection when exactly two parts come back, which is why
                                 // sensor names may not contain a period.
-                                fremdsensor.stOutSource = comboBoxSensor.SelectedText + "." + comboBoxSensorChannel.SelectedText;
+                                fremdsensor.stOutSource = comboBoxSensor.Text + "." + comboBoxSensorChannel.Text;
                                 break;
                         }
                     }

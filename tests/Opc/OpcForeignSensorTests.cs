@@ -55,6 +55,7 @@ namespace Tests.Opc
                     form = (OpcSensorConfig)Application.OpenForms[0];
                     Get<CheckBox>(form, "checkBoxManualConfiguration").Checked = true;
                     Get<TextBox>(form, "textBoxOpcTag").Text = "Reactor1.Temperature";
+                    Get<TextBox>(form, "textBoxUnit").Text = "degC";
                     Get<ComboBox>(form, "comboBoxDataType").SelectedValue = Fremdsensor.Datatype.Double;
                     typeof(OpcSensorConfig).GetMethod("ComboBoxDataTypeSelectionChangeCommitted", Member).Invoke(form, new object[] { null, null });
                     Get<Button>(form, "buttonSave").PerformClick();
@@ -70,7 +71,7 @@ namespace Tests.Opc
             Get<NamedPipeClientStream>(form, "namedPipeClientStream").Dispose();
 
             var sensor = served.gFremdsensor[Fremdsensor.SearchFremdSensor(served.gFremdsensor, served.NO_OF_FREMDSENSOREN, "OpcTemp")];
-            Assert.Equal((Fremdsensor.ForeignType.OPC, "Fermenter02", Sensortype.Temperature), (sensor.Sensortyp, sensor.stFermenter, sensor.Sensortype));
+            Assert.Equal((Fremdsensor.ForeignType.OPC, "Fermenter02", Sensortype.Temperature, "degC"), (sensor.Sensortyp, sensor.stFermenter, sensor.Sensortype, sensor.stUnit));
             Assert.Equal(("Lab.Simulator.1", "Reactor1.Temperature", Fremdsensor.Datatype.Double), (sensor.stServer, sensor.stTag, sensor.Datentyp));
         }
 
