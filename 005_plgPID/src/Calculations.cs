@@ -235,6 +235,7 @@ namespace plgPID
         private void ClearBuffer(int sensorIndex)
         {
             this.lastStateError[sensorIndex] = 0.0;
+            this.savedStateError[sensorIndex] = 0.0;
             this.errorIntegral[sensorIndex] = 0.0;
         }
 
@@ -288,10 +289,7 @@ namespace plgPID
                 //
                 // Berechnung des I-Anteils
                 //
-                if (this.savedStateError[iSensor] != StateError)
-                {
-                    this.lastStateError[iSensor] = savedStateError[iSensor];
-                }
+                this.lastStateError[iSensor] = savedStateError[iSensor];
 
                 var sensorTime = currSensor.Time;
                 TimeSpan diffTime = time1 - sensorTime;

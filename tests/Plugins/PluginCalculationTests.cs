@@ -77,7 +77,7 @@ namespace Tests.Plugins
             Assert.Equal(1.5, sensor.Values[8].dfValue, 2);         // I = (0 + 3) * 10 s / (2 * 10 s)
             Assert.Equal(9, sensor.Values[1].dfValue, 1);           // 2 * (3 + 1.5)
             Step(gv, plugin, 2, 100);
-            Assert.Equal(3, sensor.Values[8].dfValue, 1);           // the integral keeps adding up
+            Assert.Equal(4.5, sensor.Values[8].dfValue, 1);         // the integral keeps adding up: + (3 + 3) * 10 s / (2 * 10 s)
         }
 
         [Fact]
