@@ -332,8 +332,9 @@ namespace plgPID
                     {
                         if (SensorSelector[iParam].chkSensor.Checked)
                         {
+                            float value = float.Parse(SensorSelector[iParam].txtValue.Text);
                             Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[iParam].Type = Parametertype.Constant;
-                            Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[iParam].dfParameter = float.Parse(SensorSelector[iParam].txtValue.Text);
+                            Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[iParam].dfParameter = value;
                         }
                         else
                         {
@@ -345,6 +346,7 @@ namespace plgPID
                     {
                         MessageBox.Show(string.Format("Invalid Value {0}", iParam));
                         Log.Warning($"Invalid Value {iParam}", ex);
+                        return;
                     }
                 }
 
