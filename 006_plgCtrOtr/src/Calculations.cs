@@ -82,6 +82,10 @@ namespace plgCtrOtr
         private Dictionary<int, DateTime> LastTimeCall { get; set; } = new Dictionary<int, DateTime>();
 
         private Dictionary<int, TimeSpan> TimeDifference { get; set; } = new Dictionary<int, TimeSpan>();
+
+        private Dictionary<int, double> NCO2Last { get; set; } = new Dictionary<int, double>();
+
+        private Dictionary<int, double> NO2Last { get; set; } = new Dictionary<int, double>();
         
         // Global variables needed for the use of the plug-in by BlueVis#2
         private IPluginHost lHost;
@@ -97,8 +101,8 @@ namespace plgCtrOtr
         private double VolumeHead { get; set; }
 
         /// <summary>
-        /// Moles of CO2 in the headspace above ambient at the latest call; copied to NCO2Old at the
-        /// start of the next call.
+        /// Moles of CO2 in the headspace above ambient at the latest call; kept per sensor and read
+        /// back into NCO2Old at the start of that sensor's next call.
         /// </summary>
         private double NCO2 { get; set; }
 
@@ -326,6 +330,7 @@ namespace plgCtrOtr
         private void CalculateCTR()
         {
             NCO2 = (CO2ValueBuffer[iSensor].GetMeanValue() - CO2ambient) * VolumeHead / (100 * VolumeMolar);
+            NCO2Last[iSensor] = NCO2;
             // For k * dt above 1 the factor turns negative, so long gaps between calls distort the
             // result.
             DNCO2 = NCO2 - NCO2Old * (1 - CO2diffusionCoefficient * TimeDifference[iSensor].TotalHours);
@@ -337,6 +342,7 @@ namespace plgCtrOtr
             // Sign is reversed compared with CO2 because oxygen is consumed, so a measured value
             // below ambient gives a positive amount.
             NO2 = (O2ambient - O2ValueBuffer[iSensor].GetMeanValue()) * VolumeHead / (100 * VolumeMolar);
+            NO2Last[iSensor] = NO2;
             DNO2 = NO2 - NO2Old * (1 - O2diffusionCoefficient * TimeDifference[iSensor].TotalHours);
             OTR = DNO2 * 1000 / (VolumeSample * TimeDifference[iSensor].TotalHours);
         }
@@ -360,13 +366,13 @@ namespace plgCtrOtr
             VolumeMolar = v.gSoftsensor[iSensor].Parameter[(int) ParameterNames.VolMol].dfParameter;
 
             // Must precede CalculateCTR so the previous amount is kept before it is overwritten.
-            NCO2Old = NCO2;
+            NCO2Old = NCO2Last.ContainsKey(iSensor) ? NCO2Last[iSensor] : 0;
             CO2measured = v.gSoftsensor[iSensor].Parameter[(int) ParameterNames.CO2measured].dfParameter;
             CO2ValueBuffer[iSensor].Add(CO2measured);
             CO2ambient = v.gSoftsensor[iSensor].Parameter[(int) ParameterNames.CO2ambient].dfParameter;
             CO2diffusionCoefficient = v.gSoftsensor[iSensor].Parameter[(int) ParameterNames.CO2diffusionCoefficient].dfParameter;
 
-            NO2Old = NO2;
+            NO2Old = NO2Last.ContainsKey(iSensor) ? NO2Last[iSensor] : 0;
             O2measured = v.gSoftsensor[iSensor].Parameter[(int) ParameterNames.O2measured].dfParameter;
             O2ValueBuffer[iSensor].Add(O2measured);
             O2ambient = v.gSoftsensor[iSensor].Parameter[(int) ParameterNames.O2ambient].dfParameter;

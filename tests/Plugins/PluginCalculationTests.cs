@@ -127,6 +127,25 @@ namespace Tests.Plugins
         }
 
         [Fact]
+        public void TwoCtrOtrSensorsKeepTheirOwnPreviousAmounts()
+        {
+            var gv = new Globalvars();
+            var plugin = ServiceTick.Load("plgCtrOtr.dll", gv);
+            // the flask above, and a second one with twice its CO2 and O2 differences
+            ServiceTick.Configure(gv, 0, "", 2.04f, 19.97f, 0.04f, 20.97f, 1, 0.1f, 22.4f, 1.1328f, 1.3404f);
+            ServiceTick.Configure(gv, 1, "", 4.04f, 18.97f, 0.04f, 20.97f, 1, 0.1f, 22.4f, 1.1328f, 1.3404f);
+            for (int call = 0; call < 31; call++)
+            {
+                ServiceTick.Run(plugin, gv, 0);   // one tick runs the soft sensors one after the other
+                ServiceTick.Run(plugin, gv, 1);
+            }
+            Assert.Equal(2 * 0.9 / 2240 * 1.1328 * 1000 / 0.1, gv.gSoftsensor[0].Values[0].dfValue, 2);
+            Assert.Equal(1 * 0.9 / 2240 * 1.3404 * 1000 / 0.1, gv.gSoftsensor[0].Values[1].dfValue, 2);
+            Assert.Equal(4 * 0.9 / 2240 * 1.1328 * 1000 / 0.1, gv.gSoftsensor[1].Values[0].dfValue, 2);
+            Assert.Equal(2 * 0.9 / 2240 * 1.3404 * 1000 / 0.1, gv.gSoftsensor[1].Values[1].dfValue, 2);
+        }
+
+        [Fact]
         public void CerOurRqFromInletAndOutletGas()
         {
             var gv = new Globalvars();
