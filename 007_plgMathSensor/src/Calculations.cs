@@ -108,7 +108,7 @@ namespace plgMathSensor
 
 
 		/// <inheritdoc cref="Softsensor.gbInit"/>
-		bool PluginInterface.IPlugin.gbInit { get => gbInitIntern; set => value = gbInitIntern; }
+		bool PluginInterface.IPlugin.gbInit { get => gbInitIntern; set => gbInitIntern = value; }
 
 		void PluginInterface.IPlugin.GetSensorinfo(ref Softsensor Sensor)
 		{
