@@ -178,6 +178,13 @@ namespace plgMathSensor
                 Calculations.iSensor = Softsensor.GetFreeSensor(Calculations.v.gSoftsensor, Calculations.v.NO_OF_SOFTSENSOREN);
             }
 
+            if (Calculations.iSensor < 0 || Calculations.iSensor >= Calculations.v.NO_OF_SOFTSENSOREN)
+            {
+                Calculations.iSensor = old_iSensor;
+                copiedSensor.Dispose();
+                return;
+            }
+
             // save sensor data to temp and write test data to gv.sensor
             Softsensor.Clone(Calculations.v.gSoftsensor[Calculations.iSensor], ref copiedSensor);
 
@@ -478,6 +485,8 @@ namespace plgMathSensor
 
                 // The lists are rebuilt on every refresh so sensors added or removed since the
                 // last one appear. Only visible selectors are refilled.
+                string sensorText = comboSensor.Text;
+                string valueText = comboValue.Text;
                 comboSensor.Items.Clear();
                 comboValue.Items.Clear();
 
@@ -491,6 +500,8 @@ namespace plgMathSensor
                         comboSensor.Items.Add(stSensor);
                     }
                 }
+                comboSensor.Text = sensorText;
+                comboValue.Text = valueText;
             }
 
             if (Calculations.iSensor >= 0)
@@ -501,10 +512,12 @@ namespace plgMathSensor
                     {
                         char stSep = '.';
                         // Stored names have the form "sensor.value". The part before the first dot
-                        // goes to the sensor combo and the part after it to the value combo.
+                        // goes to the sensor combo and the part after it to the value combo. A row
+                        // that already shows a sensor keeps the user's choice.
                         string sensorNameFromObject = Calculations.v.gSoftsensor[Calculations.iSensor].Parameter[i].stSensor;
                         if (string.IsNullOrWhiteSpace(sensorNameFromObject) == false
-                            && sensorNameFromObject.Contains(stSep))
+                            && sensorNameFromObject.Contains(stSep)
+                            && SensorSelector[i].cmbSensor.Text == "")
                         {
                             string[] stSensor = sensorNameFromObject.Split(stSep);
                             SensorSelector[i].cmbSensor.Text = stSensor[0];
