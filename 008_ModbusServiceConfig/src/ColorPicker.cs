@@ -164,7 +164,7 @@ namespace ModbusServiceConfig
         }
 
         /// <summary>
-        /// Rows 0 to 2 are added to the panel, but only rows 0 and 2 get a caption and text here.
+        /// Rows 0 to 2 are added to the panel, and each gets a caption and text here.
         /// Save reads all three rows back, with row 1 going to the real-setpoint colour.
         /// </summary>
         private void LoadStirrer(ColorConverter tempColor)
@@ -184,6 +184,10 @@ namespace ModbusServiceConfig
                     ColorSelector[0].lblColor.Text = "Graph Color Setpoint:";
                     ColorSelector[0].txtColor.Text = gv.gStirrer[giSensor].stColSetpoint;
                     ColorSelector[0].PanColor.BackColor = (Color)tempColor.ConvertFromString(gv.gStirrer[giSensor].stColSetpoint);
+
+                    ColorSelector[1].lblColor.Text = "Graph Color Setpoint Real:";
+                    ColorSelector[1].txtColor.Text = gv.gStirrer[giSensor].stColSetpointReal;
+                    ColorSelector[1].PanColor.BackColor = (Color)tempColor.ConvertFromString(gv.gStirrer[giSensor].stColSetpointReal);
 
 
                     ColorSelector[2].lblColor.Text = "Graph Color Stirrate";
@@ -642,7 +646,7 @@ namespace ModbusServiceConfig
                 // "Txt7" becomes "7", which selects row 7.
                 int iIndex = int.Parse(t.Name.Remove(0, 3));
                 // Text that fails to parse only skips the swatch update. The text itself stays,
-                // and Save stores it unchanged.
+                // and Save refuses it until it is corrected.
                 ColorSelector[iIndex].PanColor.BackColor = (Color)tempColor.ConvertFromString(t.Text);
             }
             catch (Exception ex)
@@ -685,14 +689,23 @@ namespace ModbusServiceConfig
         }
 
         /// <summary>
-        /// Copies each row's text as typed into gv without checking it. Row order must match the
+        /// Copies each row's text into gv once every row parses as a colour. Row order must match the
         /// matching Load method, and the form closes only if every write succeeds.
         /// </summary>
         private void ButtonSaveClick(object sender, EventArgs e)
         {
             try
             {
-                // A type with no case here, such as e_Kryo or e_CounterBox, writes nothing and
+                for (int i = 0; i < 32; i++)
+                {
+                    if (!IsValidColor(ColorSelector[i].txtColor.Text))
+                    {
+                        MessageBox.Show("Invalid color value: " + ColorSelector[i].txtColor.Text);
+                        ColorSelector[i].txtColor.Focus();
+                        return;
+                    }
+                }
+                // A type with no case here writes nothing and
                 // only closes.
                 switch (gSensortype)
                 {
@@ -790,6 +803,23 @@ namespace ModbusServiceConfig
                             gv.gStirrer[giSensor].stColStirrate = ColorSelector[2].txtColor.Text;
                         }
                         break;
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Kryo:
+                        if (giSensor >= 0)
+                        {
+                            gv.gKryo[giSensor].stColValue = ColorSelector[0].txtColor.Text;
+                            gv.gKryo[giSensor].stColSetpoint = ColorSelector[1].txtColor.Text;
+                        }
+                        break;
+                    case VeldaDor.Sensorfunctions.SensortypeHw.Counter:
+                        if (giSensor >= 0)
+                        {
+                            for (int i = 0; i < 12; i++)
+                            {
+                                gv.gCounterbox[giSensor].Counters[i].stColValue = ColorSelector[i * 2].txtColor.Text;
+                                gv.gCounterbox[giSensor].Counters[i].stColCounter = ColorSelector[i * 2 + 1].txtColor.Text;
+                            }
+                        }
+                        break;
                 }
                 // Reached only after a successful write. If an exception is rethrown below, the
                 // dialog stays open.
@@ -799,6 +829,19 @@ namespace ModbusServiceConfig
             {
                 Log.Warning("Unexpected Exception", ex);
                 throw;
+            }
+        }
+
+        private static bool IsValidColor(string text)
+        {
+            try
+            {
+                new ColorConverter().ConvertFromString(text);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 

@@ -114,6 +114,23 @@ namespace Tests.ConfigTool
             Assert.Single(held.gSierra, s => s.Name == "cfgSierra");
         }
 
+        [Fact]
+        public void TheColourDialogSavesWhatItShows()
+        {
+            var gv = new Globalvars();
+            gv.gKryo[0].stName = "cfgKryo";
+            gv.gStirrer[0].stName = "cfgStirrer";
+            foreach (var type in new[] { Sensorfunctions.SensortypeHw.Kryo, Sensorfunctions.SensortypeHw.Stirrer })
+                using (var form = new ModbusServiceConfig.ColorPicker(gv, type, 0))
+                {
+                    form.Show();
+                    form.Controls.Find("Txt0", true)[0].Text = "0x00FF00";
+                    ((Button)form.Controls.Find("buttonSave", true)[0]).PerformClick();
+                }
+            Assert.Equal("0x00FF00", gv.gKryo[0].stColValue);
+            Assert.Equal(("0x00FF00", "0xffff00"), (gv.gStirrer[0].stColSetpoint, gv.gStirrer[0].stColSetpointReal));
+        }
+
         [Theory]
         [InlineData("", "100", "5020", "please enter a valid name")]
         [InlineData("two words", "100", "5020", "no whitespaces allowed in name")]
