@@ -174,23 +174,26 @@ namespace ModbusServiceConfig.CustomModbusSensor
         {
             // Must run before the clone: a new sensor has index -1 until a free slot is assigned.
             UpdateSensorNumber();
-            // If no free slot is found, SensorIndex stays negative and this array access throws
+            // If no free slot is found, SensorIndex stays negative and the save stops here
             // before anything is written to the pipe.
+            if (SensorIndex < 0)
+                return;
             CustomModbus.Clone(customModbus, ref LocalVariables.gCustomModbus[SensorIndex]);
 
             try
             {
                 using var pipe = new NewPipe(ref usedPipe, LocalVariables.TIMEOUT);
-                pipe.WriteCustomModbus(SensorIndex, ref LocalVariables);
+                if (!pipe.WriteCustomModbus(SensorIndex, ref LocalVariables))
+                    throw new InvalidOperationException("Write failed.");
             }
             catch (Exception ex)
             {
                 UpdateStatus("Error at Saving Configuration", StatusLevel.Error);
                 Log.Warning("Error at Saving Configuration", ex);
+                return;
             }
 
-            // Runs even when the pipe write above failed, so a success message can follow an error
-            // message.
+            // Runs only when the pipe write above succeeded.
             UpdatePipe();
         }
 
