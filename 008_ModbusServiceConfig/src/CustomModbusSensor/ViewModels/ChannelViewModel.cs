@@ -251,6 +251,7 @@ namespace ModbusServiceConfig.CustomModbusSensor.ViewModels
                     case nameof( OutValue ):
                     case nameof( ChannelStatus ):
                     case nameof( WriteValueAvailable ):
+                    case nameof( HasChanges ):
                     // This name is never raised as a property. It only keeps the handler's own
                     // name out of the default branch.
                     case nameof( ChannelViewModel_PropertyChanged ):
