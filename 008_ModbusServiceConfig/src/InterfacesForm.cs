@@ -203,7 +203,7 @@ namespace ModbusServiceConfig
             string[] stSerialPorts = SerialPort.GetPortNames();
             foreach (string stSerialPort in stSerialPorts)
             {
-                if (this.listViewInterfaces.FindItemWithText(stSerialPort) == null)
+                if (this.listViewInterfaces.Items.Count == 0 || this.listViewInterfaces.FindItemWithText(stSerialPort, false, 0, false) == null)
                 {
                     // Port names not of the form "COMn" make int.Parse throw here.
                     this.serialPortDictionary.Add(int.Parse(stSerialPort.Replace("COM", string.Empty)), stSerialPort.Trim());
@@ -643,6 +643,7 @@ namespace ModbusServiceConfig
         /// </summary>
         private void ButtonNewClick(object sender, EventArgs e)
         {
+            this.gbEdit = false;
             this.Initialize();
             // Moves the focus to the next control in tab order; the same call in the combo
             // handlers lets keyboard entry step through the fields.
