@@ -132,7 +132,7 @@ public class TraceConfig : Form {
                 PolyElements[i].cmbOuttype.Items.Add("Fixvalue");
                 if (giPointer >= 0 && giPointer < config.localvars.NO_OF_TRACE)
                 {
-                    PolyElements[i].cmbOuttype.Text = config.localvars.gTrace[giPointer].MultiFeed[i].Outsourcetype.ToString();
+                    PolyElements[i].cmbOuttype.Text = config.localvars.gTrace[giPointer].MultiFeed[i].Outsourcetype == Tracefeed.Outtype.Sensor ? "Sensor" : "Fixvalue";
                 }
                 else
                 {
@@ -365,7 +365,10 @@ public class TraceConfig : Form {
                     trace.stSource = stTemp;
                     trace.stFermenter = PolyElements[i].cmbFermenter.Text;
                     trace.bFeedEnable = PolyElements[i].chkEnable.Checked;
-                    trace.flOutvalue = float.Parse(PolyElements[i].txtValue.Text);
+                    if (float.TryParse(PolyElements[i].txtValue.Text, out float flValue))
+                    {
+                        trace.flOutvalue = flValue;
+                    }
                     if (PolyElements[i].cmbOuttype.Text == "Sensor")
                     {
                         trace.Outsourcetype = Tracefeed.Outtype.Sensor;

@@ -131,6 +131,20 @@ namespace Tests.ConfigTool
             Assert.Equal(("0x00FF00", "0xffff00"), (gv.gStirrer[0].stColSetpoint, gv.gStirrer[0].stColSetpointReal));
         }
 
+        [Fact]
+        public void ATraceFeedLeftDisabledWithoutAValueStillSaves()
+        {
+            var gv = new Globalvars();
+            using (var form = new ConfigForm(ref gv, false, ""))
+            using (var trace = new ModbusServiceConfig.TraceConfig(form, Trace.Type.Sensor))
+            {
+                trace.Show();
+                trace.Controls.Find("Out_1", true)[0].Text = "";
+                ((Button)trace.Controls.Find("buttonSave", true)[0]).PerformClick();
+                Assert.True(trace.IsDisposed);
+            }
+        }
+
         [Theory]
         [InlineData("", "100", "5020", "please enter a valid name")]
         [InlineData("two words", "100", "5020", "no whitespaces allowed in name")]
