@@ -2382,10 +2382,9 @@ namespace ModbusServiceConfig
                 return;
             }
 
-            // The number is read again from the combo box instead of using comLine. If a new line
-            // was just created, comLine holds the new number and the combo box still shows the
-            // create entry.
-            sierra.ComLineNumber = GetRS232ComLineNumber();
+            // comLine is used rather than the combo box value. If a new line was just created,
+            // comLine holds the new number and the combo box still shows the create entry.
+            sierra.ComLineNumber = comLine;
             sierra.Name = textBoxName.Text;
             sierra.Fermenter = comboBoxFermenter.Text;
 
