@@ -52,7 +52,7 @@ namespace plgBiogas
 			{
 				Enqueue(Last);
 			}
-			if (Count > 1)
+			else if (Count > 1)
 			{
 				Enqueue(Last + CalcSlope());
 			}
