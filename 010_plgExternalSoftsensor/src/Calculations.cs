@@ -212,11 +212,12 @@ namespace plgExternalSoftsensor
 
             using (Process process = Process.Start(oInfo))
             {
+                process.BeginErrorReadLine();
                 process.StandardInput.WriteLine(input);
                 // Closing stdin signals end of input so a script that reads to EOF can finish.
                 process.StandardInput.Close();
                 // Stdout is read to the end before waiting for exit, so a large output cannot fill
-                // the pipe and stall both sides. Stderr is redirected but never read.
+                // the pipe and stall both sides. Stderr is drained asynchronously and discarded.
                 returnValue = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 process.Close();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using BlueVis.SequencerPlugin;
 using FenlaDor.SequencerPlugin;
 using Newtonsoft.Json;
@@ -243,6 +244,32 @@ namespace Tests.Plugins
                 Assert.Equal(5, sensor.Values[0].dfValue);
                 Assert.Equal(6, sensor.Values[1].dfValue);
                 Assert.True(float.IsNaN(sensor.Values[2].dfValue));   // the script did not answer C
+            }
+            finally
+            {
+                File.Delete(script);
+                File.Delete(Path.Combine(dir, name));
+            }
+        }
+
+        [Fact]
+        public void ScriptWritingMuchToStandardErrorStillAnswers()
+        {
+            var gv = new Globalvars();
+            var plugin = ServiceTick.Load("plgExternalSoftsensor.dll", gv);
+            var script = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pl");
+            // more than a pipe holds (64 KiB) on standard error before the answer
+            File.WriteAllText(script, "use JSON::PP; my $in = decode_json(<STDIN>); print STDERR 'x' x 200000; print encode_json({A => $in->{A}});\n");
+            var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EvteRex", "ExternalSoftsensor");
+            var name = Guid.NewGuid().ToString("N") + ".json";
+            File.WriteAllText(Path.Combine(dir, name), JsonConvert.SerializeObject(new { InterpreterPath = "/usr/bin/perl", ScriptPath = script }));
+            try
+            {
+                var sensor = ServiceTick.Configure(gv, 0, name, 2);
+                sensor.iValues = 1;
+                var tick = Task.Run(() => ServiceTick.Run(plugin, gv, 0));
+                Assert.True(tick.Wait(TimeSpan.FromSeconds(30)));   // else the tick waits for the script for good
+                Assert.Equal(2, sensor.Values[0].dfValue);
             }
             finally
             {
