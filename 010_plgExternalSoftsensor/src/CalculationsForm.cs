@@ -190,6 +190,7 @@ namespace plgExternalSoftsensor
             // Index of the last visible row, e.g. a count of 3 shows rows 0 to 2 and hides 3 to
             // 31.
             int NumberOfSelectors = ((int)numSensor.Value) - 1;
+            bool[] filled = new bool[32];
 
             for (int i = 31; i > NumberOfSelectors; i--)
             {
@@ -206,9 +207,15 @@ namespace plgExternalSoftsensor
                 ComboBox tmp = SensorSelector[i].cmbSensor;
                 ComboBox tmpVal = SensorSelector[i].cmbValue;
 
+                if (tmp.Items.Count > 0)
+                {
+                    continue;
+                }
+                filled[i] = true;
+
                 tmp.Items.Clear();
                 tmpVal.Items.Clear();
-                // The sensor list is refilled for each visible row whenever the count changes.
+                // The sensor list is filled for each visible row that has no items yet.
                 string[] sensors = new VeldaDor.Sensorfunctions(ref gv).ListSensors("", null);
 
                 if (sensors.Length == 0)
@@ -230,6 +237,10 @@ namespace plgExternalSoftsensor
                 // dot is split at its first dot.
                 for (var i = 0; i < 32; i++)
                 {
+                    if (!filled[i])
+                    {
+                        continue;
+                    }
                     try
                     {
                         var seperator = '.';
