@@ -226,6 +226,10 @@ namespace OpcClientWrapper
                 {
                     Log.Information("Unexpected exception ", exception);
                 }
+                catch (System.Runtime.InteropServices.COMException exception)
+                {
+                    Log.Information("Unexpected exception ", exception);
+                }
 
                 // Closed after each request, so clients must reconnect for every read.
                 lastPipe = serverPipe;
