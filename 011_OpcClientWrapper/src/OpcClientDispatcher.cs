@@ -18,6 +18,8 @@ namespace OpcClientWrapper
         /// </summary>
         private readonly Dictionary<PipeServerParameter, Thread> opcClientThreadDictionary = new Dictionary<PipeServerParameter, Thread>();
 
+        private readonly string instanceId = System.Guid.NewGuid().ToString("N");
+
         private static EvteRexLogger.ILog<OpcClientDispatcher> Log { get; } = EvteRexLogger.LogProvider.GetLogger().GetService<EvteRexLogger.ILog<OpcClientDispatcher>>();
 
         public OpcClientDispatcher
@@ -57,9 +59,9 @@ namespace OpcClientWrapper
         /// <returns></returns>
         public OpcValue ReadOpcTag(string opcTag, string server, string machine = "")
         {
-            // Pipe name is "server.machine", e.g. "Srv" with no machine gives "Srv.", so two
-            // dispatchers reading the same server share one pipe name.
-            PipeServerParameter pipeServerParameter = new PipeServerParameter(new OpcServerPath(server, machine), server + "." + machine);
+            // Pipe name is "server.machine.instance", so two dispatchers reading the same server
+            // each get their own pipe name.
+            PipeServerParameter pipeServerParameter = new PipeServerParameter(new OpcServerPath(server, machine), server + "." + machine + "." + instanceId);
 
             if (!opcClientThreadDictionary.ContainsKey(pipeServerParameter))
             {
