@@ -78,19 +78,19 @@ namespace plgCerOurRq
                 if (Calculations.iSensor < 0)
                 {
                     SensorSelector[0].txtValue.Text = "1";
-                    SensorSelector[0].chkSensor.Checked = false;
+                    SensorSelector[0].chkSensor.Checked = true;
                     SensorSelector[1].txtValue.Text = "1";
-                    SensorSelector[1].chkSensor.Checked = false;
+                    SensorSelector[1].chkSensor.Checked = true;
                     // float.ToString uses the current culture, so the text may show a comma, which
                     // float.Parse in ButtonOkClick reads with the same culture.
                     SensorSelector[2].txtValue.Text = (0.04f).ToString();
-                    SensorSelector[2].chkSensor.Checked = false;
+                    SensorSelector[2].chkSensor.Checked = true;
                     SensorSelector[3].txtValue.Text = (20.97f).ToString();
-                    SensorSelector[3].chkSensor.Checked = false;
+                    SensorSelector[3].chkSensor.Checked = true;
                     SensorSelector[4].txtValue.Text = "1";
-                    SensorSelector[4].chkSensor.Checked = false;
+                    SensorSelector[4].chkSensor.Checked = true;
                     SensorSelector[5].txtValue.Text = "1";
-                    SensorSelector[5].chkSensor.Checked = false;
+                    SensorSelector[5].chkSensor.Checked = true;
                 }
 
                 #endregion
