@@ -71,8 +71,8 @@ namespace ModbusService
         #region BAC Thread Stuff
         public void BAC_Thread()
         {
-            // The bound is NO_OF_BACCOM - 1, so the last entry of gBACCom is never polled.
-            for (int i = 0; i < (BlueService.globalVariables.NO_OF_BACCOM - 1); i++)
+            // The bound is NO_OF_BACCOM, so every entry of gBACCom is considered for polling.
+            for (int i = 0; i < BlueService.globalVariables.NO_OF_BACCOM; i++)
             {
                 BACCom bacCom = BlueService.globalVariables.gBACCom[i];
                 if (bacCom.iErrorcounter < MAXERROR && bacCom.stComPort == gstPort)

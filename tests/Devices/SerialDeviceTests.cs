@@ -68,6 +68,21 @@ namespace Tests.Devices
         }
 
         [Fact]
+        public void TheServicePollsTheLastBacComOfItsLine()
+        {
+            using (var dev = StandIn.Serial("baccom", "id = 12\npressure = 1012.5\n"))
+            {
+                ModbusService.BlueService.globalVariables = new Globalvars();
+                var gv = ModbusService.BlueService.globalVariables;
+                gv.gComInterface[0].Config.stComPortName = dev.Port; gv.gComInterface[0].Config.iBaudrate = 9600;
+                var last = gv.gBACCom[gv.NO_OF_BACCOM - 1];
+                last.stComPort = dev.Port; last.bScanall = false;
+                new ModbusService.BACComFunctions(dev.Port).BAC_Thread();
+                Assert.Equal(1012.5f, last.dfPressure);
+            }
+        }
+
+        [Fact]
         public void SierraReadsFlowSetpointAndFullScaleAndWritesASetpoint()
         {
             using (var dev = StandIn.Serial("sierra", "Flow = 12.50\nSetr = 10.00\nFscl = 50.00\n"))
