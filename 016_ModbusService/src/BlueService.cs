@@ -143,10 +143,9 @@ namespace ModbusService
                 
                 if (globalVariables.gComInterface[i].t1 != null)
                 {
-                    // ThreadState is compared for equality, so only a thread in exactly Running is
-                    // aborted and has its connector closed. A thread that is sleeping or blocked
-                    // (WaitSleepJoin) is skipped here.
-                    if (globalVariables.gComInterface[i].t1.ThreadState == ThreadState.Running)
+                    // Every live thread, whether running, sleeping or blocked (WaitSleepJoin), is
+                    // aborted and has its connector closed.
+                    if (globalVariables.gComInterface[i].t1.IsAlive)
                     {
                         // Abort raises ThreadAbortException in the thread. The connector is closed
                         // afterwards, and a failing Close is logged without stopping the loop.
@@ -340,13 +339,12 @@ namespace ModbusService
             Task.Delay(200).Wait();
 
             // Up to 12 rounds run, because the condition passes for i = 0..10. Each round ends
-            // with a 200 ms wait, so after the first delay this waits at most about 2.4 s. Only
-            // threads in exactly Running are aborted, and each round drops those that reached
-            // Stopped.
+            // with a 200 ms wait, so after the first delay this waits at most about 2.4 s. Every
+            // live thread is aborted, and each round drops those that reached Stopped.
             do
             {
                 this.Threads
-                    .Where(t => t.ThreadState == ThreadState.Running)
+                    .Where(t => t.IsAlive)
                     .ToList()
                     .ForEach(t =>
                     {
