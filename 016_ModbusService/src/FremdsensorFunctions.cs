@@ -109,8 +109,15 @@ namespace ModbusService
                         {
                             if (BlueService.globalVariables.gFremdsensor[iSensor].Sensortyp == VeldaDor.Fremdsensor.ForeignType.ModbusTCP)
                             {
-                                modbusTcpThread.iSensor = iSensor;
-                                modbusTcpThread.ForeignModbusTCPThread();
+                                try
+                                {
+                                    modbusTcpThread.iSensor = iSensor;
+                                    modbusTcpThread.ForeignModbusTCPThread();
+                                }
+                                catch (Exception e)
+                                {
+                                    Log.Warning("Exception", e);
+                                }
                             }
                         }
                     }
