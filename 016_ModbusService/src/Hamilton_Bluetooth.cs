@@ -31,12 +31,17 @@ namespace ModbusService
                         // three or fewer characters, or one not ending in digits, throws and is
                         // logged below.
                         _BTCommunication.OpenComPort(Int32.Parse(gstPort.Remove(0, 3)),1200,1200);     // BT2 -> 2;
-                        List<ArcComLibDotNet.SensorProperties> sensors = new List<ArcComLibDotNet.SensorProperties>();
-                        _BTCommunication.GetSensorList(sensors);
-                        VeldaDor.HamiltonModbusBluetooth.ReadHamilton(ref BlueService.globalVariables.gHamilton[i], _BTCommunication);
-                        // This line is skipped when a read throws, so the port is left open after
-                        // an exception.
-                        _BTCommunication.CloseComPort();
+                        try
+                        {
+                            List<ArcComLibDotNet.SensorProperties> sensors = new List<ArcComLibDotNet.SensorProperties>();
+                            _BTCommunication.GetSensorList(sensors);
+                            VeldaDor.HamiltonModbusBluetooth.ReadHamilton(ref BlueService.globalVariables.gHamilton[i], _BTCommunication);
+                        }
+                        finally
+                        {
+                            // The port is closed even when a read throws.
+                            _BTCommunication.CloseComPort();
+                        }
                     }
                     catch(Exception e)
                     {
