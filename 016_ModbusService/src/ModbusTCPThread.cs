@@ -48,8 +48,8 @@ namespace ModbusService
                     if (oSensor.Sensorstate == VeldaDor.Fremdsensor.State.OK)
                     {
                         // A new connector is created only when none exists. ModbusTCP disposes it
-                        // at the end of every call but never sets the field to null, so later
-                        // passes reuse the disposed instance.
+                        // at the end of every call and clears the field, so the next pass
+                        // creates a new one.
                         if (Connector == null)
                         {
                             try
@@ -69,7 +69,7 @@ namespace ModbusService
                         {
                             ModbusTCP(iSensor);
                             if (oSensor.ModbusTCPState != TcpResultNoError)
-                                Connector.Dispose();
+                                Connector?.Dispose();
                         }
                     }
                     else
@@ -144,14 +144,14 @@ namespace ModbusService
                     {
                         try
                         {
-                            Connector.Close();
+                            Connector?.Close();
                         }
                         catch (Exception e)
                         {
                             Log.Error($"ModbusTCPThread.ForeignModbusTCPThread() triggered an Exception!", e);
                         }
 
-                        Connector.Dispose();
+                        Connector?.Dispose();
                         // After a failed restart poll the state is set back to Operational, so the
                         // next pass uses the normal poll path and its retries.
                         oSensor.Sensorstate = VeldaDor.Fremdsensor.State.OK;
@@ -186,7 +186,7 @@ namespace ModbusService
                         VeldaDor.Fremdsensor.DatatypeToModbusregisters(oSensor.Datentyp);
                     // Holding registers are read before a write, so only the sensor's own part of
                     // the buffer is changed and the rest is written back unchanged. If that read
-                    // fails, the write still goes ahead with whatever the buffer holds.
+                    // fails, no write is made in that attempt.
                     if (oSensor.bWriteable && !oSensor.bInputregister &&
                         oSensor.OutputType != VeldaDor.Fremdsensor.Outtype.Current)
                     {
@@ -201,18 +201,21 @@ namespace ModbusService
                             Log.Error($"ModbusTCPThread.ModbusTCP() triggered an Exception!", e);
                         }
 
-                        VeldaDor.ReadSensor.FremdsensorDataToRegister(ref aiRegister, oSensor,
-                            ref BlueService.globalVariables, false);
-                        try
+                        if (result == TcpResultNoError)
                         {
-                            System.Threading.Thread.Sleep(iSleep);
-                            result = Connector.WriteMultipleRegisters(oSensor.iModbusAddress, oSensor.iModbusRegister,
-                                iLength, aiRegister);
-                        }
-                        catch (Exception e)
-                        {
-                            Log.Information(result + " / " + oSensor.iModbusAddress + " / " + oSensor.iModbusRegister +
-                                            " / " + oSensor.stMachine + " / " + e);
+                            VeldaDor.ReadSensor.FremdsensorDataToRegister(ref aiRegister, oSensor,
+                                ref BlueService.globalVariables, false);
+                            try
+                            {
+                                System.Threading.Thread.Sleep(iSleep);
+                                result = Connector.WriteMultipleRegisters(oSensor.iModbusAddress, oSensor.iModbusRegister,
+                                    iLength, aiRegister);
+                            }
+                            catch (Exception e)
+                            {
+                                Log.Information(result + " / " + oSensor.iModbusAddress + " / " + oSensor.iModbusRegister +
+                                                " / " + oSensor.stMachine + " / " + e);
+                            }
                         }
                     }
 
@@ -324,6 +327,7 @@ namespace ModbusService
                 Log.Error("ModbusTCPThread.ModbusTCP() triggered an Exception!", e);
             }
             Connector.Dispose();
+            Connector = null;
         }
     }
 }
