@@ -940,7 +940,7 @@ namespace ModbusService
                         else
                         {
                             sensorIndex = Counterbox.SearchCounter(BlueService.globalVariables.gCounterbox,
-                                BlueService.globalVariables.NO_OF_BACCOM, stCommand[1]);
+                                BlueService.globalVariables.NO_OF_COUNTERS, stCommand[1]);
 
                             if ((sensorIndex >= 0) && (sensorIndex < BlueService.globalVariables.NO_OF_COUNTERS))
                             {
@@ -1069,17 +1069,18 @@ namespace ModbusService
         private static void StopSoftSensor(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            string result = NamedPipeStreamResult.OK.ToString();
+            string result = NamedPipeStreamResult.Error.ToString();
 
             try
             {
                 var i = Softsensor.SearchSensor(BlueService.globalVariables.gSoftsensor, BlueService.globalVariables.NO_OF_SOFTSENSOREN, stCommand[1]);
-                if ((i >= 0) || (i < BlueService.globalVariables.NO_OF_SOFTSENSOREN))
+                if ((i >= 0) && (i < BlueService.globalVariables.NO_OF_SOFTSENSOREN))
                 {
                     BlueService.globalVariables.gSoftsensor[i].bState = false;
                     BlueService.globalVariables.gSoftsensor[i].bRunning = false;
                     BlueService.globalVariables.gSoftsensor[i].Time =
                         DateTime.Now;
+                    result = "OK";
                 }
             }
             catch (Exception e)
@@ -1270,6 +1271,10 @@ namespace ModbusService
 
             switch (sensortype)
             {
+                default:
+                    ss.WriteString(NamedPipeStreamResult.Error.ToString());
+                    break;
+
                 case Sensorfunctions.SensortypeHw.BlueInOne:
 
 #region try block
@@ -1364,6 +1369,10 @@ namespace ModbusService
 
             switch (sensortype)
             {
+                default:
+                    ss.WriteString(NamedPipeStreamResult.Error.ToString());
+                    break;
+
                 case Sensorfunctions.SensortypeHw.BlueInOne:
 #region try block
 
@@ -1995,7 +2004,7 @@ namespace ModbusService
             var i = Convert.ToInt16(stCommand[1]);
             result = stCommand.Length.ToString();
 
-            if ((i >= 0) && (i < BlueService.globalVariables.NO_OF_BLUEINONE) && (stCommand.Length >= 4))
+            if ((i >= 0) && (i < BlueService.globalVariables.NO_OF_BLUEVARY) && (stCommand.Length >= 4))
             {
                 var subcommand = stCommand[2].ToUpper();
                 switch (subcommand)
@@ -3137,6 +3146,8 @@ namespace ModbusService
                         var outValue = 0.0f;
                         if (payload.ToUpper() == "NAN") {
                             outValue = float.NaN;
+                            BlueService.globalVariables.gKryo[indexKryo].dfOutValue = outValue;
+                            BlueService.GbSave = true;
                         }
                         else {
                             try {
@@ -3282,7 +3293,7 @@ namespace ModbusService
             i = Convert.ToInt16(stCommand[1]);
             result = stCommand.Length.ToString();
 
-            if ((i >= 0) && (i < BlueService.globalVariables.NO_OF_BLUESINGLE) && (stCommand.Length >= 4))
+            if ((i >= 0) && (i < BlueService.globalVariables.NO_OF_BACCOM) && (stCommand.Length >= 4))
             {
                 switch (stCommand[2].ToUpper())
                 {
@@ -4554,7 +4565,7 @@ namespace ModbusService
         {
             var tmongolden = false;
 
-            var i = Counterbox.SearchCounter(BlueService.globalVariables.gCounterbox, BlueService.globalVariables.NO_OF_BACCOM, stCommand[1]);
+            var i = Counterbox.SearchCounter(BlueService.globalVariables.gCounterbox, BlueService.globalVariables.NO_OF_COUNTERS, stCommand[1]);
 
             if ((i >= 0 && i < BlueService.globalVariables.NO_OF_COUNTERS))
             {
@@ -4580,7 +4591,7 @@ namespace ModbusService
         {
             var tmongolden = false;
 
-            var i = Counterbox.SearchCounter(BlueService.globalVariables.gCounterbox, BlueService.globalVariables.NO_OF_BACCOM, stCommand[1]);
+            var i = Counterbox.SearchCounter(BlueService.globalVariables.gCounterbox, BlueService.globalVariables.NO_OF_COUNTERS, stCommand[1]);
 
             if ((i >= 0 && i < BlueService.globalVariables.NO_OF_COUNTERS))
             {
@@ -4972,6 +4983,11 @@ namespace ModbusService
 
             fremdSensor = gVars.gFremdsensor.FirstOrDefault(fs => fs.stName == outData[0]);
 
+            if (fremdSensor == null) {
+                streamStringServer.WriteString(NamedPipeStreamResult.Error.ToString());
+                return;
+            }
+
             fremdData = new short[10];
             fremdSensor.dfOutValue = float.Parse(outData[1]);
             ReadSensor.FremdsensorDataToRegister(ref fremdData, fremdSensor, ref gVars, false);
@@ -5176,7 +5192,7 @@ namespace ModbusService
                 Log.Warning("PipeHandler.AllDataBlueVary() triggered an Exception!", e);
             }
 
-            if ((i >= 0) && (i < BlueService.globalVariables.NO_OF_BLUEINONE))
+            if ((i >= 0) && (i < BlueService.globalVariables.NO_OF_BLUEVARY))
             {
                 res = DataGenerator.ReadBlueVary(res, i);
             }

@@ -80,7 +80,7 @@ namespace Tests.Service
         {
             var gv = new Globalvars();
             var k = gv.gKryo[1];
-            k.stName = "Kryo1"; k.Porttype = Kryostat.Porttype_t.UART; k.stPort = "/dev/ttyS6"; k.stFermenter = "F1"; k.stColValue = "0x0a0b0c";
+            k.stName = "Kryo1"; k.Porttype = Kryostat.Porttype_t.UART; k.stPort = "/dev/ttyS6"; k.stFermenter = "F1"; k.stColValue = "0x0a0b0c"; k.dfOutValue = float.NaN;
             var st = gv.gStirrer[0];
             st.stName = "Stir0"; st.stComport = "/dev/ttyS7"; st.stFermenter = "F2"; st.stColStirrate = "0x0d0e0f";
             var r = gv.gReglo[2];
@@ -88,6 +88,7 @@ namespace Tests.Service
             r.MultiFeed[1].stFermenter = "F6"; r.MultiFeed[1].Setpoint = 12.5f;
             var read = RoundTrip(gv, c => c.WriteKryo(1, ref gv), c => c.WriteStirrer(0, ref gv), c => c.WriteReglo(2, ref gv), c => c.WriteReglofeed(2, 0, 7.5f));
             Assert.Equal(("Kryo1", "/dev/ttyS6", "F1", "0x0a0b0c"), (read.gKryo[1].stName, read.gKryo[1].stPort, read.gKryo[1].stFermenter, read.gKryo[1].stColValue));
+            Assert.True(float.IsNaN(read.gKryo[1].dfOutValue));
             Assert.Equal(("Stir0", "/dev/ttyS7", "F2", "0x0d0e0f"), (read.gStirrer[0].stName, read.gStirrer[0].stComport, read.gStirrer[0].stFermenter, read.gStirrer[0].stColStirrate));
             var rr = read.gReglo[2];
             Assert.Equal(("Pump2", "/dev/ttyS8", "rpm", "F6", 12.5f, 7.5f), (rr.stName, rr.stPort, rr.stUnit, rr.MultiFeed[1].stFermenter, rr.MultiFeed[1].Setpoint, rr.MultiFeed[0].Setpoint));
