@@ -31,7 +31,7 @@ namespace ModbusService
         {
             ps = new PipeSecurity();
 
-            // Allow Everyone read and write access to the pipe.
+            // Allow local, system, service, interactive and administrator accounts read and write access to the pipe.
             var sid = new SecurityIdentifier(WellKnownSidType.LocalSid, null);
             ps.AddAccessRule(new PipeAccessRule(sid, PipeAccessRights.ReadWrite, AccessControlType.Allow));
             ps.AddAccessRule(new PipeAccessRule(sid, PipeAccessRights.CreateNewInstance, AccessControlType.Allow));
@@ -50,7 +50,7 @@ namespace ModbusService
             sid = new SecurityIdentifier(WellKnownSidType.SelfSid, null);
             ps.AddAccessRule(new PipeAccessRule(sid, PipeAccessRights.ReadWrite, AccessControlType.Allow));
             ps.AddAccessRule(new PipeAccessRule(sid, PipeAccessRights.CreateNewInstance, AccessControlType.Allow));
-            sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+            sid = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
             ps.AddAccessRule(new PipeAccessRule(sid, PipeAccessRights.ReadWrite, AccessControlType.Allow));
             ps.AddAccessRule(new PipeAccessRule(sid, PipeAccessRights.CreateNewInstance, AccessControlType.Allow));
         }
