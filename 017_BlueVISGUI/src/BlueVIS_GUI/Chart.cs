@@ -831,6 +831,8 @@ namespace BlueVIS_GUI
             while (is_insert_running) Thread.Sleep(500);
             is_insert_running = true;
             stop_insert = false;
+            try
+            {
 
             double fromAsDouble = Convert.ToDouble(Utilities.GetTimestamp(from));
             double toAsDouble = Convert.ToDouble(Utilities.GetTimestamp(to));
@@ -918,8 +920,12 @@ namespace BlueVIS_GUI
                 }
             }
 
-            //insert_complete
-            is_insert_running = false;
+            }
+            finally
+            {
+                //insert_complete
+                is_insert_running = false;
+            }
             // Only the run that was not replaced re-enables the button and zooms to the data. A
             // superseded run leaves the UI to the run that follows it.
             if (!stop_insert)
