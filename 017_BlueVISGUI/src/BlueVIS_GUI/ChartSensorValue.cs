@@ -150,8 +150,8 @@ namespace BlueVIS_GUI
 
             foreach (double x in s)
             {
-                // Fractional seconds are truncated, e.g. 1700000000.9 becomes 1700000000, which is
-                // the key used for the lookup below.
+                // Fractional seconds are truncated for the point's date, e.g. 1700000000.9 becomes
+                // 1700000000.
                 int time = (int)x;
                 DateTime date = t.AddSeconds(System.Convert.ToDouble(time));
                 // Once the series holds queueSize points, the oldest appended date is removed
@@ -162,9 +162,8 @@ namespace BlueVIS_GUI
                     this._dataSeries.Remove(toBeRemoved);
                 }
 
-                // The value is looked up with the truncated key, so a key with a fraction that has
-                // no matching whole-second entry throws KeyNotFoundException.
-                this._dataSeries.Append(date, dict[(double)time]);
+                // The value is looked up with the original key.
+                this._dataSeries.Append(date, dict[x]);
                 _queue.Enqueue(date);
 
                 if (time > _lastTime)
