@@ -381,7 +381,8 @@ namespace BlueVIS_GUI
         {
             MenuItem menu = (MenuItem)sender;
             var grid = (DataGrid)((ContextMenu)menu.Parent).PlacementTarget;
-            // Uses the first selected cell; with no selection the indexer throws.
+            // Uses the first selected cell; with no selection nothing happens.
+            if (grid.SelectedCells.Count == 0) return;
             var cell = grid.SelectedCells[0];
             var selectedObj = (GroupConfigSensor)cell.Item;
 
@@ -400,6 +401,7 @@ namespace BlueVIS_GUI
         {
             MenuItem menu = (MenuItem)sender;
             var grid = (DataGrid)((ContextMenu)menu.Parent).PlacementTarget;
+            if (grid.SelectedCells.Count == 0) return;
             var cell = grid.SelectedCells[0];
             var selectedObj = (GroupConfigSensor)cell.Item;
 
