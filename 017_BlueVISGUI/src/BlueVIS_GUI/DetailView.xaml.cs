@@ -526,6 +526,8 @@ namespace BlueVIS_GUI
             System.Windows.Controls.DataGrid dg = (System.Windows.Controls.DataGrid)((System.Windows.Controls.ContextMenu)((System.Windows.Controls.MenuItem)sender).Parent).PlacementTarget;
             // The sensor must match a writeable external sensor by name. If none matches, no
             // dialog opens.
+            if (dg.SelectedCells.Count == 0)
+                return;
             BlueVIS_Middleware.Sensor sen = (BlueVIS_Middleware.Sensor)dg.SelectedCells[0].Item;
             var testglobal = new Globalvars();
             Globalvars.Clone(BlueVIS_Middleware.ControllerMain.GetInstance().GlobalVars, ref testglobal);
