@@ -125,9 +125,9 @@ namespace BlueVIS_GUI
 
     private void ButtonHelp_Click(object sender, System.Windows.RoutedEventArgs e)
     {
-      // The path is built from the working directory, not the executable's folder. Process.Start
+      // The path is built from the executable's folder, not the working directory. Process.Start
       // opens the PDF through the shell and throws Win32Exception if the file is missing.
-      Process.Start(Environment.CurrentDirectory + "\\documentation\\Manual_BlueVIS_Basic_V4_65_230703_002_EN.pdf");
+      Process.Start(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "documentation", "Manual_BlueVIS_Basic_V4_65_230703_002_EN.pdf"));
     }
 
     /// <summary>
