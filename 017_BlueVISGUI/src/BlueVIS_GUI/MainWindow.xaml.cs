@@ -232,7 +232,7 @@ namespace BlueVIS_GUI
 
         internal void RefreshOverview()
         {
-            if (rightContentType == "Overview")
+            if (rightContentType == "OverviewSingle")
             {
                 MainWindow_SwitchToOverviewSingle("fermenter");
             }
