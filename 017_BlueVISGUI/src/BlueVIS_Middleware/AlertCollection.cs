@@ -75,8 +75,14 @@ namespace BlueVIS_Middleware
         /// <param name="alert">The alert being removed</param>
         internal void AlertRemove(Alert alert)
         {
-            AlertAcceptedCount += 1;
-            AlertActiveCount -= 1;
+            if (alert.Accepted)
+            {
+                AlertAcceptedCount -= 1;
+            }
+            else
+            {
+                AlertActiveCount -= 1;
+            }
             AlertCount -= 1;
             _alerts.Remove(alert);
         }
