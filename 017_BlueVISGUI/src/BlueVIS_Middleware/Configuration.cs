@@ -52,6 +52,7 @@ namespace BlueVIS_Middleware
                     _createDummyValues = Convert.ToBoolean(configurationDictionary["createDummyValues"]);
                     _ConfigurationVersion = Convert.ToInt32(configurationDictionary["_ConfigurationVersion"]);
                     _language = configurationDictionary["_language"];
+                    _decimalToUse = Convert.ToInt32(configurationDictionary["_decimalToUse"]);
                 }
             }
             catch (Exception e)
@@ -106,7 +107,7 @@ namespace BlueVIS_Middleware
             }
             set
             {
-                if (_dbName == null)
+                if (_dbName != value)
                 {
                     _dbName = value;
                     SaveConfiguration();
@@ -336,7 +337,7 @@ namespace BlueVIS_Middleware
 
         private string EncryptPassword(string plainText)
         {
-            if (plainText?.Length > 0)
+            if (plainText != null)
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(plainText);
                 return Convert.ToBase64String(bytes);
