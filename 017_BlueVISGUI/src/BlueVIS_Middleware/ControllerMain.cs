@@ -367,7 +367,8 @@ namespace BlueVIS_Middleware
                 // passed by ref and may reopen it.
                 if (!this.gbState)
                 {
-                    this.UsedPipe.Close();
+                    this.gbState = true;
+                    this.UsedPipe?.Close();
                 }
 
                 if (!FillVars.ReadData(ref this._globalVars, ref this.UsedPipe, false))
@@ -377,6 +378,13 @@ namespace BlueVIS_Middleware
                     // re-inserts them into the DB.
                     this.gbState = false;
                     this.CommunicationError = true;
+                    foreach (var oldSensor in this.Sensors)
+                    {
+                        foreach (var group in this.Groups.Where(group => group.Type == "fermenter"))
+                        {
+                            group.Sensors.Remove(oldSensor);
+                        }
+                    }
                     this.Sensors.Clear();
                     this.SensorsLoaded.Clear();
                     return;
