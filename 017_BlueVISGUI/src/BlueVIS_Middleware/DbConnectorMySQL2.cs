@@ -92,7 +92,7 @@ namespace BlueVIS_Middleware
             string query;
             foreach (var item in Rights.RightsName)
             {
-                query = "REPLACE INTO Rights (idRights, Name, Description) SELECT " + Utilities.QuoteString(item.Key.ToString()) + ", " + Utilities.QuoteString(item.Value) + ", " + Utilities.QuoteString(Rights.RightsDescription[item.Key]) + " ;";
+                query = "REPLACE INTO Rights (idRights, Name, Description) SELECT " + Utilities.QuoteString(Rights.RightsID[item.Key].ToString()) + ", " + Utilities.QuoteString(item.Value) + ", " + Utilities.QuoteString(Rights.RightsDescription[item.Key]) + " ;";
                 ExecuteSQL(query);
             }
 
