@@ -17,7 +17,17 @@ namespace SetupServiceHelper
         public static void Start()
         {
             ServiceController backgroundService = new ServiceController(Resources.ServiceNameBlueVisService);
-            if (backgroundService.Status != ServiceControllerStatus.Running)
+            ServiceControllerStatus status;
+            try
+            {
+                status = backgroundService.Status;
+            }
+            catch (InvalidOperationException)
+            {
+                ServiceNotFound();
+                return;
+            }
+            if (status != ServiceControllerStatus.Running)
             {
                 Console.WriteLine("Trying to start service " + Resources.ServiceNameBlueVisService + "!");
                 // Failures are caught and only printed, so a caller running several starts in a
@@ -61,7 +71,17 @@ namespace SetupServiceHelper
         public static void Stop()
         {
             ServiceController backgroundService = new ServiceController(Resources.ServiceNameBlueVisService);
-            if (backgroundService.Status != ServiceControllerStatus.Stopped)
+            ServiceControllerStatus status;
+            try
+            {
+                status = backgroundService.Status;
+            }
+            catch (InvalidOperationException)
+            {
+                ServiceNotFound();
+                return;
+            }
+            if (status != ServiceControllerStatus.Stopped)
             {
                 Console.WriteLine("Trying to stop service " + Resources.ServiceNameBlueVisService + "!");
                 try
