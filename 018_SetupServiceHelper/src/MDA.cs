@@ -17,7 +17,17 @@ namespace SetupServiceHelper
         public static void Start()
         {
             ServiceController mda = new ServiceController(Resources.ServiceNameBlueVisMDA);
-            if (mda.Status != ServiceControllerStatus.Running)
+            ServiceControllerStatus status;
+            try
+            {
+                status = mda.Status;
+            }
+            catch (InvalidOperationException)
+            {
+                ServiceNotFound();
+                return;
+            }
+            if (status != ServiceControllerStatus.Running)
             {
                 Console.WriteLine("Trying to start service " + Resources.ServiceNameBlueVisMDA + "!");
                 try
@@ -57,7 +67,17 @@ namespace SetupServiceHelper
         public static void Stop()
         {
             ServiceController mda = new ServiceController(Resources.ServiceNameBlueVisMDA);
-            if (mda.Status != ServiceControllerStatus.Stopped)
+            ServiceControllerStatus status;
+            try
+            {
+                status = mda.Status;
+            }
+            catch (InvalidOperationException)
+            {
+                ServiceNotFound();
+                return;
+            }
+            if (status != ServiceControllerStatus.Stopped)
             {
                 Console.WriteLine("Trying to stop service " + Resources.ServiceNameBlueVisMDA + "!");
                 try
