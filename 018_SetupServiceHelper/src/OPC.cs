@@ -1,5 +1,6 @@
 using SetupServiceHelper.Properties;
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.ServiceProcess;
@@ -15,7 +16,17 @@ namespace SetupServiceHelper
         public static void Start()
         {
             ServiceController opc = new ServiceController(Resources.ServiceNameBlueVisOPC);
-            if (opc.Status != ServiceControllerStatus.Running)
+            ServiceControllerStatus status;
+            try
+            {
+                status = opc.Status;
+            }
+            catch (InvalidOperationException)
+            {
+                ServiceNotFound();
+                return;
+            }
+            if (status != ServiceControllerStatus.Running)
             {
                 Console.WriteLine("Trying to start service " + Resources.ServiceNameBlueVisOPC + "!");
                 // Only a missing service and a timeout are caught here. Any other exception leaves
@@ -47,7 +58,17 @@ namespace SetupServiceHelper
         public static void Stop()
         {
             ServiceController opc = new ServiceController(Resources.ServiceNameBlueVisOPC);
-            if (opc.Status != ServiceControllerStatus.Stopped)
+            ServiceControllerStatus status;
+            try
+            {
+                status = opc.Status;
+            }
+            catch (InvalidOperationException)
+            {
+                ServiceNotFound();
+                return;
+            }
+            if (status != ServiceControllerStatus.Stopped)
             {
                 Console.WriteLine("Trying to stop service " + Resources.ServiceNameBlueVisOPC + "!");
                 try
@@ -97,6 +118,10 @@ namespace SetupServiceHelper
             {
                 FileNotFound();
             }
+            catch (Win32Exception we)
+            {
+                Console.WriteLine(we.Message);
+            }
         }
 
         /// <summary>
@@ -118,6 +143,10 @@ namespace SetupServiceHelper
             catch (FileNotFoundException)
             {
                 FileNotFound();
+            }
+            catch (Win32Exception we)
+            {
+                Console.WriteLine(we.Message);
             }
         }
 
