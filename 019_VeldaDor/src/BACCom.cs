@@ -309,7 +309,7 @@ namespace VeldaDor
                 }
                 catch (Exception ex) { Log.Warning("Unknown Exception thrown: ", ex); }
 
-                string[] stTest = stReturn.Split(' ');
+                string[] stTest = stReturn.Split('\n');
 
                 int i = 0;
                 foreach (string item in stTest)
