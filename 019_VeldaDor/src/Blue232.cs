@@ -393,17 +393,17 @@ namespace VeldaDor
                 int iSelector = 0;
                 foreach (string stOne in stHelp)
                 {
-                    if (stHelp.Contains("Sensor 1:") == true)
+                    if (stOne.Contains("Sensor 1:") == true)
                     {
                         iSelector = 1;
                         iCounterArray = 0;
                     }
-                    else if (stHelp.Contains("Sensor 2:") == true)
+                    else if (stOne.Contains("Sensor 2:") == true)
                     {
                         iSelector = 2;
                         iCounterArray = 0;
                     }
-                    else if (stHelp.Contains("Sensor 3:") == true)
+                    else if (stOne.Contains("Sensor 3:") == true)
                     {
                         iSelector = 3;
                         iCounterArray = 0;
@@ -425,6 +425,8 @@ namespace VeldaDor
                             stSensor3[iCounterArray] = stOne;
                             break;
                     }
+
+                    iCounterArray++;
 
                     // The four parse passes run on every line, so the Sensor fields are rewritten
                     // as the arrays fill.
@@ -475,34 +477,34 @@ namespace VeldaDor
                             break;
 
                         case "Analog lower limit ":
-                            // float.Parse and int.Parse here use the thread culture, not info. A
+                            // float.Parse uses info here, while int.Parse uses the thread culture. A
                             // parse failure stops the rest of the lines, and fields set before it
                             // keep their new values.
-                            Sensor.flAnalogLowerLimit = float.Parse(stpt[1]);
+                            Sensor.flAnalogLowerLimit = float.Parse(stpt[1], info);
                             break;
 
                         case "Analog upper limit ":
-                            Sensor.flAnalogUpperLimit = float.Parse(stpt[1]);
+                            Sensor.flAnalogUpperLimit = float.Parse(stpt[1], info);
                             break;
 
                         case "Analog slope ":
-                            Sensor.flAnalogSlope = float.Parse(stpt[1]);
+                            Sensor.flAnalogSlope = float.Parse(stpt[1], info);
                             break;
 
                         case "Analog offset ":
-                            Sensor.flAnalogOffset = float.Parse(stpt[1]);
+                            Sensor.flAnalogOffset = float.Parse(stpt[1], info);
                             break;
 
                         case "1st calibration concentration ":
-                            Sensor.flValueFirstCalib = float.Parse(stpt[1]);
+                            Sensor.flValueFirstCalib = float.Parse(stpt[1], info);
                             break;
 
                         case "Calibration factor ":
-                            Sensor.fl1PtKorr = float.Parse(stpt[1]);
+                            Sensor.fl1PtKorr = float.Parse(stpt[1], info);
                             break;
 
                         case "KKorr ":
-                            Sensor.flKKorr = float.Parse(stpt[1]);
+                            Sensor.flKKorr = float.Parse(stpt[1], info);
                             break;
 
                         case "Calibrated at ":
@@ -526,7 +528,7 @@ namespace VeldaDor
                             break;
 
                         case "Pressure offset ":
-                            Sensor.flPressureOffset = float.Parse(stpt[1]);
+                            Sensor.flPressureOffset = float.Parse(stpt[1], info);
                             break;
 
                         case "Smoothing ":
@@ -594,7 +596,7 @@ namespace VeldaDor
                             break;
 
                         case "Pressure offset ":
-                            Sensor.Data.flPressureOffset = float.Parse(stpt[1]);
+                            Sensor.Data.flPressureOffset = float.Parse(stpt[1], info);
                             break;
 
                         case "Smoothing ":
@@ -675,31 +677,31 @@ namespace VeldaDor
                             break;
 
                         case "Analog lower limit ":
-                            Sensor.Data.BlueChannel[iChannel].flAnalogLowerLimit = float.Parse(stpt[1]);
+                            Sensor.Data.BlueChannel[iChannel].flAnalogLowerLimit = float.Parse(stpt[1], info);
                             break;
 
                         case "Analog upper limit ":
-                            Sensor.Data.BlueChannel[iChannel].flAnalogUpperLimit = float.Parse(stpt[1]);
+                            Sensor.Data.BlueChannel[iChannel].flAnalogUpperLimit = float.Parse(stpt[1], info);
                             break;
 
                         case "Analog slope ":
-                            Sensor.Data.BlueChannel[iChannel].flAnalogSlope = float.Parse(stpt[1]);
+                            Sensor.Data.BlueChannel[iChannel].flAnalogSlope = float.Parse(stpt[1], info);
                             break;
 
                         case "Analog offset ":
-                            Sensor.Data.BlueChannel[iChannel].flAnalogOffset = float.Parse(stpt[1]);
+                            Sensor.Data.BlueChannel[iChannel].flAnalogOffset = float.Parse(stpt[1], info);
                             break;
 
                         case "1st calibration concentration ":
-                            Sensor.Data.BlueChannel[iChannel].flValueFirstCalib = float.Parse(stpt[1]);
+                            Sensor.Data.BlueChannel[iChannel].flValueFirstCalib = float.Parse(stpt[1], info);
                             break;
 
                         case "Calibration factor ":
-                            Sensor.Data.BlueChannel[iChannel].fl1PtKorr = float.Parse(stpt[1]);
+                            Sensor.Data.BlueChannel[iChannel].fl1PtKorr = float.Parse(stpt[1], info);
                             break;
 
                         case "KKorr ":
-                            Sensor.Data.BlueChannel[iChannel].flKKorr = float.Parse(stpt[1]);
+                            Sensor.Data.BlueChannel[iChannel].flKKorr = float.Parse(stpt[1], info);
                             break;
 
                         case "Calibrated at ":
@@ -720,7 +722,7 @@ namespace VeldaDor
 
                         // A line whose key is a lone space also sets flValueFirstCalib.
                         case " ":
-                            Sensor.Data.BlueChannel[iChannel].flValueFirstCalib = float.Parse(stpt[1]);
+                            Sensor.Data.BlueChannel[iChannel].flValueFirstCalib = float.Parse(stpt[1], info);
                             break;
                     }
                 }
@@ -865,6 +867,10 @@ namespace VeldaDor
                 }
 
                 retryCoundter = 0;
+                for (int i = 0; i < 10; i++)
+                {
+                    fResult[i] = -1;
+                }
 
                 // The "&v" request answers humidity and temperature values into the same fResult
                 // array.
@@ -881,8 +887,7 @@ namespace VeldaDor
                     } while (stAnswer.Length < 5 && localTimcount < 2);
 
                     AnalyzeAnswerFloat(stAnswer, ref fResult);
-                    // The state is set to OK after the "&v" exchange whatever was parsed.
-                    eResult = Blue232State.OK;
+                    // The state of the "&e" exchange is kept after the "&v" exchange.
                 } while (retryCoundter < 2 && fResult[1] == -1);
 
                 if (fResult[0] != -1)
@@ -1311,10 +1316,12 @@ namespace VeldaDor
                     stAnswer += "\n";
                     iCounter++;
                 } while (stAnswer.Length < 2000 && iCounter < 21);
+                for (int i = 0; i < 10; i++)
+                {
+                    iResult[i] = -1;
+                }
                 // Each line is parsed on its own, so one bad line does not stop the others.
                 AnalyzeSensorInfo(stAnswer.Split('\n'), ref Sensor);
-                // iResult is only preset by the runtime to zeros here, so this condition is always
-                // true and iSensorID is set to 0.
                 if (iResult[1] != -1)
                 {
                     Sensor.iSensorID = iResult[0];
@@ -1364,6 +1371,10 @@ namespace VeldaDor
                     stAnswer += "\n";
                     iCounter++;
                 } while (stAnswer.Length < 6000 && iCounter < 70);
+                for (int i = 0; i < 10; i++)
+                {
+                    iResult[i] = -1;
+                }
                 AnalyzeBlueInOneSensorconfig(stAnswer.Split('\n'), ref Sensor);
                 if (iResult[1] != -1)
                 {
