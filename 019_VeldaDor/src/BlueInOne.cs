@@ -207,9 +207,9 @@ namespace VeldaDor
             int iRetVal = -1;
 
             // The loop counts down and keeps overwriting the result, so the lowest free index
-            // above zero wins; index 0 is never checked. Example: with 4 sensors and entries 1 and
+            // wins. Example: with 4 sensors and entries 1 and
             // 3 free, the result is 1.
-            for (int i = iNoOfSensors - 1; i > 0; i--)
+            for (int i = iNoOfSensors - 1; i >= 0; i--)
             {
                 // A name that is null rather than the empty string is not counted as free.
                 if (Sensordata[i].Preferences.stName == "")
