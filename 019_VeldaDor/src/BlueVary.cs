@@ -238,9 +238,12 @@ namespace VeldaDor
         /// <param name="sensorName">String for sensor name</param>
         public IQuickAccessWindow GetQuickAccessWindow(ref Globalvars gv, string sensorName)
         {
-            // If no sensor has this name the search returns -1, and indexing gBlueVary with it
-            // below throws.
+            // If no sensor has this name the search returns -1, and no window is created.
             int iSensorNumber = SearchBlueVary(gv, sensorName);
+            if (iSensorNumber < 0)
+            {
+                return (QuickAccessWindow = null);
+            }
             var  window = new VeldaDor.Sensors.BlueVary.BlueVaryQuickAccess()
             {
                 GV = gv,
