@@ -940,6 +940,7 @@ namespace VeldaDor
                             return;
                         });
                         fTh.Start();
+                        fTh.Wait();
                         if (TempResult == WSMBT.Result.OK)
                             bSucessful = true;
                     }
@@ -1000,6 +1001,10 @@ namespace VeldaDor
 
                     if (TempResult == WSMBT.Result.OK)
                         bSucessful = true;
+
+                    try { Connector.Close(); }
+                    catch { }
+                    Connector.Dispose();
                 }
             }
             #endregion
@@ -1081,7 +1086,10 @@ namespace VeldaDor
 
                 // A negative Channel is not caught here and makes the list indexer throw.
                 if (Channel >= modBusAdresses.Count)
+                {
+                    Connector.Dispose();
                     return -1;
+                }
 
                 WSMBT.Result TempResult = WriteHoldingRegistersHelperT(Connector,
                     (byte)blueVary.Controller.iModbusID, (ushort)modBusAdresses[Channel],
@@ -1095,6 +1103,7 @@ namespace VeldaDor
                 iRet = 2;
             }
 
+            Connector.Dispose();
             return iRet;
         }
 
@@ -1149,6 +1158,7 @@ namespace VeldaDor
                     iRet += 1;
                 }
                 resultspace = null;
+                Connector.Dispose();
             }
 
             return iRet;
