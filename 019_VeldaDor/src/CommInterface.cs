@@ -58,8 +58,11 @@ namespace VeldaDor
         {
             if (!this.disposed)
             {
-                Connector?.Dispose();
-                Uart?.Dispose();
+                if (disposing)
+                {
+                    Connector?.Dispose();
+                    Uart?.Dispose();
+                }
 
                 disposed = true;
             }

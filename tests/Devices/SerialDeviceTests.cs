@@ -168,6 +168,28 @@ namespace Tests.Devices
         }
 
         [Fact]
+        public void AnInterfacesPortStillReadsAfterACopyOfTheGlobalsIsCollected()
+        {
+            using (var dev = StandIn.Serial("blue232", "&i = 4711 CO2\n&e = 2.345 1013.2\n"))
+            {
+                var gv = dev.Globals();
+                var port = gv.gComInterface[0].GetInitializedUart();
+                port.Open();
+                // A copy as a plug-in's Calculations makes of the service's globals, dropped on a
+                // thread of its own so that no stack still points at it.
+                var copier = new Thread(() => { var copy = new Globalvars(); Globalvars.Clone(gv, ref copy); });
+                copier.Start();
+                copier.Join();
+                System.GC.Collect();
+                System.GC.WaitForPendingFinalizers();
+                var single = new SingleSensor { iSensorID = 4711 };
+                Blue232.SingleCom(port, ref single);
+                Assert.Equal(Blue232State.OK, single.State);
+                port.Close();
+            }
+        }
+
+        [Fact]
         public void LaiCryostatOnAUartReadsAndWritesItsSetpoint()
         {
             using (var dev = StandIn.Serial("lai", "setpoint = 20\nactual = 18.5\nmode = C\n"))
