@@ -225,7 +225,7 @@ namespace VeldaDor
                 var com = new CommInterface((InterfaceConfig)serializedInterface);
                 globalVars.gComInterface[count] = com;
 
-                if (globalVars.ComLines.Count == 0)
+                if (ComLineConfigList.Count == 0)
                 {
                     AddPortToComLines(globalVars, com);
                 }

@@ -42,6 +42,29 @@ namespace Tests.Core
         }
 
         [Fact]
+        public void ConfigWithoutComLinesGivesEachInterfacesPortALine()
+        {
+            var gv = new Globalvars();
+            gv.gComInterface[0].Config.stComPortName = "/dev/pts/6";
+            gv.gComInterface[1].Config.stComPortName = "/dev/pts/7";
+            gv.gKryo[0].stName = "Kryo2";
+            gv.gKryo[0].stPort = "/dev/pts/7";
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            try
+            {
+                Config.saveConfig(path, ref gv);
+                var read = new Globalvars();
+                Assert.True(Config.ReadExternalConfigFile(path, ref read));
+                Assert.Equal(new[] { "/dev/pts/6", "/dev/pts/7" }, read.ComLines.ConvertAll(l => l.ComPort));
+                Assert.Equal(read.ComLines[1].LineNumber, read.gKryo[0].ComLineNumber);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void FramedMessageCrossesARealNamedPipe()
         {
             var name = "test" + Guid.NewGuid().ToString("N");
