@@ -281,7 +281,7 @@ namespace VeldaDor
                 {
                     // Average pulse rate across the whole ring window. If current and oldest share
                     // a timestamp the time is zero and the result is Infinity or NaN; that case is
-                    // caught on the accumulated value further down.
+                    // caught on the increment further down.
                     double dfFlow = lTempVal / time.TotalSeconds; // Flow über den Gesamt-Delta
 
                     //dfFlow = (A)*f^1 + (B)*f^2 + (C)*f^3
@@ -299,7 +299,7 @@ namespace VeldaDor
                     // cycle does not stay in the total.
                     if (double.IsInfinity(tcount.dfValue) || double.IsNaN(tcount.dfValue))
                         tcount.dfValue = mbarOffset;
-                    else
+                    else if (!float.IsInfinity(mbarOffset) && !float.IsNaN(mbarOffset))
                         tcount.dfValue += mbarOffset;
                 }
             }
