@@ -73,9 +73,9 @@ namespace VeldaDor
        
         public void AddChannel(CustomModbusChannel channel)
         {
-            // The channel that is passed in is not used. A fresh channel named by position is
-            // added, for example the third one gets "ChannelNo3".
-            CustomModbusChannel newChannel = new CustomModbusChannel()
+            // The channel that is passed in is added. Without one, a fresh channel named by
+            // position is added, for example the third one gets "ChannelNo3".
+            CustomModbusChannel newChannel = channel ?? new CustomModbusChannel()
             {
                 Name = string.Format("ChannelNo{0}", (this.Channel.Count + 1))
             };
