@@ -695,10 +695,9 @@ namespace VeldaDor
                     break;
 
                 case Datatype.Long:
-                    Sensor.iErg = Resultspace[0];
-                    // The low word is taken signed, so a low register above 0x7FFF subtracts; e.g.
-                    // low -1 (0xFFFF) and high 1 give 65535, but low 1 and high 1 give 65537. A
-                    // high word above 0x7FFF overflows int unchecked.
+                    Sensor.iErg = (UInt16)Resultspace[0];
+                    // The low word is taken unsigned; e.g. low 0xFFFF and high 1 give 131071, and
+                    // low 1 and high 1 give 65537. A high word above 0x7FFF overflows int unchecked.
                     Sensor.iErg += (Resultspace[1] * (Int32)65536);    //(0 * 65536) oder zum Test (1 * 65536)
                     Sensor.dfErg = Sensor.iErg;
                     break;

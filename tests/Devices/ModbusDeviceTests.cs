@@ -120,6 +120,24 @@ namespace Tests.Devices
             }
         }
 
+        [Fact]
+        public void ForeignSensorOverTcpJoinsALongFromAnUnsignedLowWordAndTheHighWord()
+        {
+            using (var dev = StandIn.Modbus("9 h 100 0x9C40 1\n"))
+            {
+                ModbusService.BlueService.globalVariables = new Globalvars();
+                var gv = ModbusService.BlueService.globalVariables;
+                using (var security = new ModbusService.Security()) gv.gKeyState = security.CheckDongle();
+                var f = gv.gFremdsensor[0];
+                f.stName = "ForeignLong"; f.stFermenter = "Fermenter1"; f.Sensortype = Sensortype.Additional;
+                f.Sensortyp = Fremdsensor.ForeignType.ModbusTCP; f.stMachine = "127.0.0.1"; f.iPort = dev.TcpPort;
+                f.iModbusAddress = 9; f.iModbusRegister = 100; f.Datentyp = Fremdsensor.Datatype.Long;
+                new ModbusService.ModbusTCPThread { iSensor = 0 }.ForeignModbusTCPThread();
+                Assert.Equal(Fremdsensor.State.OK, f.Sensorstate);
+                Assert.Equal(40000 + 65536, f.dfErg);
+            }
+        }
+
             [Fact]
         public void BlueVaryOverTcpReadsItsChannelsAndEnvironmentAndGoesToErrorWhenSilent()
         {
