@@ -12,7 +12,7 @@ namespace VeldaDor
 
     /// <summary>
     /// Modbus register addresses. Each Value register is 10 above its Desc, except the Smc ones,
-    /// which are 8 above (7 for Smc5).
+    /// which are 8 above.
     /// </summary>
     public enum HamRegisters
     {
@@ -34,7 +34,7 @@ namespace VeldaDor
         ValueSmc3 = 2535,
         DescSmc4 = 2559,
         ValueSmc4 = 2567,
-        DescSmc5 = 2592,
+        DescSmc5 = 2591,
         ValueSmc5 = 2599,
         DescSmc6 = 2623,
         ValueSmc6 = 2631,
@@ -301,10 +301,9 @@ namespace VeldaDor
         //sensorID
         AddressID = 160,
         /// <summary>
-        /// ConfigID = 146, the same value as SlaveID485Master, so parsing 146 returns only one of
-        /// the two names.
+        /// ConfigID is 2 above AddressID, like the other Config codes.
         /// </summary>
-        ConfigID = 146,
+        ConfigID = AddressID + 2,
         //concentration
         AddressConc = ConfigID + 1,
         ConfigConc = AddressConc + 2,
