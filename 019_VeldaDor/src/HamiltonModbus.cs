@@ -70,9 +70,8 @@ namespace VeldaDor
             if (resultreadHamilton == Result.SUCCESS)
                 resultreadHamilton = ReadAvailableChannels(device, handler);
 
-            // A failure inside one channel does not leave the loop. Later channels still overwrite
-            // the result, so an earlier failure can be reported as SUCCESS if a later channel
-            // succeeds.
+            // A failure inside one channel leaves the loop, so later channels cannot overwrite
+            // the result.
             if (resultreadHamilton == Result.SUCCESS)
                 foreach (var channel in pmcRegisters.Keys.Where(channel => device.HasChannel(channel)))
                 {
@@ -82,6 +81,8 @@ namespace VeldaDor
                     resultreadHamilton = ReadXmcName(handler, device.iModbusAddress, r.description, device.Values[(int)channel]);
                     if (resultreadHamilton == Result.SUCCESS)
                         resultreadHamilton = ReadPmcValue(handler, device.iModbusAddress, r.value, device.Values[(int)channel]);
+                    if (resultreadHamilton != Result.SUCCESS)
+                        break;
                 }
 
             if (resultreadHamilton == Result.SUCCESS)
@@ -91,6 +92,8 @@ namespace VeldaDor
                     resultreadHamilton = ReadXmcName(handler, device.iModbusAddress, r.description, device.Values[(int)channel]);
                     if (resultreadHamilton == Result.SUCCESS)
                         resultreadHamilton = ReadSmcValue(handler, device.iModbusAddress, r.value, device.Values[(int)channel]);
+                    if (resultreadHamilton != Result.SUCCESS)
+                        break;
                 }
             return resultreadHamilton;
         }
