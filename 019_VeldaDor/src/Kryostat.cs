@@ -385,9 +385,7 @@ namespace VeldaDor
 
                 // Called whatever the reply; a reply shorter than two characters makes the
                 // checksum indexing throw, and the outer catch turns that into Error.
-                AnalyzeLai(stTemp, ref Sensor);
-
-                iReturn = KryoStatus.OK;
+                iReturn = AnalyzeLai(stTemp, ref Sensor);
             }
             catch
             {
@@ -429,6 +427,7 @@ namespace VeldaDor
                 {
                     stTemp = "";
                     Console.WriteLine(e.Message);
+                    iReturn = KryoStatus.Error;
                 }
                 finally
                 {
@@ -454,6 +453,7 @@ namespace VeldaDor
                 {
                     stTemp = "";
                     Console.WriteLine(e.Message);
+                    iReturn = KryoStatus.Error;
                 }
                 finally
                 {
@@ -604,8 +604,7 @@ namespace VeldaDor
 
                     // The reply is parsed even for a write, so Mode, Status, setpoint and actual
                     // value reflect the device's answer to the new setpoint.
-                    AnalyzeLai(stTemp, ref Sensor);
-                    iReturn = KryoStatus.OK;
+                    iReturn = AnalyzeLai(stTemp, ref Sensor);
                 }
                 sensorfunctions.Dispose();
             }
@@ -676,6 +675,7 @@ namespace VeldaDor
                     catch (Exception e)
                     {
                         Console.WriteLine(e.Message);
+                        iReturn = KryoStatus.Error;
                     }
                     finally
                     {
@@ -701,6 +701,7 @@ namespace VeldaDor
                     {
                         stTemp = "";
                         Console.WriteLine(e.Message);
+                        iReturn = KryoStatus.Error;
                     }
                     finally
                     {
@@ -813,6 +814,7 @@ namespace VeldaDor
 
                 Sensor.dfActualTemperature = Int16.Parse(stTest, NumberStyles.HexNumber);
                 Sensor.dfActualTemperature /= 100;
+                iReturn = KryoStatus.OK;
             }//ende if falls Antwort und Checksum OK
 
             return iReturn;
@@ -842,7 +844,7 @@ namespace VeldaDor
                         break;
                     //Kaeltemaschine
                     case "14":
-                        if (value == 1)
+                        if (Convert.ToInt16(response.Substring(4, 4), 16) == 1)
                         {
                             Sensor.Mode = KryoMode.Cooling;
                         }

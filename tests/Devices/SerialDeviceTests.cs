@@ -210,7 +210,7 @@ namespace Tests.Devices
         }
 
         [Fact]
-        public void HuberCryostatOverTcpReadsItsTemperatures()
+        public void HuberCryostatOverTcpReadsItsTemperaturesAndWritesASetpoint()
         {
             // The driver calls port 8101 of the configured host.
             using (var dev = StandIn.Serial("pb", "setpoint = -5\nactual = 21.25\n", 8101))
@@ -220,6 +220,10 @@ namespace Tests.Devices
                 Assert.Equal(Kryostat.KryoStatus.OK, Kryostat.ReadValues(ref gv, ref kryo));
                 Assert.Equal(-5f, kryo.dfSetpoint);
                 Assert.Equal(21.25f, kryo.dfActualTemperature);
+                kryo.dfOutValue = 12.5f;
+                Assert.Equal(Kryostat.KryoStatus.OK, Kryostat.WriteValues(ref gv, ref kryo));
+                Assert.Equal(12.5f, kryo.dfSetpoint);
+                Assert.Equal(Kryostat.KryoMode.Cooling, kryo.Mode);
             }
         }
     }
