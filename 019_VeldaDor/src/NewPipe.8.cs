@@ -359,9 +359,8 @@ namespace VeldaDor
                             c = true;
                             break;
 
-                        // This key uses an underscore where the sibling keys for indices 0 to 2
-                        // use a space. A line reading "Tracefeed 3 Source" does not match it.
-                        case "Tracefeed 3_Source":
+                        // This key uses a space like the sibling keys for indices 0 to 2.
+                        case "Tracefeed 3 Source":
                             gv.gTrace[i].MultiFeed[3].stSource = p[1];
                             c = true;
                             break;
@@ -969,8 +968,17 @@ namespace VeldaDor
                     return Sensortypes.ForeignOPC;
                 }
 
-                // Unrecognised names map to none. Softsensor and Counterbox have no case, so their
-                // names also return none.
+                case "SOFTSENSOR":
+                {
+                    return Sensortypes.Softsensor;
+                }
+
+                case "COUNTERBOX":
+                {
+                    return Sensortypes.Counterbox;
+                }
+
+                // Unrecognised names map to none.
                 default:
                 {
                     return Sensortypes.none;

@@ -103,11 +103,13 @@ namespace Tests.Service
             cb.Counters[3].stFermenter = "F7"; cb.Counters[3].dfPolyA = 1.25f;
             var t = gv.gTrace[0];
             t.stName = "Trace0"; t.stIP = "127.0.0.1"; t.iPort = 5020; t.stFermenter = "F8"; t.stUnit = "g/l";
+            t.MultiFeed[3].stSource = "CB1.Value_4";
             gv.gBACCom[2].stComPort = "/dev/ttyS10"; gv.gBACCom[2].stColPressure = "0x778899";
             var read = RoundTrip(gv, c => c.WriteCounterbox(1, ref gv), c => c.WriteTrace(0, ref gv), c => c.WriteBACCom(2, ref gv));
             var rc = read.gCounterbox[1];
             Assert.Equal(("CB1", "/dev/ttyS9", 4, "F7", 1.25f), (rc.stName, rc.stComport, (int)rc.iID, rc.Counters[3].stFermenter, rc.Counters[3].dfPolyA));
             Assert.Equal(("Trace0", "127.0.0.1", 5020, "F8", "g/l"), (read.gTrace[0].stName, read.gTrace[0].stIP, read.gTrace[0].iPort, read.gTrace[0].stFermenter, read.gTrace[0].stUnit));
+            Assert.Equal("CB1.Value_4", read.gTrace[0].MultiFeed[3].stSource);
             Assert.Equal(("/dev/ttyS10", "0x778899"), (read.gBACCom[2].stComPort, read.gBACCom[2].stColPressure));
         }
 
