@@ -117,8 +117,8 @@ namespace VeldaDor
             if ((ModbusError == 0) && (ModbusRequest(ModbusHandler, (byte)SensorPointer.Preferences.iModbusID, 4228, 3, Resultspace) == BlueInOneModbusStates.OK))
             {
                 SensorPointer.Data.iMeasureCounter = Resultspace[1];
-                SensorPointer.Data.iMeasurePointer += Resultspace[0] * 65536;
-                SensorPointer.Data.iMeasurePointer = Resultspace[2];
+                SensorPointer.Data.iMeasurePointer = Resultspace[0] * 65536;
+                SensorPointer.Data.iMeasurePointer += Resultspace[2] & 0xFFFF;
             }
             else ModbusError++;
 
@@ -844,7 +844,7 @@ namespace VeldaDor
             string res = ByteArrayToString(b);
             if (res.Contains("\0")) //auf 0-byte beschneiden bevor ein Kontrollzeichen gespeichert würde.
             {
-                return res.Substring(0, res.IndexOf("\0"));
+                return res.Substring(0, res.IndexOf('\0'));
             }
             else
             { return res; }
@@ -864,7 +864,7 @@ namespace VeldaDor
                 b[i + 1] = (byte)(wPointer[i / 2] >> 8);
             }
             string res = ByteArrayToString(b);
-            res = res.Substring(0, res.IndexOf("\0"));
+            res = res.Substring(0, res.IndexOf('\0'));
             return res;
         }
 
