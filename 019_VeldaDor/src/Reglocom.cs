@@ -603,14 +603,15 @@ namespace VeldaDor
         }
         /// <summary>
         /// Records the values just applied so CheckForChanges sees no change next time. Headstate
-        /// is forced to running even after readback has set idle or error.
+        /// is set to running unless readback has set idle or error.
         /// </summary>
         private static void UpdateReglohead(ref Reglohead reglohead)
         {
             reglohead.flOldSetpoint = reglohead.Setpoint;
             reglohead.oldPumpDirSet = reglohead.PumpDir;
             reglohead.oldTransportmode = reglohead.Transportmode;
-            reglohead.Headstate = Reglohead.Head_Status.running;
+            if (reglohead.Headstate != Reglohead.Head_Status.idle && reglohead.Headstate != Reglohead.Head_Status.error)
+                reglohead.Headstate = Reglohead.Head_Status.running;
         }
         /// <summary>
         /// Discarding both buffers first drops stale bytes so the next read is matched to this
