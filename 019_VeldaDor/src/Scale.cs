@@ -258,9 +258,10 @@ namespace VeldaDor
 				}
 				catch (System.IO.IOException e)
 				{
-					// An I/O error is only logged. State and flActualResult keep their previous
-					// values.
+					// An I/O error is logged and marks the scale Error, clearing the last reading.
 					Log.Warning("Error trying to access serial port " + port.PortName + ": " + e.Message);
+					Sensor.State = Scalestate.Error;
+					Sensor.flActualResult = 0;
 				}
 				catch (Exception exception)
 				{
