@@ -440,7 +440,7 @@ namespace VeldaDor {
                         // whose fermenter matches gives a "Value_n" and a "Counter_n" pair;
                         // GetValue subtracts one to index Counters.
                         for(int i = 1; i < 13; i++) {
-                            if(stFermenter == "" || gv.gCounterbox[index].Counters[i].stFermenter == stFermenter) {
+                            if(stFermenter == "" || gv.gCounterbox[index].Counters[i - 1].stFermenter == stFermenter) {
                                 retVal.Add("Value_" + i);
                                 retVal.Add("Counter_" + i);
                             }
@@ -1029,7 +1029,7 @@ namespace VeldaDor {
                                 break;
                             case "Feed_Rate3":
                                 erg.Unit = "";
-                                erg.Actor = true;
+                                erg.Actor = false;
                                 erg.Type = Sensortype.Pump;
                                 erg.Fermenter = gv.gTrace[traceIndex].MultiFeed[3].stFermenter;
                                 blService = License.CheckSensorLicense(gv.gTrace[traceIndex].MultiFeed[2].stFermenter, gv.gTrace[traceIndex].Sensortype, gv, gv.gTrace[traceIndex].stName).Item2;
@@ -1054,7 +1054,7 @@ namespace VeldaDor {
                                 break;
                             case "Feed_Rate4":
                                 erg.Unit = "";
-                                erg.Actor = true;
+                                erg.Actor = false;
                                 erg.Type = Sensortype.Pump;
                                 erg.Fermenter = gv.gTrace[traceIndex].MultiFeed[3].stFermenter;
                                 blService = License.CheckSensorLicense(gv.gTrace[traceIndex].MultiFeed[3].stFermenter, gv.gTrace[traceIndex].Sensortype, gv, gv.gTrace[traceIndex].stName).Item2;
@@ -1415,7 +1415,7 @@ namespace VeldaDor {
                             erg.Status = "License Error";
                             break;
                         }
-                        var valueRoot = hamilton.Values.First(v => v.stName == Element);
+                        var valueRoot = hamilton.Values.FirstOrDefault(v => v.stName == Element);
                         if(valueRoot is not null) {
                             erg.Maximum = valueRoot.dfmax;
                             erg.Minimum = valueRoot.dfmin;

@@ -108,6 +108,7 @@ namespace Tests.Service
             var read = RoundTrip(gv, c => c.WriteCounterbox(1, ref gv), c => c.WriteTrace(0, ref gv), c => c.WriteBACCom(2, ref gv));
             var rc = read.gCounterbox[1];
             Assert.Equal(("CB1", "/dev/ttyS9", 4, "F7", 1.25f), (rc.stName, rc.stComport, (int)rc.iID, rc.Counters[3].stFermenter, rc.Counters[3].dfPolyA));
+            Assert.Equal(new[] { "Value_4", "Counter_4", "Temperature", "Pressure" }, new Sensorfunctions(ref read).ListSensorElements("CB1", "F7"));
             Assert.Equal(("Trace0", "127.0.0.1", 5020, "F8", "g/l"), (read.gTrace[0].stName, read.gTrace[0].stIP, read.gTrace[0].iPort, read.gTrace[0].stFermenter, read.gTrace[0].stUnit));
             Assert.Equal("CB1.Value_4", read.gTrace[0].MultiFeed[3].stSource);
             Assert.Equal(("/dev/ttyS10", "0x778899"), (read.gBACCom[2].stComPort, read.gBACCom[2].stColPressure));
