@@ -366,9 +366,9 @@ namespace VeldaDor
 		{
 			int iRet = -1;
 
-			// The loop stops at i > 0, so index 0 is never returned. The result is the lowest
-			// empty slot from 1 upward, or -1.
-			for (int i = iNoOfSensors - 1; i > 0; i--)
+			// The loop runs down to index 0. The result is the lowest
+			// empty slot, or -1.
+			for (int i = iNoOfSensors - 1; i >= 0; i--)
 			{
 				if (Sensordata[i].stName == "")
 				{
