@@ -382,11 +382,15 @@ namespace VeldaDor
         }
 
         /// <summary>
-        /// When the name is not found, sNumber is -1 and indexing gv.gSoftsensor throws.
+        /// When the name is not found, no window is created and null is returned.
         /// </summary>
         public VeldaDor.Interfaces.IQuickAccessWindow GetQuickAccessWindow(ref Globalvars gv, string sensorName)
         {
             var sNumber = SearchSoft(gv, sensorName);
+            if (sNumber < 0)
+            {
+                return null;
+            }
             var window = new VeldaDor.Sensors.Softsensor.SoftQuickAccess() { GV = gv, SensorNumber = sNumber, Sensor = gv.gSoftsensor[sNumber], SensorName = sensorName };
             QuickAccessWindow = window;
             return QuickAccessWindow;
