@@ -17,11 +17,12 @@ namespace VeldaDor
         /// <summary>
         /// Runs a full cycle in a fixed order: optional WSM command, version, speed, optional
         /// setpoint write, then setpoint read. The last reply parsed decides Sensor.State, so the
-        /// read-back check at the end overrides earlier results.
+        /// read-back check at the end overrides earlier results; a stirrer that was Off stays Off.
         /// </summary>
         public static void ReadStirrCAT(ref Globalvars gv, ref Stirrer Sensor)
         {
             string stTemp = "";
+            bool bOff = (Sensor.State == Stirrstate.Off);
 			System.IO.Ports.SerialPort M_Port = Sensor.GetSerialPort(gv);
 
 			try
@@ -215,6 +216,10 @@ namespace VeldaDor
             catch
             {
                 Sensor.State = Stirrstate.Timeout;
+            }
+            if (bOff)
+            {
+                Sensor.State = Stirrstate.Off;
             }
         }
 
