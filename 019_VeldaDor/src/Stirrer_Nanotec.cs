@@ -154,6 +154,20 @@ namespace VeldaDor
                 stState += e.ToString();
                 Sensor.State = Stirrstate.Timeout;
             }
+            finally
+            {
+                try
+                {
+                    if (UartPort.IsOpen)
+                    {
+                        UartPort.Close();
+                    }
+                }
+                catch (Exception eClose)
+                {
+                    stState += eClose.ToString();
+                }
+            }
             stState = null;
             return stRetVal;
         }
