@@ -85,10 +85,9 @@ namespace OpcServer
                 for (int i = 0; i < 12; i++)
                 {
                     OPC_Helper(("Counterbox." + stSensorName + ".Counter" + (i).ToString() + ".Value"), CheckValidValue(Sensordata.Counters[i].dfValue), 192, DateTime.Now);
-                    // Convert.ToInt32 throws OverflowException when lLastRaw is outside the int
-                    // range. The conversion runs before OPC_Helper is called, so its catch does
-                    // not cover it.
-                    OPC_Helper(("Counterbox." + stSensorName + ".Counter" + (i).ToString() + ".ValueRaw"), Convert.ToInt32((Sensordata.Counters[i].lLastRaw)), 192, DateTime.Now);
+                    // lLastRaw is clamped to the int range before conversion, since the conversion
+                    // runs before OPC_Helper is called and its catch would not cover it.
+                    OPC_Helper(("Counterbox." + stSensorName + ".Counter" + (i).ToString() + ".ValueRaw"), Convert.ToInt32(Math.Max(int.MinValue, Math.Min(int.MaxValue, Sensordata.Counters[i].lLastRaw))), 192, DateTime.Now);
                 }
             }
             else

@@ -59,6 +59,19 @@ namespace Tests.Opc
         }
 
         [Fact]
+        public void ARawCountBeyondTheIntRangeStopsNoLaterUpdate()
+        {
+            gv.gKeyState.bOPC = true;
+            gv.gCounterbox[0].stName = "Box1";
+            gv.gCounterbox[0].Counters[0].lLastRaw = 3000000000;
+            gv.gKryo[0].stName = "Kryo1";
+            gv.gKryo[0].dfActualTemperature = 21.5f;
+            Refresh();
+            Assert.Equal(int.MaxValue, tags["Counterbox.Box1.Counter0.ValueRaw"].Value);
+            Assert.Equal(21.5f, tags["Kryo.Kryo1.Temperature"].Value);
+        }
+
+        [Fact]
         public void AfterAFailedReadOnlyNewlyOccupiedSlotsAreAdded()
         {
             gv.gKryo[0].stName = "Kryo1";
