@@ -83,7 +83,7 @@ namespace BlueVisExport
                     csvFrame[6]        += "Timezone:;UTC-" + (-(int)timezone.TotalHours).ToString() + "h;;";
                 }
 
-                csvFrame[8]            = "Timestamp;Value;;";
+                csvFrame[8]            += "Timestamp;Value;;";
 
                 for (var i = 0; i < sensor.ValueList.Count; i++)
                 {
