@@ -262,6 +262,7 @@ namespace BlueVis.SequencerPlugin
             {
 
                 // If no step is active, the zero step is returned and CurrentStepNo becomes -1.
+                UpdateSteps();
                 outputStep = Steps.Where(s => s.IsActive(upTime)).DefaultIfEmpty(outputStep).First();
 
                 if (Steps.Contains(outputStep))
@@ -281,7 +282,7 @@ namespace BlueVis.SequencerPlugin
                 }
                 // Past the end of the last step, the run is marked Finished and the state is
                 // saved.
-                if (upTime > Steps.Last().TotalDurationMinutes + Steps.Last().DurationMinutes)
+                if (Steps.Count > 0 && upTime > Steps.Last().TotalDurationMinutes + Steps.Last().DurationMinutes)
                 {
                     Status.CurrentMode = Mode.Finished;
                     Serialize();
