@@ -328,5 +328,29 @@ namespace Tests.Plugins
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void ASequenceWithoutStepsRunsWithZeroOutputs()
+        {
+            var gv = new Globalvars();
+            var plugin = ServiceTick.Load("plgSequenceControl.dll", gv);
+            var directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EvteRex", "SEQ");
+            Directory.CreateDirectory(directory);
+            var name = Guid.NewGuid().ToString("N") + ".xml";
+            var file = Path.Combine(directory, name);
+            Sequence.Serialize(file, new Sequence(false) { Steps = new List<OutputStep>() });
+            try
+            {
+                var sensor = ServiceTick.Configure(gv, 7, name, 1, 0, 0, 0);
+                ServiceTick.Run(plugin, gv, 7);
+                SaveRunning(file, 1.5);
+                ServiceTick.Run(plugin, gv, 7);
+                Assert.Equal(new float[] { 0, -1 }, new[] { sensor.Values[1].dfValue, sensor.Values[2].dfValue });   // the one output, no current step
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }

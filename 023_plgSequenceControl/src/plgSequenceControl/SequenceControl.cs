@@ -306,7 +306,7 @@ namespace plgSequenceControl
                     softsensor.Values[i].dfValue = (float)outputValues[i - 1];
                     softsensor.Values[i].stName = $"Output_{i}";
                 }
-                var totalSeqDuration = sequence.Steps.Last().TotalDurationMinutes + sequence.Steps.Last().DurationMinutes;
+                var totalSeqDuration = sequence.Steps.Any() ? sequence.Steps.Last().TotalDurationMinutes + sequence.Steps.Last().DurationMinutes : 0;
 
                 var now = sequence.GetUpTime();
 
