@@ -1240,7 +1240,7 @@ namespace BlueVIS_GUI
 
         private void ButtonExport_Copy_Click(object sender, RoutedEventArgs e)
         {
-            string exportPath = Environment.CurrentDirectory + "\\tools\\export\\BlueVisExport.exe";
+            string exportPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tools", "export", "BlueVisExport.exe");
             string measuringName = ((ListObject)timeSelect.SelectedValue).Name;
             // An empty picker falls back to now, so the exporter always gets both a start and an
             // end time.
