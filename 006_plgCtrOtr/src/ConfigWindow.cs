@@ -92,25 +92,25 @@ namespace plgCtrOtr
             if (Calculations.iSensor < 0)
             { // std-values
                 SensorSelector[(int) ParameterNames.CO2measured].txtValue.Text = "1";
-                SensorSelector[(int) ParameterNames.CO2measured].chkSensor.Checked = false;
+                SensorSelector[(int) ParameterNames.CO2measured].chkSensor.Checked = true;
                 SensorSelector[(int) ParameterNames.O2measured].txtValue.Text = "1";
-                SensorSelector[(int) ParameterNames.O2measured].chkSensor.Checked = false;
+                SensorSelector[(int) ParameterNames.O2measured].chkSensor.Checked = true;
                 SensorSelector[(int) ParameterNames.CO2ambient].txtValue.Text = 0.04.ToString();
-                SensorSelector[(int) ParameterNames.CO2ambient].chkSensor.Checked = false;
+                SensorSelector[(int) ParameterNames.CO2ambient].chkSensor.Checked = true;
                 SensorSelector[(int) ParameterNames.O2ambient].txtValue.Text = 20.97.ToString();
-                SensorSelector[(int) ParameterNames.O2ambient].chkSensor.Checked = false;
+                SensorSelector[(int) ParameterNames.O2ambient].chkSensor.Checked = true;
                 SensorSelector[(int) ParameterNames.VolumeFlask].txtValue.Text = "1";
-                SensorSelector[(int) ParameterNames.VolumeFlask].chkSensor.Checked = false;
+                SensorSelector[(int) ParameterNames.VolumeFlask].chkSensor.Checked = true;
                 SensorSelector[(int) ParameterNames.VolumeSample].txtValue.Text = "1";
-                SensorSelector[(int) ParameterNames.VolumeSample].chkSensor.Checked = false;
+                SensorSelector[(int) ParameterNames.VolumeSample].chkSensor.Checked = true;
                 SensorSelector[(int) ParameterNames.VolMol].txtValue.Text = 22.4.ToString();
-                SensorSelector[(int) ParameterNames.VolMol].chkSensor.Checked = false;
+                SensorSelector[(int) ParameterNames.VolMol].chkSensor.Checked = true;
                 // These defaults differ from the dfDefault values given in GetSensorinfo for the
                 // diffusion constants.
                 SensorSelector[(int) ParameterNames.CO2diffusionCoefficient].txtValue.Text = "1";
-                SensorSelector[(int) ParameterNames.CO2diffusionCoefficient].chkSensor.Checked = false;
+                SensorSelector[(int) ParameterNames.CO2diffusionCoefficient].chkSensor.Checked = true;
                 SensorSelector[(int) ParameterNames.O2diffusionCoefficient].txtValue.Text = "1";
-                SensorSelector[(int) ParameterNames.O2diffusionCoefficient].chkSensor.Checked = false;
+                SensorSelector[(int) ParameterNames.O2diffusionCoefficient].chkSensor.Checked = true;
             }
             RefreshCheckbox();
         }
