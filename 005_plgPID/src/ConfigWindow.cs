@@ -97,19 +97,19 @@ namespace plgPID
                 {
                     //index negativ keine daten
                     SensorSelector[0].txtValue.Text = "1";
-                    SensorSelector[0].chkSensor.Checked = false;
+                    SensorSelector[0].chkSensor.Checked = true;
                     SensorSelector[1].txtValue.Text = "1";
-                    SensorSelector[1].chkSensor.Checked = false;
+                    SensorSelector[1].chkSensor.Checked = true;
                     SensorSelector[2].txtValue.Text = "1";
-                    SensorSelector[2].chkSensor.Checked = false;
+                    SensorSelector[2].chkSensor.Checked = true;
                     SensorSelector[3].txtValue.Text = "1";
-                    SensorSelector[3].chkSensor.Checked = false;
+                    SensorSelector[3].chkSensor.Checked = true;
                     SensorSelector[4].txtValue.Text = "1";
-                    SensorSelector[4].chkSensor.Checked = false;
+                    SensorSelector[4].chkSensor.Checked = true;
                     SensorSelector[5].txtValue.Text = "1";
-                    SensorSelector[5].chkSensor.Checked = false;
+                    SensorSelector[5].chkSensor.Checked = true;
                     SensorSelector[6].txtValue.Text = "1";
-                    SensorSelector[6].chkSensor.Checked = false;
+                    SensorSelector[6].chkSensor.Checked = true;
                 }
                 else 
                 {
