@@ -240,9 +240,8 @@ namespace plgSequenceControl
             }
             this.Outputs =  string.Join("", lst);
             this.StepDuration = output.Duration().ToString();
-            // Sequence end is the last step's start offset plus its duration; Last throws if Steps
-            // is empty.
-            var totalSeqDuration = this.Sequence.Steps.Last().TotalDurationMinutes + this.Sequence.Steps.Last().DurationMinutes;
+            // Sequence end is the last step's start offset plus its duration; 0 if Steps is empty.
+            var totalSeqDuration = this.Sequence.Steps.Any() ? this.Sequence.Steps.Last().TotalDurationMinutes + this.Sequence.Steps.Last().DurationMinutes : 0;
 
             var now = this.sequence.GetUpTime();
             // Step remaining is step start plus step duration minus up time, in seconds: start 10,
