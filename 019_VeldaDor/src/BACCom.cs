@@ -608,13 +608,13 @@ namespace VeldaDor
 
 
         /// <summary>
-        /// Index 0 is never checked; the loop goes downwards, so the lowest free index above 0 is
-        /// returned, or minus one if none is free.
+        /// The loop goes downwards, so the lowest free index is returned, or minus one if none is
+        /// free.
         /// </summary>
         public static int GetFreeBACCom(BACCom[] BACComdata, int iNoOfBACCom)
         {
             int iResult = -1;
-            for (int i = iNoOfBACCom - 1; i > 0; i--)
+            for (int i = iNoOfBACCom - 1; i >= 0; i--)
             {
                 if (BACComdata[i].stComPort == "")
                 {
