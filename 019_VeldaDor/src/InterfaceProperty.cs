@@ -125,13 +125,13 @@ namespace VeldaDor
         }
 
         /// <summary>
-        /// Scans downward but keeps overwriting the result, so it returns the lowest free index at
-        /// 1 or above. Index 0 is never returned; -1 means no free slot.
+        /// Scans downward but keeps overwriting the result, so it returns the lowest free index;
+        /// -1 means no free slot.
         /// </summary>
         public static int GetFreeInterface(CommInterface[] Interfaces, int iNoOfInts)
         {
             int retval = -1;
-            for (int i = iNoOfInts - 1; i > 0; i--)
+            for (int i = iNoOfInts - 1; i >= 0; i--)
             {
                 if (Interfaces[i].Config.stComPortName == "")
                 {
