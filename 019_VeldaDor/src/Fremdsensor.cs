@@ -766,15 +766,15 @@ namespace VeldaDor
         }
 
         /// <summary>
-        /// Walks down to index 1 and keeps the last hit, so it returns the lowest empty slot above
-        /// 0; slot 0 is never returned. -1 means no free slot.
+        /// Walks down to index 0 and keeps the last hit, so it returns the lowest empty slot. -1
+        /// means no free slot.
         /// </summary>
         public static int GetFreeFremdSensor(Fremdsensor[] Sensordata, int iNoOfSensors)
         {
             int iCounter,
                 iRueck = -1;
 
-            for (iCounter = iNoOfSensors - 1; iCounter > 0; iCounter--)
+            for (iCounter = iNoOfSensors - 1; iCounter >= 0; iCounter--)
             {
                 if (Sensordata[iCounter].stName == "")
                     iRueck = iCounter;
@@ -879,11 +879,15 @@ namespace VeldaDor
         }
 
         /// <summary>
-        /// An unknown name gives -1 and the array index then throws IndexOutOfRangeException.
+        /// An unknown name gives -1, and then no window is created and null is returned.
         /// </summary>
         public IQuickAccessWindow GetQuickAccessWindow(ref Globalvars gv, string sensorName)
         {
             int sensorNumber = SearchForeign(gv, sensorName);
+            if (sensorNumber < 0)
+            {
+                return (QuickAccessWindow = null);
+            }
             // Sensor is the instance from the global array, not this one, so edits in the window
             // act on the stored sensor.
             QuickAccessWindow = new ForeignQuickAccess() { GV = gv, SensorNumber = sensorNumber, Sensor = gv.gFremdsensor[sensorNumber], SensorName = sensorName };
