@@ -216,6 +216,7 @@ namespace VeldaDor
             catch
             {
                 Sensor.State = Stirrstate.Timeout;
+                try { M_Port.Close(); } catch { }
             }
             if (bOff)
             {
