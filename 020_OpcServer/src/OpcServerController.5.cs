@@ -204,10 +204,10 @@ namespace OpcServer
         {
             // The first permission set lets clients read and write. It is used for settings a
             // client may change: BufferSize, PressureOffset and 2PtCalValue.
-            NDI.SLIKDA.Interop.AccessPermissionsEnum release = NDI.SLIKDA.Interop.AccessPermissionsEnum.OPC_READABLE|NDI.SLIKDA.Interop.AccessPermissionsEnum.OPC_WRITEABLE;
+            NDI.SLIKDA.Interop.AccessPermissionsEnum readWrite = NDI.SLIKDA.Interop.AccessPermissionsEnum.OPC_READABLE|NDI.SLIKDA.Interop.AccessPermissionsEnum.OPC_WRITEABLE;
             // The second set lets clients only read. It is used for measured values and device
             // information.
-            NDI.SLIKDA.Interop.AccessPermissionsEnum readonlything = NDI.SLIKDA.Interop.AccessPermissionsEnum.OPC_READABLE;
+            NDI.SLIKDA.Interop.AccessPermissionsEnum readOnly = NDI.SLIKDA.Interop.AccessPermissionsEnum.OPC_READABLE;
             // The third set lets clients only write. It is used for command tags: Reset, Do1PtCal
             // and Do2PtCal.
             NDI.SLIKDA.Interop.AccessPermissionsEnum writeonly  = NDI.SLIKDA.Interop.AccessPermissionsEnum.OPC_WRITEABLE;
@@ -216,25 +216,25 @@ namespace OpcServer
             // Each tag starts with the value 0 and good quality. Its data type is set only after
             // it is added, through the indexer, so the name in Add and in the indexer must match
             // exactly.
-            slikTags.Add("Singlesensor." + stSensorName + ".Value", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Value", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             // Float measurements are declared as VT_R4, which is a 4-byte float.
             slikTags["Singlesensor." + stSensorName + ".Value"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_R4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Pressure", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Pressure", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Pressure"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_R4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".State", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".State", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".State"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
             // StartTime is declared as a string, not as a date type.
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.StartTime", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.StartTime", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.StartTime"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_BSTR;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Baudrate232", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Baudrate232", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.Baudrate232"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
             // BufferSize is the only integer tag that clients may also write.
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.BufferSize", (int)release, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.BufferSize", (int)readWrite, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.BufferSize"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
 
@@ -243,21 +243,21 @@ namespace OpcServer
             slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Reset", (int)writeonly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.Reset"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_BOOL;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.SensorID", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.SensorID", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.SensorID"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.OperationHours", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.OperationHours", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.OperationHours"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.LastFactoryVisit", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.LastFactoryVisit", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.LastFactoryVisit"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.SensorName", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.SensorName", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.SensorName"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_BSTR;
 
             // PressureOffset can be both read and written, so a client can check the offset it has
             // set.
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.PressureOffset", (int)release, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.PressureOffset", (int)readWrite, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.PressureOffset"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_R4;
 
             // Do1PtCal has no matching value tag, while Do2PtCal is paired with the writable
@@ -269,7 +269,7 @@ namespace OpcServer
 
             // This value is writable so it can be set before the 2-point calibration is triggered
             // through Do2PtCal.
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.2PtCalValue", (int)release, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.2PtCalValue", (int)readWrite, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.2PtCalValue"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_R4;
 
             slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Do2PtCal", (int)writeonly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
@@ -278,36 +278,36 @@ namespace OpcServer
 
             // Analog limits, slope and offset are read-only here, although clients can change
             // other settings.
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.AnLowLimit", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.AnLowLimit", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.AnLowLimit"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_R4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.AnUpLimit", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.AnUpLimit", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.AnUpLimit"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_R4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.AnSlope", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.AnSlope", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.AnSlope"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_R4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.AnOffset", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.AnOffset", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.AnOffset"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_R4;
 
             // Calibration dates and counters are integers (VT_I4), the same as on the four-channel
             // devices.
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Last1Pt", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Last1Pt", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.Last1Pt"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.No1Pt", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.No1Pt", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.No1Pt"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Last2Pt", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Last2Pt", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.Last2Pt"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.No2Pt", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.No2Pt", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.No2Pt"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_I4;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Gas", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Gas", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.Gas"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_BSTR;
 
-            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Worker", (int)readonlything, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
+            slikTags.Add("Singlesensor." + stSensorName + ".Sensordata.Worker", (int)readOnly, 0, (short)(NDI.SLIKDA.Interop.QualityEnum.OPC_QUALITY_GOOD | NDI.SLIKDA.Interop.QualityEnum.OPC_LIMIT_NOT), DateTime.Now, NDI.SLIKDA.Interop.DefaultValues.Add_AccessPaths);
             slikTags["Singlesensor." + stSensorName + ".Sensordata.Worker"].DataType = (short)System.Runtime.InteropServices.VarEnum.VT_BSTR;
 
 
