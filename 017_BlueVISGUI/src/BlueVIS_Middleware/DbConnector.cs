@@ -141,7 +141,7 @@ namespace BlueVIS_Middleware
                 "INDEX Alarm_FKIndex1(Sensor_idSensor) " +
                 ");";
 
-            string sost = "CREATE TABLE IF NOT EXISTS Sensor_SensorGroup (idSensor_SensorGroup INTEGER UNSIGNED NOT NULL AUTO_INCREMENT, " +
+            string sensorSensorGroupCreateQuery = "CREATE TABLE IF NOT EXISTS Sensor_SensorGroup (idSensor_SensorGroup INTEGER UNSIGNED NOT NULL AUTO_INCREMENT, " +
                 "SensorGroup_idSensorGroup INTEGER UNSIGNED NOT NULL, " +
                 "Sensor_Name VARCHAR(500) NOT NULL, " +
                 "Sensor_idSensor INTEGER UNSIGNED NOT NULL," +
@@ -238,7 +238,7 @@ namespace BlueVIS_Middleware
             ExecuteSQL(sensorGroupCreateQuery);
             ExecuteSQL(sensorCreateQuery);
             ExecuteSQL(sensorValuesCreateQuery);
-            ExecuteSQL(sost);
+            ExecuteSQL(sensorSensorGroupCreateQuery);
             ExecuteSQL(sensorAlarmCreateQuery);
 
             ExecuteSQL(sEvteRex_User);
@@ -652,12 +652,12 @@ namespace BlueVIS_Middleware
             if (userRoleIDs.Count > 0)
             {
                 commandText += "INSERT INTO UserRoles (Roles_idRoles, EvteRex_User_idEvteRex_User) VALUES ";
-                var ents = new List<string>();
+                var values = new List<string>();
                 foreach (int userRoleID in userRoleIDs)
                 {
-                    ents.Add("(" + Utilities.QuoteString(userRoleID.ToString()) + ", " + Utilities.QuoteString(userID.ToString()) + ")");
+                    values.Add("(" + Utilities.QuoteString(userRoleID.ToString()) + ", " + Utilities.QuoteString(userID.ToString()) + ")");
                 }
-                commandText += string.Join(", ", ents);
+                commandText += string.Join(", ", values);
                 commandText += " ;";
             }
             return commandText;
