@@ -63,10 +63,10 @@ namespace ServiceTool
 				    BlueInOne bl1 = new BlueInOne();
 				    // The returned index is used unchecked; a value outside the array throws and
 				    // ends up in the outer catch.
-				    int iii = BlueInOne.SearchBlueInOne(this.gv.gBlueInOne, this.gv.NO_OF_BLUEINONE, gstSensor);
+				    int iSensor = BlueInOne.SearchBlueInOne(this.gv.gBlueInOne, this.gv.NO_OF_BLUEINONE, gstSensor);
 				    // The fresh instance created above is only a placeholder and is overwritten by
 				    // the array element.
-				    bl1 = this.gv.gBlueInOne[iii]; //get array element at index i
+				    bl1 = this.gv.gBlueInOne[iSensor]; //get array element at index i
 				    richTextBox1.Text = $"Sensor {gstSensor}\r\n";
 				    richTextBox1.Text += "Blue In One Sensor\r\n";
 				    richTextBox1.Text += "Sensor ID: ";
@@ -122,7 +122,7 @@ namespace ServiceTool
 				    richTextBox1.Text += "Gas: ";
 				    // The gas name is looked up by sensor index and channel number, not read from
 				    // the channel data.
-				    richTextBox1.Text += sf.GetBioGasName(iii, 0) + "\r\n";
+				    richTextBox1.Text += sf.GetBioGasName(iSensor, 0) + "\r\n";
 				    richTextBox1.Text += "Worker: ";
 				    richTextBox1.Text += bl1.Data.BlueChannel[0].stWorker + "\r\n";
 				    richTextBox1.Text += "1pt Korr Faktor: ";
@@ -154,7 +154,7 @@ namespace ServiceTool
 				    richTextBox1.Text += "No of 2pt Calibrations: ";
 				    richTextBox1.Text += bl1.Data.BlueChannel[1].i2PtCalibCounter.ToString() + "\r\n";
 				    richTextBox1.Text += "Gas: ";
-				    richTextBox1.Text += sf.GetBioGasName(iii, 1) + "\r\n";
+				    richTextBox1.Text += sf.GetBioGasName(iSensor, 1) + "\r\n";
 				    richTextBox1.Text += "Worker: ";
 				    // Unlike channel 0, ToString is called here, so a null worker throws on this
 				    // channel but prints as empty on the first.
@@ -173,8 +173,8 @@ namespace ServiceTool
 					    SingleSensor sing = new SingleSensor();
 					    // Same pattern as above: the index is trusted, and the new instance is
 					    // discarded.
-					    int iii = SingleSensor.SearchEinzelSensor(this.gv.gSinglesensor, this.gv.NO_OF_BLUESINGLE, gstSensor);
-					    sing = this.gv.gSinglesensor[iii]; //get array element at index i
+					    int iSensor = SingleSensor.SearchEinzelSensor(this.gv.gSinglesensor, this.gv.NO_OF_BLUESINGLE, gstSensor);
+					    sing = this.gv.gSinglesensor[iSensor]; //get array element at index i
 					    richTextBox1.Text = $"Sensor {gstSensor}\r\n";
 					    richTextBox1.Text += "Single-Sensor\r\n";
 					    richTextBox1.Text += "Sensor ID: ";
@@ -231,8 +231,8 @@ namespace ServiceTool
 					    BlueVary bv = new BlueVary();
 					    // This search takes the whole globals object rather than an array and a
 					    // count.
-					    int iii = BlueVary.SearchBlueVary(gv, this.gstSensor);
-					    bv = this.gv.gBlueVary[iii]; //get array element at index i
+					    int iSensor = BlueVary.SearchBlueVary(gv, this.gstSensor);
+					    bv = this.gv.gBlueVary[iSensor]; //get array element at index i
 					    richTextBox1.Text = $"Sensor {gstSensor}\r\n";
 					    richTextBox1.Text += "BlueVary Sensor\r\n " + "\r\n";
 					    richTextBox1.Text += "Name in Fermenter: " + bv.Controller.stName + "\r\n";
