@@ -121,17 +121,17 @@ namespace ModbusService
                         // during this pass triggers one more pass.
                         BlueService.GbRefreshBVTCP = false;      // don't come here until values change !
 
-                        for (int Vary = 0; Vary < 16; Vary++)		//BlueVary
+                        for (int varyIndex = 0; varyIndex < Globalvars.cNO_OF_BLUEVARY; varyIndex++)		//BlueVary
                         {
                             // Only slots with a controller name and a TCP interface are handled.
                             // Slots are fixed at 16.
-                            if (BlueService.globalVariables.gBlueVary[Vary].Controller.stName != "" && BlueService.globalVariables.gBlueVary[Vary].Controller.Interfacetype == BlueVaryInterface.ModbusTCP)
+                            if (BlueService.globalVariables.gBlueVary[varyIndex].Controller.stName != "" && BlueService.globalVariables.gBlueVary[varyIndex].Controller.Interfacetype == BlueVaryInterface.ModbusTCP)
                             {
                                 //Check the Zero Cal flags
                                 for (int ActiveSensor = 0; ActiveSensor < 4; ActiveSensor++)
                                 {
                                     //It's not good enough to simply actuate both calibration flags because that would wait for the completion then a second calibration sequence would occur
-                                    VeldaDor.BlueVary bv = BlueService.globalVariables.gBlueVary[Vary];
+                                    VeldaDor.BlueVary bv = BlueService.globalVariables.gBlueVary[varyIndex];
                                     // When sensors 0 and 1 both request a one-point calibration,
                                     // they are combined into a single calibration with selector
                                     // -1. Both flags are cleared before the per-sensor check
@@ -139,56 +139,56 @@ namespace ModbusService
                                     if (bv.Sensors[0].bDo1Pt && bv.Sensors[1].bDo1Pt)	//handshake must be done for both bits first
                                     {
                                         int both_iSel = -1;
-                                        VeldaDor.BlueVaryCommunication.DoOnePointCalibTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[Vary].Controller.stName, both_iSel);
+                                        VeldaDor.BlueVaryCommunication.DoOnePointCalibTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[varyIndex].Controller.stName, both_iSel);
                                         bv.Sensors[0].bDo1Pt = false;
                                         bv.Sensors[1].bDo1Pt = false;
                                     }
 
-                                    if (BlueService.globalVariables.gBlueVary[Vary].Sensors[ActiveSensor].bDo1Pt)	//handshake must be done for both bits first
+                                    if (BlueService.globalVariables.gBlueVary[varyIndex].Sensors[ActiveSensor].bDo1Pt)	//handshake must be done for both bits first
                                     {
                                         // The selector is 1-based: sensor 0 is sent as 1.
                                         int iSel = ActiveSensor + 1;
-                                        VeldaDor.BlueVaryCommunication.DoOnePointCalibTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[Vary].Controller.stName, iSel);
-                                        BlueService.globalVariables.gBlueVary[Vary].Sensors[ActiveSensor].bDo1Pt = false;
+                                        VeldaDor.BlueVaryCommunication.DoOnePointCalibTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[varyIndex].Controller.stName, iSel);
+                                        BlueService.globalVariables.gBlueVary[varyIndex].Sensors[ActiveSensor].bDo1Pt = false;
                                     }
 
                                     //Check on the 2pt cal flow, only continue if the module is ready
-                                    if (BlueService.globalVariables.gBlueVary[Vary].Controller.TCPModState == WSMBT.Result.ok &&
-                                        BlueService.globalVariables.gBlueVary[Vary].Sensors[ActiveSensor].fl2PointCalibValue != BlueService.globalVariables.gBlueVary[Vary].Sensors[ActiveSensor].fl2PointCalibValue_new)
+                                    if (BlueService.globalVariables.gBlueVary[varyIndex].Controller.TCPModState == WSMBT.Result.ok &&
+                                        BlueService.globalVariables.gBlueVary[varyIndex].Sensors[ActiveSensor].fl2PointCalibValue != BlueService.globalVariables.gBlueVary[varyIndex].Sensors[ActiveSensor].fl2PointCalibValue_new)
                                     {
                                         // A new two-point value is written only when the module
                                         // state is ok and the value differs. Forcing a full
                                         // refresh afterwards reloads the configuration this pass.
-                                        VeldaDor.BlueVaryCommunication.WriteTwoPointCalibTCP(BlueService.globalVariables.gBlueVary[Vary], ActiveSensor);
-                                        BlueService.globalVariables.gBlueVary[Vary].Controller.bRefreshAll = true;
+                                        VeldaDor.BlueVaryCommunication.WriteTwoPointCalibTCP(BlueService.globalVariables.gBlueVary[varyIndex], ActiveSensor);
+                                        BlueService.globalVariables.gBlueVary[varyIndex].Controller.bRefreshAll = true;
                                     }
-                                    if (BlueService.globalVariables.gBlueVary[Vary].Controller.TCPModState == WSMBT.Result.ok &&
-                                        BlueService.globalVariables.gBlueVary[Vary].Sensors[ActiveSensor].iDo2Point == -1)
+                                    if (BlueService.globalVariables.gBlueVary[varyIndex].Controller.TCPModState == WSMBT.Result.ok &&
+                                        BlueService.globalVariables.gBlueVary[varyIndex].Sensors[ActiveSensor].iDo2Point == -1)
                                     {
                                         // An iDo2Point value of -1 requests a two-point
                                         // calibration run.
-                                        VeldaDor.BlueVaryCommunication.DoTwoPointCalibTCP(BlueService.globalVariables.gBlueVary[Vary], ActiveSensor);
-                                        BlueService.globalVariables.gBlueVary[Vary].Controller.bRefreshAll = true;
+                                        VeldaDor.BlueVaryCommunication.DoTwoPointCalibTCP(BlueService.globalVariables.gBlueVary[varyIndex], ActiveSensor);
+                                        BlueService.globalVariables.gBlueVary[varyIndex].Controller.bRefreshAll = true;
                                     }
                                 }//ActiveSensor
 
                                 // The configuration is read when the shared counter is 0 or when a
                                 // refresh was forced. A forced read resets the counter so the
                                 // regular schedule restarts from here.
-                                if (iRefreshcounter == 0 || BlueService.globalVariables.gBlueVary[Vary].Controller.bRefreshAll)
+                                if (iRefreshcounter == 0 || BlueService.globalVariables.gBlueVary[varyIndex].Controller.bRefreshAll)
                                 {
-                                    BlueService.globalVariables.gBlueVary[Vary].Controller.bRefreshAll = false;
+                                    BlueService.globalVariables.gBlueVary[varyIndex].Controller.bRefreshAll = false;
                                     iRefreshcounter = 0;
-                                    VeldaDor.BlueVaryCommunication.ReadConfigTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[Vary].Controller.stName);
+                                    VeldaDor.BlueVaryCommunication.ReadConfigTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[varyIndex].Controller.stName);
                                 }
-                                VeldaDor.BlueVaryCommunication.ReadValuesTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[Vary].Controller.stName);
+                                VeldaDor.BlueVaryCommunication.ReadValuesTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[varyIndex].Controller.stName);
                                 // The counter is shared by all controllers and advances once per
                                 // controller per pass. With three controllers, for example, only
                                 // the first one regularly sees 0, unless a refresh is forced.
                                 iRefreshcounter++;
                                 iRefreshcounter %= 3;							//read config only every third cycle	
                             }
-                        }//Vary
+                        }//varyIndex
                     }
                     System.Threading.Thread.Sleep(1);
                 }
