@@ -390,93 +390,93 @@ namespace VeldaDor
                         string[] fu = p[0].Split('~');
                         // This uses int.Parse with the current culture and no check, so a
                         // non-numeric index throws FormatException before any field is written.
-                        int nb = int.Parse(fu[1]);
+                        int iChannel = int.Parse(fu[1]);
 
                         switch (fu[2])
                         {
                             case "value":
-                                gv.gBlueVary[i].Sensors[nb].flSignalResult = Convert.ToSingle(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].flSignalResult = Convert.ToSingle(p[1], numberFormatInfo);
                                 c = true;
                                 break;
 
                             case "2 point calb value":
-                                gv.gBlueVary[i].Sensors[nb].fl2PointCalibValue = Convert.ToSingle(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].fl2PointCalibValue = Convert.ToSingle(p[1], numberFormatInfo);
                                 c = true;
                                 break;
 
                             case "Analog lower limit":
-                                gv.gBlueVary[i].Sensors[nb].flAnalogLowerLimit = Convert.ToSingle(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].flAnalogLowerLimit = Convert.ToSingle(p[1], numberFormatInfo);
                                 c = true;
                                 break;
 
                             case "Analog upper limit":
-                                gv.gBlueVary[i].Sensors[nb].flAnalogUpperLimit = Convert.ToSingle(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].flAnalogUpperLimit = Convert.ToSingle(p[1], numberFormatInfo);
                                 c = true;
                                 break;
 
                             case "Analog slope":
-                                gv.gBlueVary[i].Sensors[nb].flAnalogSlope = Convert.ToSingle(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].flAnalogSlope = Convert.ToSingle(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "Analog offset":
-                                gv.gBlueVary[i].Sensors[nb].flAnalogOffset = Convert.ToSingle(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].flAnalogOffset = Convert.ToSingle(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "First calibration Value":
-                                gv.gBlueVary[i].Sensors[nb].flValueFirstCalib = Convert.ToSingle(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].flValueFirstCalib = Convert.ToSingle(p[1], numberFormatInfo);
                                 c = true;
                                 break;
 
                             case "hr at last 1pt calib":
-                                gv.gBlueVary[i].Sensors[nb].iLast1PtCalib = Convert.ToInt32(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].iLast1PtCalib = Convert.ToInt32(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "no of 1pt calib":
-                                gv.gBlueVary[i].Sensors[nb].i1PtCalibCounter = Convert.ToInt32(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].i1PtCalibCounter = Convert.ToInt32(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "hr at last 2pt calib":
-                                gv.gBlueVary[i].Sensors[nb].iLast2PtCalib = Convert.ToInt32(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].iLast2PtCalib = Convert.ToInt32(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "no of 2pt calib":
-                                gv.gBlueVary[i].Sensors[nb].i2PtCalibCounter = Convert.ToInt32(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].i2PtCalibCounter = Convert.ToInt32(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "Gas":
-                                gv.gBlueVary[i].Sensors[nb].stGas = p[1];
+                                gv.gBlueVary[i].Sensors[iChannel].stGas = p[1];
                                 c = true;
                                 break;
                             case "Worker":
-                                gv.gBlueVary[i].Sensors[nb].stWorker = p[1];
+                                gv.gBlueVary[i].Sensors[iChannel].stWorker = p[1];
                                 c = true;
                                 break;
                             case "Color":
-                                gv.gBlueVary[i].Sensors[nb].stColValue = p[1];
+                                gv.gBlueVary[i].Sensors[iChannel].stColValue = p[1];
                                 c = true;
                                 break;
                             case "1pt Korr":
-                                gv.gBlueVary[i].Sensors[nb].fl1PtKorr = Convert.ToSingle(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].fl1PtKorr = Convert.ToSingle(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "2pt Korr":
-                                gv.gBlueVary[i].Sensors[nb].fl2PtKorr = Convert.ToSingle(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].fl2PtKorr = Convert.ToSingle(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "Status":
-                                gv.gBlueVary[i].Sensors[nb].iStatus = Convert.ToInt32(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].iStatus = Convert.ToInt32(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "Operation Hours":
-                                gv.gBlueVary[i].Sensors[nb].iOperationHours = Convert.ToInt32(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].iOperationHours = Convert.ToInt32(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "Sensor ID":
-                                gv.gBlueVary[i].Sensors[nb].iSensorID = Convert.ToInt32(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].iSensorID = Convert.ToInt32(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             case "Remaining Hours":
-                                gv.gBlueVary[i].Sensors[nb].iRemainingHours = Convert.ToInt32(p[1], numberFormatInfo);
+                                gv.gBlueVary[i].Sensors[iChannel].iRemainingHours = Convert.ToInt32(p[1], numberFormatInfo);
                                 c = true;
                                 break;
                             default:
