@@ -1074,38 +1074,38 @@ namespace VeldaDor
 				if (bResult)
 				{
                     // Example: "TRACECONFIG 1 TRACEFEED 0 OUTVALUE 2.5".
-                    string f4 = stCommand + "TRACEFEED" + separator + i + separator + "OUTVALUE" + separator + tr.MultiFeed[i].flOutvalue;
-					stMessage = ComPipe(f4);
+                    stMessage = stCommand + "TRACEFEED" + separator + i + separator + "OUTVALUE" + separator + tr.MultiFeed[i].flOutvalue;
+					stMessage = ComPipe(stMessage);
 					bResult = (stMessage == OK);
 				}
 				if (bResult)
 				{
-					string f4 = stCommand + "TRACEFEED" + separator + i + separator + "ENABLE" + separator + tr.MultiFeed[i].bFeedEnable;
-					stMessage = ComPipe(f4);
+					stMessage = stCommand + "TRACEFEED" + separator + i + separator + "ENABLE" + separator + tr.MultiFeed[i].bFeedEnable;
+					stMessage = ComPipe(stMessage);
 					bResult = (stMessage == OK);
 				}
 				if (bResult)
 				{
-					string f4 = stCommand + "TRACEFEED" + separator + i + separator + "OUTSOURCE" + separator + tr.MultiFeed[i].stSource;
-					stMessage = ComPipe(f4);
+					stMessage = stCommand + "TRACEFEED" + separator + i + separator + "OUTSOURCE" + separator + tr.MultiFeed[i].stSource;
+					stMessage = ComPipe(stMessage);
 					bResult = (stMessage == OK);
 				}
 				if (bResult)
 				{
-					string f4 = stCommand + "TRACEFEED" + separator + i + separator + "OUTTYPE" + separator + (int)tr.MultiFeed[i].Outsourcetype;
-					stMessage = ComPipe(f4);
+					stMessage = stCommand + "TRACEFEED" + separator + i + separator + "OUTTYPE" + separator + (int)tr.MultiFeed[i].Outsourcetype;
+					stMessage = ComPipe(stMessage);
 					bResult = (stMessage == OK);
 				}
 				if (bResult)
 				{
-					string f3 = stCommand + "TRACEFEED" + separator + i + separator + "FERMENTER" + separator + tr.MultiFeed[i].stFermenter;
-					stMessage = ComPipe(f3);
+					stMessage = stCommand + "TRACEFEED" + separator + i + separator + "FERMENTER" + separator + tr.MultiFeed[i].stFermenter;
+					stMessage = ComPipe(stMessage);
 					bResult = (stMessage == OK);
 				}
 				if (bResult)
 				{
-					string f3 = stCommand + "TRACEFEED" + separator + i + separator + "FERMENTER" + separator + tr.MultiSensor[i].stFermenter;
-					stMessage = ComPipe(f3);
+					stMessage = stCommand + "TRACEFEED" + separator + i + separator + "FERMENTER" + separator + tr.MultiSensor[i].stFermenter;
+					stMessage = ComPipe(stMessage);
 					bResult = (stMessage == OK);
 				}
 			}
