@@ -188,8 +188,7 @@ namespace VeldaDor
         /// </summary>
         public SerializedConfig GetConfig()
         {
-            var config = new HamiltonConfig(this);
-            return config;
+            return new HamiltonConfig(this);
         }
 
         #endregion Interface methods

@@ -312,8 +312,7 @@ namespace ModbusServiceConfig.CustomModbusSensor.ViewModels
         {
             // This returns null for a value with no description, because FirstOrDefault yields the
             // default pair.
-            var description = DescriptionToDataOrderMap.FirstOrDefault(s => s.Value == dataorder).Key;
-            return description;
+            return DescriptionToDataOrderMap.FirstOrDefault(s => s.Value == dataorder).Key;
         }
 
         public static IEnumerable<string> DataOrders => DescriptionToDataOrderMap.Keys.AsEnumerable();
