@@ -128,7 +128,7 @@ namespace ModbusService
                             if (BlueService.globalVariables.gBlueVary[varyIndex].Controller.stName != "" && BlueService.globalVariables.gBlueVary[varyIndex].Controller.Interfacetype == BlueVaryInterface.ModbusTCP)
                             {
                                 //Check the Zero Cal flags
-                                for (int ActiveSensor = 0; ActiveSensor < 4; ActiveSensor++)
+                                for (int ActiveSensor = 0; ActiveSensor < VeldaDor.BlueVary.iSensors; ActiveSensor++)
                                 {
                                     //It's not good enough to simply actuate both calibration flags because that would wait for the completion then a second calibration sequence would occur
                                     VeldaDor.BlueVary bv = BlueService.globalVariables.gBlueVary[varyIndex];

@@ -899,7 +899,7 @@ namespace ModbusService
                     // Four channels are always sent, so Sensors must hold four elements. The "~"
                     // around the channel number lets a client split the key into channel and
                     // field.
-                    for (int channelCounter = 0; channelCounter < 4; channelCounter++)
+                    for (int channelCounter = 0; channelCounter < BlueVary.iSensors; channelCounter++)
                     {
                         stResponse += "CH~" + channelCounter + "~value: " + vary.Sensors[channelCounter].flSignalResult.ToString(invariantCulture) + "\n";
                         stResponse += "CH~" + channelCounter + "~2 point calb value: " + vary.Sensors[channelCounter].fl2PointCalibValue.ToString(invariantCulture) + "\n";

@@ -224,7 +224,7 @@ namespace ModbusService
                                     {
                                         counterbox.Counters[j].bReset = false;
                                         l_CBlue232.ClearValuesCounter(serial, ref counterbox.Counters[j], j);
-                                        for (int k = 0; k < 30; k++)
+                                        for (int k = 0; k < VeldaDor.Counter.RINGBUBBERVALUES; k++)
                                         {
                                             counterbox.Counters[j].lCounter[k] = 0;
                                             counterbox.Counters[j].dfValue = 0.0;
