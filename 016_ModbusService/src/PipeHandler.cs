@@ -103,13 +103,13 @@ namespace ModbusService
                 Log.Debug("Entering the PipeHandlerFunction >" + serverStream.GetImpersonationUserName());
                 timerStreamTimeout.Elapsed += TimerStreamTimeoutElapsed;
                 timerStreamTimeout.Start();
-                var sss = new StreamStringServer(serverStream);
-                sss.WriteString("EvteRex Modbus Server");
+                var streamStringServer = new StreamStringServer(serverStream);
+                streamStringServer.WriteString("EvteRex Modbus Server");
 
                 do {
                     timerStreamTimeout.Stop();
                     timerStreamTimeout.Start();
-                    incomingStreamString = sss.ReadString();
+                    incomingStreamString = streamStringServer.ReadString();
 
                     if (string.IsNullOrEmpty(incomingStreamString.Trim())) {
                         emptyStreamCounter++;
@@ -125,7 +125,7 @@ namespace ModbusService
 
                     emptyStreamCounter = 0;
                     try {
-                        AnalyzeStream(incomingStreamString, sss);
+                        AnalyzeStream(incomingStreamString, streamStringServer);
                     }
                     catch (Exception e) {
                         Log.Error("Unexpected Error in AnalyzeStream: " + incomingStreamString, e);
@@ -958,7 +958,7 @@ namespace ModbusService
                                     BlueService.globalVariables.gSoftsensor[sensorIndex].bRunning = true;
                                     BlueService.globalVariables.gSoftsensor[sensorIndex].bReset = true;
                                     BlueService.globalVariables.gSoftsensor[sensorIndex].Time = DateTime.Now;
-                                    for (var i = 0; i < 64; i++)
+                                    for (var i = 0; i < Softsensor.NO_OF_VALUES; i++)
                                         BlueService.globalVariables.gSoftsensor[sensorIndex].CalcValues[i] = 0.0;
                                     result = "OK";
                                 }
@@ -1524,9 +1524,9 @@ namespace ModbusService
             {
 
                 var k = Convert.ToInt16(stCommand[1]);
-                var kk = Convert.ToInt16(stCommand[2]);
+                var keyPart = Convert.ToInt16(stCommand[2]);
                 var key = Convert.ToUInt32(stCommand[3]);
-                BlueService.globalVariables.gKey.Keys[k].Keys[kk] = key;
+                BlueService.globalVariables.gKey.Keys[k].Keys[keyPart] = key;
                 result = "OK";
                 BlueService.GbSave = true;
 
@@ -1739,7 +1739,7 @@ namespace ModbusService
         private static void BlueinoneConfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var golden = false;
+            var bError = false;
             string result;
             var i = Convert.ToInt16(stCommand[1]);
             result = stCommand.Length.ToString();
@@ -1786,7 +1786,7 @@ namespace ModbusService
                             }
                             else
                             {
-                                golden = true;
+                                bError = true;
                             }
         
 
@@ -1801,26 +1801,26 @@ namespace ModbusService
 
                     case "PREFID":
                     {
-                        var quetsch = 0;
+                        var iPrefID = 0;
                         try
                         {
-                            quetsch = int.Parse(stCommand[3]);
+                            iPrefID = int.Parse(stCommand[3]);
                         }
                         catch (Exception e)
                         {
                             Log.Warning("PipeHandler.BlueinoneConfig() case: " + subcommand + " triggered an Exception!", e);
                         }
 
-                        if ((quetsch >= 0) && (quetsch < 256))
+                        if ((iPrefID >= 0) && (iPrefID < 256))
                         {
-                            BlueService.globalVariables.gBlueInOne[i].Preferences.iPrefID = quetsch;
+                            BlueService.globalVariables.gBlueInOne[i].Preferences.iPrefID = iPrefID;
                             BlueService.globalVariables.gBlueInOne[i].Data.bRefreshAll = true;
 
                             BlueService.GbSave = true;
                         }
                         else
                         {
-                            golden = true;
+                            bError = true;
                         }
                     }
 
@@ -1982,10 +1982,10 @@ namespace ModbusService
             }
             else
             {
-                golden = true;
+                bError = true;
             }
 
-            if (golden) {
+            if (bError) {
                 ss.WriteString(result);
             }
             else {
@@ -1999,7 +1999,7 @@ namespace ModbusService
         private static void BlueVaryConfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var golden = false;
+            var bError = false;
             string result;
             var i = Convert.ToInt16(stCommand[1]);
             result = stCommand.Length.ToString();
@@ -2055,7 +2055,7 @@ namespace ModbusService
                             }
                             else
                             {
-                                golden = true;
+                                bError = true;
                             }
                         }
                         break;
@@ -2280,10 +2280,10 @@ namespace ModbusService
             }
             else
             {
-                golden = true;
+                bError = true;
             }
 
-            if (golden) {
+            if (bError) {
                 ss.WriteString(result);
             }
             else {
@@ -2297,7 +2297,7 @@ namespace ModbusService
         private static void HamiltonConfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int i;
             string result;
 
@@ -2348,7 +2348,7 @@ namespace ModbusService
                         }
                         else
                         {
-                            tmongolden = true;
+                            bError = true;
                         }
 
                     }
@@ -2374,7 +2374,7 @@ namespace ModbusService
                         }
                         else
                         {
-                            tmongolden = true;
+                            bError = true;
                         }
 
                     }
@@ -2465,10 +2465,10 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
-            if (!tmongolden)
+            if (!bError)
             {
                 result = NamedPipeStreamResult.OK.ToString();
             }
@@ -2479,7 +2479,7 @@ namespace ModbusService
         private static void VCountConfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int i;
             string result;
 
@@ -2530,7 +2530,7 @@ namespace ModbusService
                             }
                             else
                             {
-                                tmongolden = true;
+                                bError = true;
                             }
 
                         }
@@ -2653,10 +2653,10 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
-            if (!tmongolden)
+            if (!bError)
             {
                 result = NamedPipeStreamResult.OK.ToString();
             }
@@ -2667,7 +2667,7 @@ namespace ModbusService
         private static void Singleconfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int i;
             string result;
 
@@ -2720,7 +2720,7 @@ namespace ModbusService
                         catch (Exception e)
                         {
                             Log.Warning("PipeHandler.Singleconfig() case: " + subcommand + " triggered an Exception!", e);
-                            tmongolden = true;
+                            bError = true;
                         }
 
                         break;
@@ -2818,7 +2818,7 @@ namespace ModbusService
                         catch (Exception e)
                         {
                             Log.Warning("PipeHandler.Singleconfig() case: " + subcommand + " triggered an Exception!", e);
-                            tmongolden = true;
+                            bError = true;
                         }
 
                         break;
@@ -2834,7 +2834,7 @@ namespace ModbusService
                         catch (Exception e)
                         {
                             Log.Warning("PipeHandler.Singleconfig() case: " + subcommand + " triggered an Exception!", e);
-                            tmongolden = true;
+                            bError = true;
                         }
 
                         break;
@@ -2848,7 +2848,7 @@ namespace ModbusService
                         catch (Exception e)
                         {
                             Log.Warning("PipeHandler.Singleconfig() case: " + subcommand + " triggered an Exception!", e);
-                            tmongolden = true;
+                            bError = true;
                         }
 
                         break;
@@ -2856,10 +2856,10 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
-            if (tmongolden) {
+            if (bError) {
                 ss.WriteString(result);
             }
             else {
@@ -2873,7 +2873,7 @@ namespace ModbusService
         private static void Scaleconfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int i;
             string result;
             i = Convert.ToInt16(stCommand[1]);
@@ -2987,7 +2987,7 @@ namespace ModbusService
                         catch (Exception e)
                         {
                             Log.Warning("PipeHandler.Scaleconfig() case: " + subcommand + " triggered an Exception!", e);
-                            tmongolden = true;
+                            bError = true;
                         }
 
                         break;
@@ -2995,10 +2995,10 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
-            if (tmongolden)
+            if (bError)
             {
                 ss.WriteString(result);
             }
@@ -3287,7 +3287,7 @@ namespace ModbusService
         private static void Baccomconfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int i;
             string result;
             i = Convert.ToInt16(stCommand[1]);
@@ -3312,10 +3312,10 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
-            if (tmongolden) {
+            if (bError) {
                 ss.WriteString(result);
             }
             else {
@@ -3328,7 +3328,7 @@ namespace ModbusService
         private static void Interfaceconfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int nr;
             string result;
             
@@ -3372,7 +3372,7 @@ namespace ModbusService
                                     BlueService.GbSave = true;
                                     break;
                                 default:
-                                    tmongolden = true;
+                                    bError = true;
                                     break;
 
                             }
@@ -3406,7 +3406,7 @@ namespace ModbusService
                                 }
                                 else
                                 {
-                                    tmongolden = true;
+                                    bError = true;
                                 }
                             }
                         }
@@ -3436,7 +3436,7 @@ namespace ModbusService
                                 }
                                 else
                                 {
-                                    tmongolden = true;
+                                    bError = true;
                                 }
                             }
                         }
@@ -3452,7 +3452,7 @@ namespace ModbusService
                             }
                             else
                             {
-                                tmongolden = true;
+                                bError = true;
                             }
 
                         break;
@@ -3460,11 +3460,11 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
 
-            if (tmongolden) {
+            if (bError) {
                 result = "Error";
                 ss.WriteString(result);
             }
@@ -3478,7 +3478,7 @@ namespace ModbusService
         private static void Counterconfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int i;
             string result;
             i = Convert.ToInt16(stCommand[1]);
@@ -3664,13 +3664,13 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
 
 
             
-            if (tmongolden) {
+            if (bError) {
                 result = "Error";
                 ss.WriteString(result);
             }
@@ -3685,7 +3685,7 @@ namespace ModbusService
         private static void Traceconfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int i;
             string result;
             i = Convert.ToInt16(stCommand[1]);
@@ -3697,17 +3697,17 @@ namespace ModbusService
                 {
                     case "PORT":
                     {
-                        var typ = 0;
+                        var iPort = 0;
                         try
                         {
-                            typ = int.Parse(stCommand[3]);
+                            iPort = int.Parse(stCommand[3]);
                         }
                         catch (Exception e)
                         {
                             Log.Warning("PipeHandler.Traceconfig() case: " + subcommand + " triggered an Exception!", e);
                         }
 
-                        BlueService.globalVariables.gTrace[i].iPort = typ;
+                        BlueService.globalVariables.gTrace[i].iPort = iPort;
                         BlueService.GbSave = true;
                     }
                         break;
@@ -3994,32 +3994,32 @@ namespace ModbusService
                                 switch (subsub)
                                 {
                                     case "OUTVALUE":
-                                        float polywert = 0;
+                                        float flOutvalue = 0;
                                         try
                                         {
-                                            polywert = float.Parse(stCommand[5], invariantCulture);
+                                            flOutvalue = float.Parse(stCommand[5], invariantCulture);
                                         }
                                         catch (Exception e)
                                         {
                                             Log.Warning("PipeHandler.Traceconfig() case: " + subcommand + " subcase: " + subsub + " triggered an Exception!", e);
                                         }
 
-                                        BlueService.globalVariables.gTrace[i].MultiFeed[p].flOutvalue = polywert;
+                                        BlueService.globalVariables.gTrace[i].MultiFeed[p].flOutvalue = flOutvalue;
                                         BlueService.GbSave = true;
                                         break;
 
                                     case "ENABLE":
-                                        var polywert2 = false;
+                                        var bFeedEnable = false;
                                         try
                                         {
-                                            polywert2 = bool.Parse(stCommand[5]);
+                                            bFeedEnable = bool.Parse(stCommand[5]);
                                         }
                                         catch (Exception e)
                                         {
                                             Log.Warning("PipeHandler.Traceconfig() case: " + subcommand + " subcase: " + subsub + " triggered an Exception!", e);
                                         }
 
-                                        BlueService.globalVariables.gTrace[i].MultiFeed[p].bFeedEnable = polywert2;
+                                        BlueService.globalVariables.gTrace[i].MultiFeed[p].bFeedEnable = bFeedEnable;
                                         BlueService.GbSave = true;
 
                                         break;
@@ -4075,10 +4075,10 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
-            if (tmongolden) {
+            if (bError) {
                 result = "Error";
                 ss.WriteString(result);
             }
@@ -4092,7 +4092,7 @@ namespace ModbusService
         private static void Regloconfig(StreamStringServer ss, string[] stCommand)
         {
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int i;
             string result;
             i = Convert.ToInt16(stCommand[1]);
@@ -4202,8 +4202,8 @@ namespace ModbusService
                                     case "MODE":
                                         try
                                         {
-                                            var richt = Convert.ToInt16(stCommand[5]);
-                                            BlueService.globalVariables.gReglo[i].MultiFeed[p].Transportmode = (Reglohead.Mode) richt;
+                                            var iMode = Convert.ToInt16(stCommand[5]);
+                                            BlueService.globalVariables.gReglo[i].MultiFeed[p].Transportmode = (Reglohead.Mode) iMode;
                                             BlueService.GbSave = true;
                                         }
                                         catch (Exception e)
@@ -4230,8 +4230,8 @@ namespace ModbusService
                                     case "ENABLED":
                                         try
                                         {
-                                            var richt = Convert.ToBoolean(stCommand[5]);
-                                            BlueService.globalVariables.gReglo[i].MultiFeed[p].bWriteable = richt;
+                                            var bEnabled = Convert.ToBoolean(stCommand[5]);
+                                            BlueService.globalVariables.gReglo[i].MultiFeed[p].bWriteable = bEnabled;
                                             BlueService.GbSave = true;
                                         }
                                         catch (Exception e)
@@ -4242,17 +4242,17 @@ namespace ModbusService
                                         break;
 
                                         case "SETPOINT":
-                                        var flrichtung = 0.0f;
+                                        var flSetpoint = 0.0f;
                                         try
                                         {
-                                            flrichtung = float.Parse(stCommand[5], invariantCulture);
+                                            flSetpoint = float.Parse(stCommand[5], invariantCulture);
                                         }
                                         catch (Exception e)
                                         {
                                             Log.Warning("PipeHandler.Regloconfig() case: " + subcommand + " subcase: " + subsub + " triggered an Exception!", e);
                                         }
 
-                                        BlueService.globalVariables.gReglo[i].MultiFeed[p].Setpoint = flrichtung;
+                                        BlueService.globalVariables.gReglo[i].MultiFeed[p].Setpoint = flSetpoint;
                                         BlueService.GbSave = true;
 
                                         break;
@@ -4299,10 +4299,10 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
-            if (tmongolden) {
+            if (bError) {
                 result = "Error";
                 ss.WriteString(result);
             }
@@ -4317,7 +4317,7 @@ namespace ModbusService
         {
 
             #region try block
-            var tmongolden = false;
+            var bError = false;
             int i;
             string result;
             i = Convert.ToInt16(stCommand[1]);
@@ -4532,8 +4532,8 @@ namespace ModbusService
 
                         try
                         {
-                            bool mop = Convert.ToBoolean(stCommand[3]);
-                            BlueService.globalVariables.gStirrer[i].bAlternating = mop;
+                            bool bAlternating = Convert.ToBoolean(stCommand[3]);
+                            BlueService.globalVariables.gStirrer[i].bAlternating = bAlternating;
                             BlueService.GbSave = true;
                         }
                         catch (Exception e)
@@ -4546,11 +4546,11 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
 
-            if (tmongolden) {
+            if (bError) {
                 result = "Error";
                 ss.WriteString(result);
             }
@@ -4563,7 +4563,7 @@ namespace ModbusService
         
         private static void ResetcounterAll(StreamStringServer ss, string[] stCommand)
         {
-            var tmongolden = false;
+            var bError = false;
 
             var i = Counterbox.SearchCounter(BlueService.globalVariables.gCounterbox, BlueService.globalVariables.NO_OF_COUNTERS, stCommand[1]);
 
@@ -4573,11 +4573,11 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
             string result;
-            if (tmongolden) {
+            if (bError) {
                 result = "Error";
                 ss.WriteString(result);
             }
@@ -4589,7 +4589,7 @@ namespace ModbusService
 
         private static void ResetcounterSingle(StreamStringServer ss, string[] stCommand)
         {
-            var tmongolden = false;
+            var bError = false;
 
             var i = Counterbox.SearchCounter(BlueService.globalVariables.gCounterbox, BlueService.globalVariables.NO_OF_COUNTERS, stCommand[1]);
 
@@ -4605,11 +4605,11 @@ namespace ModbusService
             }
             else
             {
-                tmongolden = true;
+                bError = true;
             }
 
             string result;
-            if (tmongolden) {
+            if (bError) {
                 result = "Error";
                 ss.WriteString(result);
             }
