@@ -1998,39 +1998,39 @@ namespace VeldaDor {
             QuickAccessResult Erg;
             QuickAccessType Type = QuickAccessType.None;
             bool blState = false;
-            IQuickAccess db;
+            IQuickAccess quickAccess;
 
             //Is it a Foreign Sensor with ModbusFunction Single write?
-            db = gv.gFremdsensor.SingleOrDefault(s => s.stName == sensorName);
+            quickAccess = gv.gFremdsensor.SingleOrDefault(s => s.stName == sensorName);
             // A foreign sensor qualifies only if it is writeable and uses single-write output; any
             // other foreign sensor falls through to the later checks.
-            if(db is Fremdsensor foreignSensor && foreignSensor.OutputType == Fremdsensor.Outtype.SingleWrite && foreignSensor.bWriteable) {
-                Erg.QuickAccess = db;
+            if(quickAccess is Fremdsensor foreignSensor && foreignSensor.OutputType == Fremdsensor.Outtype.SingleWrite && foreignSensor.bWriteable) {
+                Erg.QuickAccess = quickAccess;
                 Erg.State = foreignSensor.Sensorstate == Fremdsensor.State.OK;
                 Erg.Type = QuickAccessType.ForeignSensor;
                 return Erg;
             }
 
             //Is it a BlueVary sensor?
-            db = gv.gBlueVary.SingleOrDefault(s => s.Controller.stName == sensorName);
-            if(db != null) {
-                Erg.QuickAccess = db;
-                Erg.State = ((BlueVary)db).Controller.State == BlueInOneModbusStates.OK;
+            quickAccess = gv.gBlueVary.SingleOrDefault(s => s.Controller.stName == sensorName);
+            if(quickAccess != null) {
+                Erg.QuickAccess = quickAccess;
+                Erg.State = ((BlueVary)quickAccess).Controller.State == BlueInOneModbusStates.OK;
                 Erg.Type = QuickAccessType.BlueVary;
                 return Erg;
             }
 
             //Is it a Softsensor sensor?
-            db = gv.gSoftsensor.SingleOrDefault(s => s.stName == sensorName);
-            if(db != null) {
-                Erg.QuickAccess = db;
+            quickAccess = gv.gSoftsensor.SingleOrDefault(s => s.stName == sensorName);
+            if(quickAccess != null) {
+                Erg.QuickAccess = quickAccess;
                 Erg.State = true;
                 Erg.Type = QuickAccessType.Softsensor;
                 return Erg;
             }
 
             // Nothing matched, so the type is None, the state is false and QuickAccess is null.
-            Erg.QuickAccess = db;
+            Erg.QuickAccess = quickAccess;
             Erg.State = blState;
             Erg.Type = Type;
             return Erg;
