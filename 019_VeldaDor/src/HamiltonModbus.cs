@@ -17,12 +17,12 @@ namespace VeldaDor
         /// Pairs the register holding a channel's name with the register block holding its
         /// measurement.
         /// </summary>
-        private struct Mc
+        private struct ChannelRegisters
         {
             public readonly HamRegisters description;
             public readonly HamRegisters value;
  
-            public Mc(HamRegisters desc, HamRegisters val)
+            public ChannelRegisters(HamRegisters desc, HamRegisters val)
             {
                 this.description = desc;
                 this.value = val;
@@ -33,26 +33,26 @@ namespace VeldaDor
         /// Only PMC1, PMC2 and PMC6 have register pairs, so the other primary channels are never
         /// read here even when their mask bit is set.
         /// </summary>
-        private static readonly Dictionary<HamValue.HamChannels, Mc> pmcRegisters =
-            new Dictionary<HamValue.HamChannels, Mc>
+        private static readonly Dictionary<HamValue.HamChannels, ChannelRegisters> pmcRegisters =
+            new Dictionary<HamValue.HamChannels, ChannelRegisters>
             {
-                { HamValue.HamChannels.PMC1, new Mc(HamRegisters.DescPmc1, HamRegisters.ValuePmc1) },
-                { HamValue.HamChannels.PMC2, new Mc(HamRegisters.DescPmc2, HamRegisters.ValuePmc2) },
-                { HamValue.HamChannels.PMC6, new Mc(HamRegisters.DescPmc6, HamRegisters.ValuePmc6) }
+                { HamValue.HamChannels.PMC1, new ChannelRegisters(HamRegisters.DescPmc1, HamRegisters.ValuePmc1) },
+                { HamValue.HamChannels.PMC2, new ChannelRegisters(HamRegisters.DescPmc2, HamRegisters.ValuePmc2) },
+                { HamValue.HamChannels.PMC6, new ChannelRegisters(HamRegisters.DescPmc6, HamRegisters.ValuePmc6) }
             };
 
-        private static readonly Dictionary<HamValue.HamChannels, Mc> smcRegisters =
-            new Dictionary<HamValue.HamChannels, Mc>
+        private static readonly Dictionary<HamValue.HamChannels, ChannelRegisters> smcRegisters =
+            new Dictionary<HamValue.HamChannels, ChannelRegisters>
             {
-                { HamValue.HamChannels.SMC1, new Mc(HamRegisters.DescSmc1, HamRegisters.ValueSmc1) },
-                { HamValue.HamChannels.SMC2, new Mc(HamRegisters.DescSmc2, HamRegisters.ValueSmc2) },
-                { HamValue.HamChannels.SMC3, new Mc(HamRegisters.DescSmc3, HamRegisters.ValueSmc3) },
-                { HamValue.HamChannels.SMC4, new Mc(HamRegisters.DescSmc4, HamRegisters.ValueSmc4) },
-                { HamValue.HamChannels.SMC5, new Mc(HamRegisters.DescSmc5, HamRegisters.ValueSmc5) },
-                { HamValue.HamChannels.SMC6, new Mc(HamRegisters.DescSmc6, HamRegisters.ValueSmc6) },
-                { HamValue.HamChannels.SMC7, new Mc(HamRegisters.DescSmc7, HamRegisters.ValueSmc7) },
-                { HamValue.HamChannels.SMC8, new Mc(HamRegisters.DescSmc8, HamRegisters.ValueSmc8) },
-                { HamValue.HamChannels.SMC9, new Mc(HamRegisters.DescSmc9, HamRegisters.ValueSmc9) }
+                { HamValue.HamChannels.SMC1, new ChannelRegisters(HamRegisters.DescSmc1, HamRegisters.ValueSmc1) },
+                { HamValue.HamChannels.SMC2, new ChannelRegisters(HamRegisters.DescSmc2, HamRegisters.ValueSmc2) },
+                { HamValue.HamChannels.SMC3, new ChannelRegisters(HamRegisters.DescSmc3, HamRegisters.ValueSmc3) },
+                { HamValue.HamChannels.SMC4, new ChannelRegisters(HamRegisters.DescSmc4, HamRegisters.ValueSmc4) },
+                { HamValue.HamChannels.SMC5, new ChannelRegisters(HamRegisters.DescSmc5, HamRegisters.ValueSmc5) },
+                { HamValue.HamChannels.SMC6, new ChannelRegisters(HamRegisters.DescSmc6, HamRegisters.ValueSmc6) },
+                { HamValue.HamChannels.SMC7, new ChannelRegisters(HamRegisters.DescSmc7, HamRegisters.ValueSmc7) },
+                { HamValue.HamChannels.SMC8, new ChannelRegisters(HamRegisters.DescSmc8, HamRegisters.ValueSmc8) },
+                { HamValue.HamChannels.SMC9, new ChannelRegisters(HamRegisters.DescSmc9, HamRegisters.ValueSmc9) }
             };
 
         /// <summary>
