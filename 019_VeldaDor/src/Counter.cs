@@ -228,23 +228,23 @@ namespace VeldaDor
             TimeSpan time = TimeSpan.FromSeconds(0);
             DateTime OldestDate = DateTime.MaxValue; //MaxValue = 31.12.9999 23:59:59
             DateTime CurrentDate = DateTime.MinValue;
-            Counter tcount;
+            Counter counter;
 
-            tcount = Values.Counters[iCounter];
+            counter = Values.Counters[iCounter];
 
             //aktuellen Counterwert suchen
             for (int i = 0; i < (RINGBUBBERVALUES - 1); i++)
             {
-                if (tcount.DateCounter[i] > CurrentDate)
+                if (counter.DateCounter[i] > CurrentDate)
                 {
-                    CurrentDate = tcount.DateCounter[i];
-                    lCurrentVal = tcount.lCounter[i];
+                    CurrentDate = counter.DateCounter[i];
+                    lCurrentVal = counter.lCounter[i];
                 }
                 //Ältesten Counterwert suchen
-                if (tcount.DateCounter[i] < OldestDate)
+                if (counter.DateCounter[i] < OldestDate)
                 {
-                    OldestDate = tcount.DateCounter[i];
-                    lOldestVal = tcount.lCounter[i];
+                    OldestDate = counter.DateCounter[i];
+                    lOldestVal = counter.lCounter[i];
                 }
             }
 
@@ -256,7 +256,7 @@ namespace VeldaDor
             {
                 OldestDate = OldestTime.Item1;
                 lOldestVal = OldestTime.Item2;
-                tcount.dfValue = OldestTime.Item3;
+                counter.dfValue = OldestTime.Item3;
             }
 
             //Wenn ein Counterreset war dann Counter resetten
@@ -265,8 +265,8 @@ namespace VeldaDor
                 //Wenn ein Counterreset war die Zeiten auch auf den neuesten Timestamp im Ringpuffer setzen
                 for (int i = 0; i < (RINGBUBBERVALUES - 1); i++)
                 {
-                    tcount.DateCounter[i] = CurrentDate;
-                    tcount.lCounter[i] = lCurrentVal;
+                    counter.DateCounter[i] = CurrentDate;
+                    counter.lCounter[i] = lCurrentVal;
                 }
                 lOldestVal = lCurrentVal;
             }
@@ -277,7 +277,7 @@ namespace VeldaDor
 
                 // Volume is added only when a newer sample exists than the last calculation, so
                 // repeated calls without new data add nothing.
-                if (CurrentDate > tcount.DateLastCalc)
+                if (CurrentDate > counter.DateLastCalc)
                 {
                     // Average pulse rate across the whole ring window. If current and oldest share
                     // a timestamp the time is zero and the result is Infinity or NaN; that case is
@@ -285,10 +285,10 @@ namespace VeldaDor
                     double dfFlow = lTempVal / time.TotalSeconds; // Flow über den Gesamt-Delta
 
                     //dfFlow = (A)*f^1 + (B)*f^2 + (C)*f^3
-                    float dfValue = Convert.ToSingle(dfFlow * (tcount.dfPolyA + dfFlow * tcount.dfPolyB + Math.Pow(dfFlow, 2) * tcount.dfPolyC))
-                        * Convert.ToSingle((CurrentDate - tcount.DateLastCalc).TotalSeconds);
+                    float dfValue = Convert.ToSingle(dfFlow * (counter.dfPolyA + dfFlow * counter.dfPolyB + Math.Pow(dfFlow, 2) * counter.dfPolyC))
+                        * Convert.ToSingle((CurrentDate - counter.DateLastCalc).TotalSeconds);
 
-                    tcount.DateLastCalc = CurrentDate;
+                    counter.DateLastCalc = CurrentDate;
 
                     //Druckdifferenz per Polynom 3. Grades nach AppNote Krohne BA351, Flowcounter-M10, Seite 5
                     float pdelta = Convert.ToSingle(((0.000809045 * Values.dfTemperature - 0.0109981) * Values.dfTemperature + 0.92339) * Values.dfTemperature + 2.861);
@@ -297,14 +297,14 @@ namespace VeldaDor
 
                     // An invalid accumulated value is replaced rather than added to, so one bad
                     // cycle does not stay in the total.
-                    if (double.IsInfinity(tcount.dfValue) || double.IsNaN(tcount.dfValue))
-                        tcount.dfValue = mbarOffset;
+                    if (double.IsInfinity(counter.dfValue) || double.IsNaN(counter.dfValue))
+                        counter.dfValue = mbarOffset;
                     else if (!float.IsInfinity(mbarOffset) && !float.IsNaN(mbarOffset))
-                        tcount.dfValue += mbarOffset;
+                        counter.dfValue += mbarOffset;
                 }
             }
             //Ältesten CurrentValue in csv-File schreiben. Damit kann nach Stromausfällen immer eine Berechnung stattfinden
-            WriteTimeValuelow(Values.iID, iCounter, OldestDate, lOldestVal, tcount.dfValue);
+            WriteTimeValuelow(Values.iID, iCounter, OldestDate, lOldestVal, counter.dfValue);
         }
 
         /// <summary>
