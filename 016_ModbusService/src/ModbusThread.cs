@@ -277,7 +277,7 @@ public class ModbusThread
             {
                 ModResult = modbusRtuControl.ReadHoldingRegisters(fremdsensor.iModbusAddress, fremdsensor.iModbusRegister, register, result);
             }
-        } while (ModResult != 0 && readtries < 5);
+        } while (ModResult != 0 && readtries < iMaxRetries);
 
         if (ModResult == 0)
         {
@@ -660,7 +660,7 @@ public class ModbusThread
                     modReadResult = modbusRtuControl.ReadHoldingRegisters(modbusSensor.ModbusID, modbusSensor.ModbusRegister, register, result);
                     break;
             }
-        } while (modReadResult != Result.Okay && readtries < 5);
+        } while (modReadResult != Result.Okay && readtries < iMaxRetries);
 
         if (modReadResult == Result.Okay)
         {
@@ -775,15 +775,15 @@ public class ModbusThread
         var i = InterfaceProperty.SearchInterface(config.gComInterface, config.NO_OF_INTERFACES, gstInterface);
         for (var index = 0; index < config.NO_OF_HAMILTON; index++)
         {
-            Hamilton hami = config.gHamilton[index];
+            Hamilton hamilton = config.gHamilton[index];
             CommInterface com = config.gComInterface[i];
             InterfaceProperty modbusSettings = com.Config;
-            var portFromComLine = hami.GetPortFromComLine(config);
+            var portFromComLine = hamilton.GetPortFromComLine(config);
             var socket = com.Connector;
-            if (hami.stName != "" && portFromComLine == modbusSettings.stComPortName &&
-                hami.Type == HamType.Modbus)
+            if (hamilton.stName != "" && portFromComLine == modbusSettings.stComPortName &&
+                hamilton.Type == HamType.Modbus)
             {
-                (int licenseFile, bool valid) licState = License.CheckSensorLicense(hami.stFermenter, hami.Sensortype, config, hami.stName).ToValueTuple();
+                (int licenseFile, bool valid) licState = License.CheckSensorLicense(hamilton.stFermenter, hamilton.Sensortype, config, hamilton.stName).ToValueTuple();
                 if (licState.valid)
                 {
                     try
@@ -794,7 +794,7 @@ public class ModbusThread
                         lock (com.LockObject)
                         {
                             socket.Open();
-                            hami.ModbusRTUState = HamiltonModbus.ReadHamilton(hami, socket);
+                            hamilton.ModbusRTUState = HamiltonModbus.ReadHamilton(hamilton, socket);
                             socket.Close();
                         }
                     }
@@ -803,7 +803,7 @@ public class ModbusThread
                         Log.Error("PipeHandler.HamiltonModbusThread() triggered an Exception!", ex);
                         try
                         {
-                            hami.ModbusRTUState = Result.UnexpectedError;
+                            hamilton.ModbusRTUState = Result.UnexpectedError;
                             socket.Close();
                         }
                         catch (Exception exx)
@@ -814,7 +814,7 @@ public class ModbusThread
                 }
                 else
                 {
-                    hami.ModbusRTUState = Result.LicenseViolation;
+                    hamilton.ModbusRTUState = Result.LicenseViolation;
                 }
             }
         }
