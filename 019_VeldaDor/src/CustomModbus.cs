@@ -169,10 +169,10 @@ namespace VeldaDor
         {
             // Newtonsoft does not restore the private parent field, so SetChannelParent has to run
             // before any channel reads ModbusID or DataOrder.
-            CustomModbus mbcu = JsonConvert.DeserializeObject<CustomModbus>(jsonSource);
-            mbcu.SetChannelParent();
+            CustomModbus customModbus = JsonConvert.DeserializeObject<CustomModbus>(jsonSource);
+            customModbus.SetChannelParent();
 
-            return mbcu;
+            return customModbus;
         }
 
         #region EvteRex
@@ -189,7 +189,7 @@ namespace VeldaDor
         public static int SearchCustom(Globalvars gv, string name)
 		{
 			int result = -1;
-			for (int i = 0; i < 160; i++)
+			for (int i = 0; i < Globalvars.cNO_OF_CUSTOMSENSOREN; i++)
 			{
 				if (gv.gCustomModbus[i].Name == name)
 				{
