@@ -69,11 +69,11 @@ namespace ModbusService
             try
             {
                 // Off Windows there are no pipe ACLs and no message mode; the messages are length-framed.
-                var ps1 = Environment.OSVersion.Platform == PlatformID.Win32NT
+                var pipeServer = Environment.OSVersion.Platform == PlatformID.Win32NT
                     ? new NamedPipeServerStream("BlueInOnePipe", PipeDirection.InOut, -1, PipeTransmissionMode.Message, PipeOptions.Asynchronous, 0, 0, ps)
                     : new NamedPipeServerStream("BlueInOnePipe", PipeDirection.InOut, -1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 0, 0);
 
-                ps1.BeginWaitForConnection(this.WaitForConnectionCallBack, ps1);
+                pipeServer.BeginWaitForConnection(this.WaitForConnectionCallBack, pipeServer);
             }
             catch (Exception ex)
             {
