@@ -698,7 +698,7 @@ namespace VeldaDor
                     Sensor.iErg = (UInt16)Resultspace[0];
                     // The low word is taken unsigned; e.g. low 0xFFFF and high 1 give 131071, and
                     // low 1 and high 1 give 65537. A high word above 0x7FFF overflows int unchecked.
-                    Sensor.iErg += (Resultspace[1] * (Int32)65536);    //(0 * 65536) oder zum Test (1 * 65536)
+                    Sensor.iErg += (Resultspace[1] * 65536);    //(0 * 65536) oder zum Test (1 * 65536)
                     Sensor.dfErg = Sensor.iErg;
                     break;
 
@@ -854,8 +854,7 @@ namespace VeldaDor
 
         public SerializedConfig GetConfig()
         {
-            var config = new ForeignSensorConfig(this);
-            return config;
+            return new ForeignSensorConfig(this);
         }
 
         #region IQuickAccess
@@ -867,7 +866,7 @@ namespace VeldaDor
         public static int SearchForeign(Globalvars gv, string stName)
         {
             int iRueck = -1;
-            for (int iCounter = 0; iCounter < 160; iCounter++)
+            for (int iCounter = 0; iCounter < Globalvars.cNO_OF_FREMDSENSOREN; iCounter++)
             {
                 if (gv.gFremdsensor[iCounter].stName == stName)         // Nach Sensornamen suchen
                 {
