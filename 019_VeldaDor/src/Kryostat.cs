@@ -278,7 +278,7 @@ namespace VeldaDor
                 {
                     stTemp = stTemp + UartPort.ReadLine();
                     iTimeout++;
-                } while ((stTemp.Length < 5) && iTimeout < 5);
+                } while ((stTemp.Length < 5) && iTimeout < giRetries);
             }
             catch
             {
@@ -344,7 +344,7 @@ namespace VeldaDor
                         {
                             stTemp = stTemp + UartPort.ReadLine();
                             iTimeout++;
-                        } while ((stTemp.Length < 5) && iTimeout < 5);
+                        } while ((stTemp.Length < 5) && iTimeout < giRetries);
                     }
                     catch { }
                     try
@@ -474,8 +474,7 @@ namespace VeldaDor
                     InterfaceProperty.SearchInterface(gv.gComInterface, gv.NO_OF_INTERFACES, Sensor.stPort)].Uart.NewLine = byNewLine;
             }
 
-            KryoStatus iReturn = KryoStatus.Error;          //Return-Wert
-            return iReturn;
+            return KryoStatus.Error;
         }
 
 
@@ -490,8 +489,7 @@ namespace VeldaDor
                     InterfaceProperty.SearchInterface(gv.gComInterface, gv.NO_OF_INTERFACES, Sensor.stPort)].Uart.NewLine = byNewLine;
             }
 
-            KryoStatus iReturn = KryoStatus.Error;          //Return-Wert
-            return iReturn;
+            return KryoStatus.Error;
         }
 
 
@@ -571,7 +569,7 @@ namespace VeldaDor
                             {
                                 stTemp = stTemp + UartPort.ReadLine();
                                 iTimeout++;
-                            } while ((stTemp.Length < 5) && iTimeout < 5);
+                            } while ((stTemp.Length < 5) && iTimeout < giRetries);
                         }
                         catch { }
                         UartPort?.Close();
@@ -748,7 +746,7 @@ namespace VeldaDor
             {
                 stTemp = UartPort.ReadLine();
                 iTimeout++;
-            } while ((stTemp.Length != 8) && iTimeout < 5);
+            } while ((stTemp.Length != 8) && iTimeout < giRetries);
         }
 
         /// <summary>
@@ -941,7 +939,7 @@ namespace VeldaDor
                 {
                     stTemp = stTemp + UartPort.ReadLine();
                     iTimeout++;
-                } while ((stTemp.Length < 5) && iTimeout < 5);
+                } while ((stTemp.Length < 5) && iTimeout < giRetries);
             }
             catch
             {
@@ -1067,8 +1065,7 @@ namespace VeldaDor
         /// </summary>
         public SerializedConfig GetConfig()
         {
-            KryostatConfig kryostatConfig = new KryostatConfig(this);
-            return kryostatConfig;
+            return new KryostatConfig(this);
         }
     }
 }
