@@ -191,7 +191,7 @@ namespace VeldaDor
                 {
                     stResult += UartPort.ReadLine();
                     iCount++;
-                } while (stResult.Length < 4 && iCount < 5);
+                } while (stResult.Length < 4 && iCount < giRetries);
             }
             catch (Exception eG)
             {
@@ -217,7 +217,7 @@ namespace VeldaDor
                 {
                     stResult += UartPort.ReadLine();
                     iCount++;
-                } while (stResult.Length < 4 && iCount < 5);
+                } while (stResult.Length < 4 && iCount < giRetries);
             }
             catch (Exception eG)
             {
@@ -243,7 +243,7 @@ namespace VeldaDor
                 {
                     stResult += UartPort.ReadLine();
                     iCount++;
-                } while (stResult.Length < 4 && iCount < 5);
+                } while (stResult.Length < 4 && iCount < giRetries);
             }
             catch (Exception eG)
             {
@@ -266,7 +266,7 @@ namespace VeldaDor
                 {
                     stResult += UartPort.ReadLine();
                     iCount++;
-                } while (stResult.Length < 4 && iCount < 5);
+                } while (stResult.Length < 4 && iCount < giRetries);
             }
             catch (Exception eG)
             {
@@ -292,7 +292,7 @@ namespace VeldaDor
                 {
                     stResult += UartPort.ReadLine();
                     iCount++;
-                } while (stResult.Length < 4 && iCount < 5);
+                } while (stResult.Length < 4 && iCount < giRetries);
             }
             catch (Exception eG)
             {
@@ -315,7 +315,7 @@ namespace VeldaDor
                 {
                     stResult += UartPort.ReadLine();
                     iCount++;
-                } while (stResult.Length < 4 && iCount < 5);
+                } while (stResult.Length < 4 && iCount < giRetries);
             }
             catch (Exception eG)
             {
@@ -341,7 +341,7 @@ namespace VeldaDor
                 {
                     stResult += UartPort.ReadLine();
                     iCount++;
-                } while (stResult.Length < 4 && iCount < 5);
+                } while (stResult.Length < 4 && iCount < giRetries);
             }
             catch (Exception eG)
             {
@@ -360,7 +360,7 @@ namespace VeldaDor
                 {
                     stResult += UartPort.ReadLine();
                     iCount++;
-                } while (stResult.Length < 4 && iCount < 5);
+                } while (stResult.Length < 4 && iCount < giRetries);
             }
             catch (Exception eG)
             {
