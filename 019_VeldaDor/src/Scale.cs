@@ -230,7 +230,7 @@ namespace VeldaDor
 					{
 						response += port.ReadLine();
 						i++;
-					} while (response.Length < 16 && i < 5);
+					} while (response.Length < 16 && i < giRetries);
 
 					AnalyzeCommand(ref Sensor, response);
 
@@ -247,7 +247,7 @@ namespace VeldaDor
 						{
 							response += port.ReadLine();
 							i++;
-						} while (response.Length < 1 && i < 5);
+						} while (response.Length < 1 && i < giRetries);
 						// bTara is cleared only when the reply echoes "Z", so a missed reply makes
 						// the next ReadScale send the tare again.
 						if (response.Contains("Z"))
