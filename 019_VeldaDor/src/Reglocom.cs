@@ -634,8 +634,7 @@ namespace VeldaDor
         }
         private static string GetStringResponse(SerialPort serialPort)
         {
-            string response = serialPort.ReadLine();
-            return response;
+            return serialPort.ReadLine();
         }
         /// <summary>
         /// A confirmed stop clears the direction and mode memory, so the next start resends the
