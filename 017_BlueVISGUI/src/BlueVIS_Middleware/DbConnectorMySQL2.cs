@@ -742,8 +742,7 @@ namespace BlueVIS_Middleware
 
         internal string RemoveSensorFromGroupQuery(int idSensor, int idGroup)
         {
-            string sql_statement_to_perform = "DELETE FROM sensor_sensorgroup WHERE Sensor_idSensor = " + Utilities.QuoteString(idSensor.ToString()) + " AND SensorGroup_idSensorGroup = " + Utilities.QuoteString(idGroup.ToString()) + ";";
-            return sql_statement_to_perform;
+            return "DELETE FROM sensor_sensorgroup WHERE Sensor_idSensor = " + Utilities.QuoteString(idSensor.ToString()) + " AND SensorGroup_idSensorGroup = " + Utilities.QuoteString(idGroup.ToString()) + ";";
         }
 
         internal override bool InsertUpdateRole(string Name, string Description, int id = -1)
