@@ -36,16 +36,16 @@ namespace VeldaDor
         public string stColValue;
 
         /// <summary>
-        /// Fixed 64 slots, matching NO_OF_PARAMS; iParameter says how many are in use and is what
+        /// Fixed NO_OF_PARAMS (64) slots; iParameter says how many are in use and is what
         /// gets saved.
         /// </summary>
-        public SoftsensorParameter[] Parameter = new SoftsensorParameter[64];
+        public SoftsensorParameter[] Parameter = new SoftsensorParameter[NO_OF_PARAMS];
 
         /// <summary>
-        /// Fixed 64 slots, matching NO_OF_VALUES; iValues says how many are in use and is what gets
+        /// Fixed NO_OF_VALUES (64) slots; iValues says how many are in use and is what gets
         /// saved.
         /// </summary>
-        public SoftsensorValues[] Values = new SoftsensorValues[64];
+        public SoftsensorValues[] Values = new SoftsensorValues[NO_OF_VALUES];
 
         [System.Runtime.InteropServices.DllImport("Kernel32")]
         private extern static System.Boolean CloseHandle(System.IntPtr handle);
