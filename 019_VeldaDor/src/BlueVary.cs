@@ -192,7 +192,7 @@ namespace VeldaDor
 
             // The count of 16 is fixed, so gv.gBlueVary must hold at least 16 non-null entries
             // with a Controller each.
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < Globalvars.cNO_OF_BLUEVARY; i++)
             {
                 if (gv.gBlueVary[i].Controller.stName == stName)
                 {
@@ -214,7 +214,7 @@ namespace VeldaDor
             // For example, with slots 2 and 9 free, the result is 9.
             int iRetVal = -1;
 
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < Globalvars.cNO_OF_BLUEVARY; i++)
             {
                 // Only an empty name counts as free; a null name does not.
                 if (gv.gBlueVary[i].Controller.stName == "")
