@@ -731,7 +731,7 @@ namespace VeldaDor
         /// </summary>
         private static void ResetSensorValues(BlueVary blueVary)
         {
-            for (Int32 i = 0; i < 4; i++)
+            for (Int32 i = 0; i < BlueVary.iSensors; i++)
                 blueVary.Sensors[i].flSignalResult = float.NaN;
 
 
