@@ -17,7 +17,7 @@ namespace ModbusService
         /// </summary>
         public void Hamilton_Bluetooth_Thread()
         {
-            for (var i = 0; i < 64; i++)
+            for (var i = 0; i < VeldaDor.Globalvars.cNO_OF_HAMILTON; i++)
             {
                 if (BlueService.globalVariables.gHamilton[i].stName != ""
                 && BlueService.globalVariables.gHamilton[i].Type == VeldaDor.HamType.Bluetooth
