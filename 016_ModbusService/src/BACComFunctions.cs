@@ -368,7 +368,7 @@ namespace ModbusService
                 {
                     counterBox.Counters[counterID].bReset = false;
                     Bsensor.ClearValuesCounter(serialPort, ref counterBox.Counters[counterID], counterID);
-                    for (int x = 0; x < 30; x++)
+                    for (int x = 0; x < Counter.RINGBUBBERVALUES; x++)
                     {
                         counterBox.Counters[counterID].lCounter[x] = 0;
                         counterBox.Counters[counterID].dfValue = 0;
