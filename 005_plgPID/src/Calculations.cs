@@ -276,7 +276,7 @@ namespace plgPID
                     // Reset
                     Outvalues.bReset = false;
                     ClearBuffer(iSensor);
-                    for (int i = 0; i < 64; i++)
+                    for (int i = 0; i < Softsensor.NO_OF_VALUES; i++)
                     {
                         Outvalues.Values[i].dfValue = 0;
                         Outvalues.CalcValues[i] = 0.0;

@@ -152,7 +152,7 @@ namespace plgMathSensor
 			if (Outvalues.bReset == true)
 			{
 				Outvalues.bReset = false;
-				for (int i = 0; i < 64; i++)
+				for (int i = 0; i < Softsensor.NO_OF_VALUES; i++)
 				{
 					Outvalues.Values[i].dfValue = 0.0f;
 					Outvalues.CalcValues[i] = 0;

@@ -132,7 +132,7 @@ namespace plgExternalSoftsensor
                 {
                     // Clears all 64 slots regardless of iValues, so Values and CalcValues must
                     // hold at least 64 entries.
-                    for (int i = 0; i < 64; i++)
+                    for (int i = 0; i < VeldaDor.Softsensor.NO_OF_VALUES; i++)
                     {
                         sensor.Values[i].dfValue = 0;
                         sensor.CalcValues[i] = 0;

@@ -223,7 +223,7 @@ namespace plgCerOurRq
                     // reading.
                     Outvalues.bReset = false;
                     ClearBuffer();
-                    for (int i = 0; i < 64; i++)
+                    for (int i = 0; i < Softsensor.NO_OF_VALUES; i++)
                     {
                         Outvalues.Values[i].dfValue = 0;
                         Outvalues.CalcValues[i] = 0;

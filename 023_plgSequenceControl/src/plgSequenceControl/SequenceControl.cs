@@ -264,7 +264,7 @@ namespace plgSequenceControl
             {
                 sequence.Reset();
                 softsensor.bReset = false;
-                for (int i = 0; i < 64; i++)
+                for (int i = 0; i < Softsensor.NO_OF_VALUES; i++)
                 {
                     softsensor.Values[i].dfValue = 0.0f;
                     softsensor.CalcValues[i] = 0.0;
