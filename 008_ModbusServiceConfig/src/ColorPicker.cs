@@ -310,7 +310,7 @@ namespace ModbusServiceConfig
 
         /// <summary>
         /// Rows 0 to 7 alternate glucose and lactate for channels 1 to 4. Rows 8 to 13 hold
-        /// temperature, the overall feed rate, and feed rates 1 to 4. The e_Trace case in
+        /// temperature, the overall feed rate, and feed rates 1 to 4. The Trace case in
         /// ButtonSaveClick writes them back in this exact row order.
         /// </summary>
         private void LoadTrace(ColorConverter tempColor)
@@ -507,7 +507,7 @@ namespace ModbusServiceConfig
         }
 
         /// <summary>
-        /// Row 0 holds the signal colour and row 1 the pressure colour. The e_SingleBlue case in
+        /// Row 0 holds the signal colour and row 1 the pressure colour. The Single case in
         /// ButtonSaveClick reads them back in that order.
         /// </summary>
         private void LoadSingle(ColorConverter tempColor)
@@ -535,7 +535,7 @@ namespace ModbusServiceConfig
 
         /// <summary>
         /// Rows 0 and 1 come from BlueChannel[0] and [1]. Rows 2 to 5 come from the Data fields.
-        /// The e_BlueInOne case in ButtonSaveClick reverses this mapping.
+        /// The BlueInOne case in ButtonSaveClick reverses this mapping.
         /// </summary>
         private void LoadBlueInOne(ColorConverter tempColor)
         {
