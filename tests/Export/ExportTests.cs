@@ -27,8 +27,8 @@ namespace Tests.Export
         public ExportTests()
         {
             var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(ExportTests).Assembly.Location));
-            while (!Directory.Exists(Path.Combine(dir.FullName, "017_BlueVISGUI"))) dir = dir.Parent;
-            var initDb = File.ReadAllText(Path.Combine(dir.FullName, "017_BlueVISGUI", "src", "BlueVIS_Middleware", "DbConnectorMySQL2.cs"));
+            while (!Directory.Exists(Path.Combine(dir.FullName, "BlueVIS_GUI"))) dir = dir.Parent;
+            var initDb = File.ReadAllText(Path.Combine(dir.FullName, "BlueVIS_GUI", "src", "BlueVIS_Middleware", "DbConnectorMySQL2.cs"));
             foreach (var table in new[] { "Sensor", "SensorValues" })
             {
                 Execute(Regex.Match(initDb, "\"(CREATE TABLE IF NOT EXISTS " + table + " \\(.*?\\);) ?\"").Groups[1].Value);
