@@ -775,15 +775,15 @@ public class ModbusThread
         var i = InterfaceProperty.SearchInterface(config.gComInterface, config.NO_OF_INTERFACES, gstInterface);
         for (var index = 0; index < config.NO_OF_HAMILTON; index++)
         {
-            Hamilton hamilton = config.gHamilton[index];
+            Hamilton hami = config.gHamilton[index];
             CommInterface com = config.gComInterface[i];
             InterfaceProperty modbusSettings = com.Config;
-            var portFromComLine = hamilton.GetPortFromComLine(config);
+            var portFromComLine = hami.GetPortFromComLine(config);
             var socket = com.Connector;
-            if (hamilton.stName != "" && portFromComLine == modbusSettings.stComPortName &&
-                hamilton.Type == HamType.Modbus)
+            if (hami.stName != "" && portFromComLine == modbusSettings.stComPortName &&
+                hami.Type == HamType.Modbus)
             {
-                (int licenseFile, bool valid) licState = License.CheckSensorLicense(hamilton.stFermenter, hamilton.Sensortype, config, hamilton.stName).ToValueTuple();
+                (int licenseFile, bool valid) licState = License.CheckSensorLicense(hami.stFermenter, hami.Sensortype, config, hami.stName).ToValueTuple();
                 if (licState.valid)
                 {
                     try
@@ -794,7 +794,7 @@ public class ModbusThread
                         lock (com.LockObject)
                         {
                             socket.Open();
-                            hamilton.ModbusRTUState = HamiltonModbus.ReadHamilton(hamilton, socket);
+                            hami.ModbusRTUState = HamiltonModbus.ReadHamilton(hami, socket);
                             socket.Close();
                         }
                     }
@@ -803,7 +803,7 @@ public class ModbusThread
                         Log.Error("PipeHandler.HamiltonModbusThread() triggered an Exception!", ex);
                         try
                         {
-                            hamilton.ModbusRTUState = Result.UnexpectedError;
+                            hami.ModbusRTUState = Result.UnexpectedError;
                             socket.Close();
                         }
                         catch (Exception exx)
@@ -814,7 +814,7 @@ public class ModbusThread
                 }
                 else
                 {
-                    hamilton.ModbusRTUState = Result.LicenseViolation;
+                    hami.ModbusRTUState = Result.LicenseViolation;
                 }
             }
         }

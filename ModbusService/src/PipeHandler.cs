@@ -1524,9 +1524,9 @@ namespace ModbusService
             {
 
                 var k = Convert.ToInt16(stCommand[1]);
-                var keyPart = Convert.ToInt16(stCommand[2]);
+                var kk = Convert.ToInt16(stCommand[2]);
                 var key = Convert.ToUInt32(stCommand[3]);
-                BlueService.globalVariables.gKey.Keys[k].Keys[keyPart] = key;
+                BlueService.globalVariables.gKey.Keys[k].Keys[kk] = key;
                 result = "OK";
                 BlueService.GbSave = true;
 

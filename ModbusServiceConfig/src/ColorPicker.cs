@@ -705,8 +705,7 @@ namespace ModbusServiceConfig
                         return;
                     }
                 }
-                // A type with no case here writes nothing and
-                // only closes.
+                // A type with no case here writes nothing and only closes.
                 switch (gSensortype)
                 {
                     case VeldaDor.Sensorfunctions.SensortypeHw.BlueInOne:
