@@ -227,7 +227,7 @@ namespace BlueVIS_Middleware
                 "EvteRex_User_idEvteRex_User INTEGER UNSIGNED NOT NULL,  " +
                 "SensorGroup_idSensorGroup INTEGER UNSIGNED NOT NULL,  " +
                 "timestart INTEGER UNSIGNED NULL,  " +
-                "Name CHAR NULL,  " +
+                "Name VARCHAR(500) NULL,  " +
                 "timestop INTEGER UNSIGNED NULL,  " +
                 "state INTEGER UNSIGNED NULL,  " +
                 "PRIMARY KEY(idMeasurings),  " +
