@@ -174,7 +174,8 @@ public class OPC_Service : ServiceBase
                         VeldaDor.License.CheckSensorLicense(sensor.stFermenter, sensor.Sensortype,
                                                          globalVariables, sensor.stName).Item2)
                     {
-                        if (sensor.stName != string.Empty && sensor.Sensortyp == Fremdsensor.ForeignType.OPC)
+                        if (sensor.stName != string.Empty && sensor.Sensortyp == Fremdsensor.ForeignType.OPC &&
+                            opcValueDictionary.ContainsKey(l))
                         {
                             UpdateGlobalVars(l);
                             newPipe.WriteForeignValue(l, ref globalVariables);

@@ -86,6 +86,10 @@ namespace Tests.Opc
             sensor.stName = "OpcTemp"; sensor.Sensortyp = Fremdsensor.ForeignType.OPC; sensor.stFermenter = "Fermenter01";
             sensor.Sensortype = Sensortype.Temperature; sensor.Datentyp = Fremdsensor.Datatype.Double;
             sensor.stServer = "Lab.Simulator.1"; sensor.stTag = "Reactor1.Temperature";
+            // One before it whose item is not set yet has no reading; it stops no later sensor.
+            var untagged = served.gFremdsensor[1];
+            untagged.stName = "OpcNoTag"; untagged.Sensortyp = Fremdsensor.ForeignType.OPC; untagged.stFermenter = "Fermenter01";
+            untagged.Sensortype = Sensortype.Temperature; untagged.stServer = "Lab.Simulator.1"; untagged.stTag = "";
 
             var service = new OPC_Service();
             typeof(OPC_Service).GetMethod("OnStart", Member).Invoke(service, new object[] { new string[0] });
