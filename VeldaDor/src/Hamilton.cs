@@ -111,8 +111,8 @@ namespace VeldaDor
         }
 
         /// <summary>
-        /// Out must already have 16 allocated Values; HamValue elements are assigned, so whether
-        /// they are shared depends on HamValue being a class. iChannels is not copied.
+        /// Out must already have 16 allocated Values; each HamValue is copied field by field, so
+        /// Out keeps its own channel objects. iChannels is not copied.
         /// </summary>
         public static void Clone(Hamilton In, ref Hamilton Out)
         {
@@ -132,7 +132,7 @@ namespace VeldaDor
             Out.lrfAddress = In.lrfAddress;
             for (int i = 0; i < cgiChannels; i++)
             {
-                Out.Values[i] = In.Values[i];
+                In.Values[i].Clone(In.Values[i], ref Out.Values[i]);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 using VeldaDor;
 using WSMBS;
@@ -75,6 +76,13 @@ namespace Tests.Devices
                 Assert.Equal(16u, probe.Values[0].wUnit);
                 Assert.Equal(7.02f, probe.Values[0].dfErg);
                 Assert.Equal(14f, probe.Values[0].dfmax);
+
+                // A copy taken now keeps this reading when the probe reads a new one.
+                var copy = new Hamilton();
+                Hamilton.Clone(probe, ref copy);
+                File.WriteAllText(dev.ValueFile, File.ReadAllText(dev.ValueFile).Replace("7.02/CDAB", "7.5/CDAB"));
+                Assert.Equal(WSMBS.Result.SUCCESS, HamiltonModbus.ReadHamilton(probe, rtu));
+                Assert.Equal((7.5f, 7.02f), (probe.Values[0].dfErg, copy.Values[0].dfErg));
             }
         }
 
