@@ -65,6 +65,8 @@ namespace VeldaDor
 
         public ushort ModbusPort { get; set; }
 
+        public string TcpAddress { get; set; }
+
         public string ComPort { get; set; }
 
         public int ComLineNumber { get; set; }

@@ -87,6 +87,27 @@ namespace Tests.Devices
         }
 
         [Fact]
+        public void ACustomTcpDeviceKeepsItsAddressThroughTheSavedConfig()
+        {
+            var gv = new Globalvars();
+            var device = gv.gCustomModbus[0];
+            device.Name = "Custom1"; device.InterfaceType = Fremdsensor.ForeignType.ModbusTCP; device.ComLineNumber = 1;
+            device.TcpAddress = "127.0.0.1"; device.ModbusPort = 1502;
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            try
+            {
+                Config.saveConfig(path, ref gv);
+                var read = new Globalvars();
+                Assert.True(Config.ReadExternalConfigFile(path, ref read));
+                Assert.Equal(("127.0.0.1", (ushort)1502), (read.gCustomModbus[0].TcpAddress, read.gCustomModbus[0].ModbusPort));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void TraceOverTcpConnectsReadsGlucoseAndLactateAndFailsWhenSilent()
         {
             using (var dev = StandIn.Modbus("1 h 31 1\n1 h 3 2.5/CDAB 0.75/CDAB\n1 h 25 36.6/CDAB\n"))
