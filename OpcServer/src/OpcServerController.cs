@@ -200,8 +200,6 @@ namespace OpcServer
       {
          try
          {
-            RefreshValues();
-
             if (comThread != null)
             {
                Log.Verbose($"ThreadState: {comThread.ThreadState}  IsAlive: {comThread.IsAlive}");
@@ -209,9 +207,11 @@ namespace OpcServer
 
             // A new exchange starts only when there is no thread yet or the last one has finished.
             // This keeps at most one pipe session running at a time. A tick that finds the thread
-            // still running only republishes the values.
+            // still running does nothing, so the values that thread is changing are not read
+            // half-done.
             if (comThread == null || comThread.ThreadState == ThreadState.Stopped)
             {
+               RefreshValues();
                comThread = new Thread(ReadDataThread) { Name = "ComThread" };
                comThread.Start();
                // This reads the key flag from the data already held. The thread just started has

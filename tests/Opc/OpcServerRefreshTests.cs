@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using NDI.SLIKDA.Interop;
 using OpcServer;
 using VeldaDor;
@@ -83,6 +84,22 @@ namespace Tests.Opc
             Assert.Equal(6, tags.Count);
             Assert.NotNull(tags["Kryo.Kryo1.Temperature"]);
             Assert.NotNull(tags["Kryo.Kryo2.Temperature"]);
+        }
+
+        [Fact]
+        public void ATickWhileTheDataThreadStillRunsLeavesItsValuesAlone()
+        {
+            using (var exchange = new ManualResetEvent(false))
+            {
+                // The last tick's pipe exchange, still busy with the data.
+                var running = new Thread(() => exchange.WaitOne());
+                running.Start();
+                Field("comThread").SetValue(controller, running);
+                gv.gKryo[0].stName = "Kryo1";
+                T.GetMethod("ReadData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, null);
+                exchange.Set();
+                Assert.Equal(0, tags.Count);
+            }
         }
     }
 }
