@@ -69,6 +69,8 @@ public class OPC_Service : ServiceBase
     /// </summary>
     private void TimerElapsed(object? sender, ElapsedEventArgs e)
     {
+        // Stopped while this tick runs, so a slow tick is never overlapped by the next one.
+        timer.Stop();
         var m = 0;
         
         GC.Collect();
@@ -101,6 +103,9 @@ public class OPC_Service : ServiceBase
             timer.Stop();
         
         ReadData();
+
+        if (gbState)
+            timer.Start();
     }
 
     /// <summary>

@@ -105,6 +105,7 @@ namespace Tests.Opc
             }
             finally
             {
+                typeof(OPC_Service).GetMethod("OnStop", Member).Invoke(service, null);
                 Get<IDisposable>(service, "opcClientDispatcher").Dispose();
                 Get<NamedPipeClientStream>(service, "UsedPipe")?.Dispose();
             }
