@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using BlueVis.SequencerPlugin;
 using FenlaDor.SequencerPlugin;
 using Newtonsoft.Json;
@@ -351,6 +353,44 @@ namespace Tests.Plugins
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void OkWithoutAFileNameKeepsTheNameDialogOpen()
+        {
+            DialogResult result = DialogResult.None;
+            string name = null;
+            int boxes = 0, step = 0;
+            var thread = new Thread(() =>
+            {
+                using (var dialog = new plgSequenceControl.EnterFileDialog())
+                using (var closer = new System.Windows.Forms.Timer { Interval = 200 })
+                using (var user = new System.Windows.Forms.Timer { Interval = 300 })
+                {
+                    var ok = (Button)dialog.Controls.Find("ctnOk", true)[0];
+                    closer.Tick += (s, e) =>
+                    {
+                        foreach (Form form in Application.OpenForms)
+                        {
+                            if (form != dialog) { boxes++; form.Close(); return; }   // "invalid filename"
+                        }
+                    };
+                    // a timer does not tick again before its tick returns: the name is typed after the box closed
+                    user.Tick += (s, e) =>
+                    {
+                        if (step == 0) { step = 1; ok.PerformClick(); }   // OK with the name empty
+                        else if (step == 1) { step = 2; dialog.Controls.Find("txtFilename", true)[0].Text = "run1"; ok.PerformClick(); }
+                    };
+                    closer.Start();
+                    user.Start();
+                    result = dialog.ShowDialog();
+                    name = dialog.FileName;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(30000));
+            Assert.Equal((DialogResult.OK, "run1", 1), (result, name, boxes));
         }
     }
 }

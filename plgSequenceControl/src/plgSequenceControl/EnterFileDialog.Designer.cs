@@ -43,7 +43,7 @@ namespace plgSequenceControl {
             // 
             // ctnOk
             // 
-            this.ctnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.ctnOk.DialogResult = System.Windows.Forms.DialogResult.None;
             this.ctnOk.Location = new System.Drawing.Point(145, 69);
             this.ctnOk.Name = "ctnOk";
             this.ctnOk.Size = new System.Drawing.Size(75, 23);

@@ -29,6 +29,7 @@ namespace plgSequenceControl
                 return;
             }
             this.FileName = this.txtFilename.Text;
+            this.DialogResult = DialogResult.OK;
             this.Close();
         }
 
