@@ -73,6 +73,7 @@ namespace plgBiogas
 						return;
 					}
 
+					producedTotalVolume = value;
 					ProducedStandardVolumeDry = value - producedVolumeAtStart;
 					volumeBuffer.Enqueue(ProducedStandardVolumeDry);
 				}
