@@ -862,12 +862,11 @@ namespace ModbusService
                     stResponse += "ID: " + controller.iID.ToString(invariantCulture) + "\n";
                     stResponse += "IP-Port: " + controller.iPort.ToString(invariantCulture) + "\n";
                     stResponse += "Cycle: " + controller.iCycle.ToString(invariantCulture) + "\n";
-                    // "ID 485 Master" sends iParity485Master and "Parity 485 Master" sends
-                    // iID485Master. The same crossing occurs on the "Address Result" and "Config
-                    // Result" lines below. Clients read the keys as they are sent, so changing the
-                    // pairing changes the meaning of those keys.
-                    stResponse += "ID 485 Master: " + controller.iParity485Master.ToString(invariantCulture) + "\n";
-                    stResponse += "Parity 485 Master: " + controller.iID485Master.ToString(invariantCulture) + "\n";
+                    // "Address Result" and "Config Result" below each send the other's value.
+                    // Clients read the keys as they are sent, so changing the pairing changes the
+                    // meaning of those keys.
+                    stResponse += "ID 485 Master: " + controller.iID485Master.ToString(invariantCulture) + "\n";
+                    stResponse += "Parity 485 Master: " + controller.iParity485Master.ToString(invariantCulture) + "\n";
                     stResponse += "State: " + ((int)controller.State).ToString(invariantCulture) + "\n";
                     stResponse += "Sensorstate: " + controller.iSensorState.ToString(invariantCulture) + "\n";
                     stResponse += "Address ID: " + controller.iAddressID.ToString(invariantCulture) + "\n";

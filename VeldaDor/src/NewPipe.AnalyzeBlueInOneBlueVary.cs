@@ -643,7 +643,7 @@ namespace VeldaDor
                             c = true;                           
                             break;
                         case "ID 485 Master":
-                            gv.gBlueVary[i].Controller.iParity485Master = Convert.ToInt32(p[1]);
+                            gv.gBlueVary[i].Controller.iID485Master = Convert.ToInt32(p[1]);
                             c = true;                           
                             break;
                         case "Address ID":
