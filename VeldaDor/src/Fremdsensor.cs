@@ -675,8 +675,8 @@ namespace VeldaDor
         }
 
         /// <summary>
-        /// Resultspace must hold at least DatatypeToModbusregisters(Datentyp) registers; Double and
-        /// None leave the results unchanged.
+        /// Resultspace must hold at least DatatypeToModbusregisters(Datentyp) registers; None leaves
+        /// the results unchanged.
         /// </summary>
         public static void SortData(ref Fremdsensor Sensor, Int16[] Resultspace)
         {
@@ -715,6 +715,13 @@ namespace VeldaDor
                 case Datatype.Hamilton:
                     Int16[] tmp = { Resultspace[2], Resultspace[3] };
                     Sensor.dfErg = ReadSensor.CnvBin2Float(tmp, VeldaDor.DataOrder.CDAB);
+                    break;
+
+                // As the service's Modbus sensors read it: registers 2 and 3 of the four, as a
+                // float in ABCD order.
+                case Datatype.Double:
+                    Int16[] dbl = { Resultspace[2], Resultspace[3] };
+                    Sensor.dfErg = ReadSensor.CnvBin2Float(dbl, VeldaDor.DataOrder.ABCD);
                     break;
             }
         }

@@ -149,10 +149,12 @@ namespace Tests.Devices
             }
         }
 
-        [Fact]
-        public void ForeignSensorOverTcpJoinsALongFromAnUnsignedLowWordAndTheHighWord()
+        [Theory]
+        [InlineData("0x9C40 1", Fremdsensor.Datatype.Long, 40000 + 65536)]   // unsigned low word, then the high word
+        [InlineData("0 0 2.5/ABCD", Fremdsensor.Datatype.Double, 2.5)]       // registers 2 and 3 as a float
+        public void ForeignSensorOverTcpDecodesALongAndADouble(string words, Fremdsensor.Datatype type, double expected)
         {
-            using (var dev = StandIn.Modbus("9 h 100 0x9C40 1\n"))
+            using (var dev = StandIn.Modbus("9 h 100 " + words + "\n"))
             {
                 ModbusService.BlueService.globalVariables = new Globalvars();
                 var gv = ModbusService.BlueService.globalVariables;
@@ -160,10 +162,10 @@ namespace Tests.Devices
                 var f = gv.gFremdsensor[0];
                 f.stName = "ForeignLong"; f.stFermenter = "Fermenter1"; f.Sensortype = Sensortype.Additional;
                 f.Sensortyp = Fremdsensor.ForeignType.ModbusTCP; f.stMachine = "127.0.0.1"; f.iPort = dev.TcpPort;
-                f.iModbusAddress = 9; f.iModbusRegister = 100; f.Datentyp = Fremdsensor.Datatype.Long;
+                f.iModbusAddress = 9; f.iModbusRegister = 100; f.Datentyp = type;
                 new ModbusService.ModbusTCPThread { iSensor = 0 }.ForeignModbusTCPThread();
                 Assert.Equal(Fremdsensor.State.OK, f.Sensorstate);
-                Assert.Equal(40000 + 65536, f.dfErg);
+                Assert.Equal(expected, f.dfErg);
             }
         }
 
