@@ -182,13 +182,12 @@ namespace ModbusService
                                     VeldaDor.BlueVaryCommunication.ReadConfigTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[varyIndex].Controller.stName);
                                 }
                                 VeldaDor.BlueVaryCommunication.ReadValuesTCP(ref BlueService.globalVariables, BlueService.globalVariables.gBlueVary[varyIndex].Controller.stName);
-                                // The counter is shared by all controllers and advances once per
-                                // controller per pass. With three controllers, for example, only
-                                // the first one regularly sees 0, unless a refresh is forced.
-                                iRefreshcounter++;
-                                iRefreshcounter %= 3;							//read config only every third cycle	
                             }
                         }//varyIndex
+                        // The counter is shared by all controllers and advances once per pass, so
+                        // every controller rereads its configuration every third pass.
+                        iRefreshcounter++;
+                        iRefreshcounter %= 3;							//read config only every third cycle	
                     }
                     System.Threading.Thread.Sleep(1);
                 }

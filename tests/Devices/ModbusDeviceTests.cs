@@ -169,6 +169,31 @@ namespace Tests.Devices
             }
         }
 
+        [Fact]
+        public void BlueVaryTcpThreadRereadsEveryControllersConfiguration()
+        {
+            using (var dev = StandIn.Modbus("1 h 118 1\n2 h 118 2\n3 h 118 3\n"))
+            {
+                ModbusService.BlueService.globalVariables = new Globalvars();
+                var gv = ModbusService.BlueService.globalVariables;
+                for (int i = 0; i < 3; i++)
+                {
+                    var c = gv.gBlueVary[i].Controller;
+                    c.stName = "Vary" + i; c.Interfacetype = BlueVaryInterface.ModbusTCP; c.stPort = "127.0.0.1"; c.iPort = (ushort)dev.TcpPort; c.iModbusID = (ushort)(i + 1);
+                }
+                new Thread(new ModbusService.BlueVaryFunctions().BlueVaryTCPThread) { IsBackground = true }.Start();
+                void Pass()   // the thread clears the flag as a pass starts, once the one before has ended
+                {
+                    ModbusService.BlueService.GbRefreshBVTCP = true;
+                    for (int t = 0; t < 1000 && ModbusService.BlueService.GbRefreshBVTCP; t++) Thread.Sleep(10);
+                }
+                Pass(); Pass();   // the first pass reads every configuration
+                File.WriteAllText(dev.ValueFile, "1 h 118 1\n1 i 4512 11\n2 h 118 2\n2 i 4512 22\n3 h 118 3\n3 i 4512 33\n");
+                Pass(); Pass(); Pass();   // passes 2 to 4: each controller rereads once in three
+                Assert.Equal((11, 22, 33), (gv.gBlueVary[0].Controller.iID, gv.gBlueVary[1].Controller.iID, gv.gBlueVary[2].Controller.iID));
+            }
+        }
+
             [Fact]
         public void BlueVaryOverTcpReadsItsChannelsAndEnvironmentAndGoesToErrorWhenSilent()
         {
