@@ -862,17 +862,14 @@ namespace ModbusService
                     stResponse += "ID: " + controller.iID.ToString(invariantCulture) + "\n";
                     stResponse += "IP-Port: " + controller.iPort.ToString(invariantCulture) + "\n";
                     stResponse += "Cycle: " + controller.iCycle.ToString(invariantCulture) + "\n";
-                    // "Address Result" and "Config Result" below each send the other's value.
-                    // Clients read the keys as they are sent, so changing the pairing changes the
-                    // meaning of those keys.
                     stResponse += "ID 485 Master: " + controller.iID485Master.ToString(invariantCulture) + "\n";
                     stResponse += "Parity 485 Master: " + controller.iParity485Master.ToString(invariantCulture) + "\n";
                     stResponse += "State: " + ((int)controller.State).ToString(invariantCulture) + "\n";
                     stResponse += "Sensorstate: " + controller.iSensorState.ToString(invariantCulture) + "\n";
                     stResponse += "Address ID: " + controller.iAddressID.ToString(invariantCulture) + "\n";
                     stResponse += "Config ID: " + controller.iConfigID.ToString(invariantCulture) + "\n";
-                    stResponse += "Address Result: " + controller.iConfigResult.ToString(invariantCulture) + "\n";
-                    stResponse += "Config Result: " + controller.iAddressResult.ToString(invariantCulture) + "\n";
+                    stResponse += "Address Result: " + controller.iAddressResult.ToString(invariantCulture) + "\n";
+                    stResponse += "Config Result: " + controller.iConfigResult.ToString(invariantCulture) + "\n";
                     stResponse += "Address Name: " + controller.iAddressName.ToString(invariantCulture) + "\n";
                     stResponse += "Config Name: " + controller.iConfigName.ToString(invariantCulture) + "\n";
                     stResponse += "Address Unit: " + controller.iAddressUnit.ToString(invariantCulture) + "\n";

@@ -48,13 +48,13 @@ namespace Tests.Service
             var bv = gv.gBlueVary[1].Controller;
             bv.stName = "BV1"; bv.stFermenter = "F2"; bv.iModbusID = 17; bv.flMinimum = 2.5f; bv.flMaximum = 50f; bv.stUnit = "%"; bv.stColorTemperature = "0x445566";
             var read = RoundTrip(gv, c => c.WriteBlueInOne(2, ref gv), c => c.WriteBlueVary(1, ref gv),
-                c => { var sv = ModbusService.BlueService.globalVariables.gBlueVary[1].Controller; sv.iID485Master = 7; sv.iParity485Master = 2; return true; }); // as a config read sets them
+                c => { var sv = ModbusService.BlueService.globalVariables.gBlueVary[1].Controller; sv.iID485Master = 7; sv.iParity485Master = 2; sv.iAddressResult = 30; sv.iConfigResult = 4; return true; }); // as a config read sets them
             var rb = read.gBlueInOne[2].Preferences;
             Assert.Equal(("BIO2", "F3", "/dev/ttyS1", 1.5f, 99.5f, "vol%"), (rb.stName, rb.stFermenter, rb.stPort, rb.flMinimum, rb.flMaximum, rb.stUnit));
             Assert.Equal("0x112233", read.gBlueInOne[2].Data.stColPressure);
             var rv = read.gBlueVary[1].Controller;
             Assert.Equal(("BV1", "F2", 17, 2.5f, 50f, "%", "0x445566"), (rv.stName, rv.stFermenter, rv.iModbusID, rv.flMinimum, rv.flMaximum, rv.stUnit, rv.stColorTemperature));
-            Assert.Equal((7, 2), (rv.iID485Master, rv.iParity485Master));
+            Assert.Equal((7, 2, 30, 4), (rv.iID485Master, rv.iParity485Master, rv.iAddressResult, rv.iConfigResult));
         }
 
         [Fact]
