@@ -42,6 +42,7 @@ namespace ModbusServiceConfig.CustomModbusSensor.ViewModels
         {
             {None, Fremdsensor.ForeignType.None},
             {RtuDescription, Fremdsensor.ForeignType.Modbus},
+            {TcpDescription, Fremdsensor.ForeignType.ModbusTCP},
         };
 
         private static readonly Dictionary<Fremdsensor.ForeignType, string> ForeignTypeToDescriptionMap =
