@@ -748,11 +748,13 @@ namespace ModbusServiceConfig.CustomModbusSensor.ViewModels
         {
             // ReSharper disable once ExplicitCallerInfoArgument
             Log.Debug($" Call: Save and Update");
-            // The model is stored and then reloaded by name, so the screen shows what was actually
-            // persisted before the live read.
+            // The model is stored and then reloaded by its saved name, so the screen shows what was
+            // actually persisted before the live read. Save leaves HasChanges set when it stopped
+            // at an input error; the edits then stay on screen.
             CustomModbus.UpdateAllChannels = true;
             this.Save();
-            CustomModbus = customModbusData.GetCustomModbusFromName(configHeader.SensorName);
+            if (HasChanges) return;
+            CustomModbus = customModbusData.GetCustomModbusFromName(CustomModbus.Name);
             UpdateCustomModbus();
         }
 
