@@ -173,8 +173,8 @@ public partial class MainView : Window
             }
             else if (e.EditingElement is ComboBox cb)
             {
-                // Null is passed when nothing is selected, and Convert.ChangeType fails on null
-                // for value types.
+                // Null is passed when nothing is selected; SetValue then leaves a value type as it
+                // was.
                 SetValue(channelModel, prop, cb.SelectedItem);
             }
             else if (e.EditingElement is CheckBox cbx)
@@ -206,12 +206,20 @@ public partial class MainView : Window
         Type propertyType = prop.PropertyType;
 
         // Convert.ChangeType cannot target Nullable<T>, so the conversion is done to T instead; a
-        // bool? from the CheckBox is converted to bool this way.
+        // bool? from the CheckBox is converted to bool this way, and null stays null.
         var targetType = IsNullableType(propertyType) ? Nullable.GetUnderlyingType(propertyType) : propertyType;
 
         // Uses the current culture, so a text value such as "1,5" parses differently depending on
-        // the locale.
-        propertyVal = Convert.ChangeType(propertyVal, targetType);
+        // the locale. A value that does not convert (an emptied or non-numeric cell, or nothing
+        // chosen for a value type) leaves the property as it was.
+        try
+        {
+            propertyVal = propertyVal == null && IsNullableType(propertyType) ? null : Convert.ChangeType(propertyVal, targetType);
+        }
+        catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
+        {
+            return;
+        }
 
         //set the value
         prop.SetValue(inputObject, propertyVal, null);
