@@ -749,14 +749,14 @@ namespace ModbusServiceConfig
         }
 
         /// <summary>
-        /// Its button is hidden in the designer. The port text is taken from the selected items
-        /// collection.
+        /// Its button is hidden in the designer. The port text is taken from the selected row's
+        /// port column.
         /// </summary>
         void ButtonResetInterfaceClick(object sender, EventArgs e)
         {
             using (var pipe = new NewPipe(ref UsedPipe, this.gV.TIMEOUT))
             {
-                string stPort = listViewInterfaces.SelectedItems[1].Text;
+                string stPort = listViewInterfaces.SelectedItems[0].SubItems[1].Text;
                 // Looks up the interface slot by port name. Its configured name is sent to the
                 // service.
                 int j = InterfaceProperty.SearchInterface(this.gV.gComInterface, this.gV.NO_OF_INTERFACES, stPort);

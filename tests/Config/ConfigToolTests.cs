@@ -145,6 +145,28 @@ namespace Tests.ConfigTool
             }
         }
 
+        [Fact]
+        public void ResetInterfaceResetsThePortOfTheSelectedRow()
+        {
+            var served = new Globalvars();
+            served.gComInterface[0].Config.stComPortName = "/dev/cfgReset";
+            BlueService.globalVariables = served;
+            ServicePipe.Start();
+            var gv = new Globalvars();
+            gv.gComInterface[0].Config.stComPortName = "/dev/cfgReset";
+            using (var form = new MainForm(ref gv))
+            {
+                form.RefreshValues();
+                var interfaces = MainFormField<ListView>(form, "listViewInterfaces");
+                _ = interfaces.Handle;
+                interfaces.Items[0].Selected = true;
+                MainFormCall(form, "ButtonResetInterfaceClick", null, EventArgs.Empty);
+            }
+            ((IDisposable)typeof(MainForm).GetField("UsedPipe", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.Dispose();
+            // The service's reset enables the interface before it tests the port.
+            Assert.True(served.gComInterface[0].Config.Enabled);
+        }
+
         [Theory]
         [InlineData("", "100", "5020", "please enter a valid name")]
         [InlineData("two words", "100", "5020", "no whitespaces allowed in name")]
