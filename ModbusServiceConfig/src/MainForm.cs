@@ -863,11 +863,11 @@ namespace ModbusServiceConfig
                 this.StopAutoUpdate();
             else
                 this.StartAutoUpdate();
-            // Edit and Delete are enabled on any selection change, even when the selection was
-            // cleared. Reset is enabled only by the mouse-down lookup.
+            // Edit and Delete are enabled while a row is selected. Reset is enabled only by the
+            // mouse-down lookup.
             this.UnmarkAll();
-            this.buttonEditSensor.Enabled = true;
-            this.buttonDeleteSensor.Enabled = true;
+            this.buttonEditSensor.Enabled = this.listViewSensors.SelectedItems.Count != 0;
+            this.buttonDeleteSensor.Enabled = this.listViewSensors.SelectedItems.Count != 0;
         }
 
         void ListViewInterfacesMouseDown(object sender, MouseEventArgs e)

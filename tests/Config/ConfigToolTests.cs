@@ -167,6 +167,23 @@ namespace Tests.ConfigTool
             Assert.True(served.gComInterface[0].Config.Enabled);
         }
 
+        [Fact]
+        public void ClearingTheSensorSelectionDisablesEditAndDelete()
+        {
+            var gv = new Globalvars();
+            gv.gSinglesensor[0].stName = "cfgSingle";
+            using (var form = new MainForm(ref gv))
+            {
+                form.RefreshValues();
+                var sensors = MainFormField<ListView>(form, "listViewSensors");
+                _ = sensors.Handle;
+                sensors.Items[0].Selected = true;
+                sensors.Items[0].Selected = false;
+                Assert.False(MainFormField<Button>(form, "buttonEditSensor").Enabled);
+                Assert.False(MainFormField<Button>(form, "buttonDeleteSensor").Enabled);
+            }
+        }
+
         [Theory]
         [InlineData("", "100", "5020", "please enter a valid name")]
         [InlineData("two words", "100", "5020", "no whitespaces allowed in name")]
