@@ -765,10 +765,10 @@ namespace ModbusService
                         break;
 
                     case 1:
-                        target.Connector.Parity = WSMBS.Parity.Odd;
+                        target.Connector.Parity = WSMBS.Parity.Even;
                         break;
                     case 2:
-                        target.Connector.Parity = WSMBS.Parity.Even;
+                        target.Connector.Parity = WSMBS.Parity.Odd;
                         break;
                     default: // Falls sowas wie 3 auftaucht, wird einfach "None" eingesetzt.
                         target.Connector.Parity = WSMBS.Parity.None;

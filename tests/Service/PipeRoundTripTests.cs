@@ -147,12 +147,14 @@ namespace Tests.Service
             var lines = new List<ComLine> { new ComLine(3) { Name = "Line3", InterfaceType = InterfaceType.Modbus, ComPort = "/dev/ttyUSB1" } };
             gv.gKey.Keys[5].Keys[0] = 0x12345678; gv.gKey.Keys[5].Keys[3] = 0x9ABCDEF0;
             var read = RoundTrip(gv, c => c.WriteInterface(4, ref gv), c => c.WriteComLines(lines), c => c.WriteKeys(gv.gKey, 5),
-                c => { ModbusService.BlueService.globalVariables.gDongleID = 4711; return true; }); // as the dongle check sets it
+                c => { ModbusService.BlueService.globalVariables.gDongleID = 4711; return true; }, // as the dongle check sets it
+                c => c.ResetInterface("/dev/ttyUSB0"));
             var ri = read.gComInterface[4].Config;
             Assert.Equal(("/dev/ttyUSB0", InterfaceType.Scale, 38400, 2, 1), (ri.stComPortName, ri.iIntType, ri.iBaudrate, (int)ri.iParity, (int)ri.iStoppbits));
             var line = read.ComLines.Find(l => l.LineNumber == 3);
             Assert.Equal(("Line3", InterfaceType.Modbus, "/dev/ttyUSB1"), (line.Name, line.InterfaceType, line.ComPort));
             Assert.Equal((0x12345678u, 0x9ABCDEF0u, 4711u), (read.gKey.Keys[5].Keys[0], read.gKey.Keys[5].Keys[3], read.gDongleID));
+            Assert.Equal(WSMBS.Parity.Odd, ModbusService.BlueService.globalVariables.gComInterface[4].Connector.Parity); // parity 2 is odd, as the lines open it
         }
 
         [Fact]
