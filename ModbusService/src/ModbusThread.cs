@@ -707,12 +707,8 @@ public class ModbusThread
                 break;
 
             case Fremdsensor.Datatype.Double:
-                // Only registers 2 and 3 of the four are decoded, as a 32-bit float in HighLow
-                // order; the DataOrder setting is not used here.
-                var resultPartSpace = new short[2];
-                resultPartSpace[0] = Resultspace[2];
-                resultPartSpace[1] = Resultspace[3];
-                Sensor.ModbusResultValue = ReadSensor.CnvBin2Float(resultPartSpace, DataOrder.ABCD);
+                // All four registers, as a 64-bit float in the sensor's DataOrder.
+                Sensor.ModbusResultValue = (float)ReadSensor.CnvBin2Double(Resultspace, Sensor.DataOrder);
                 break;
         }
     }

@@ -717,11 +717,9 @@ namespace VeldaDor
                     Sensor.dfErg = ReadSensor.CnvBin2Float(tmp, VeldaDor.DataOrder.CDAB);
                     break;
 
-                // As the service's Modbus sensors read it: registers 2 and 3 of the four, as a
-                // float in ABCD order.
+                // All four registers, as a 64-bit float in the sensor's DataOrder.
                 case Datatype.Double:
-                    Int16[] dbl = { Resultspace[2], Resultspace[3] };
-                    Sensor.dfErg = ReadSensor.CnvBin2Float(dbl, VeldaDor.DataOrder.ABCD);
+                    Sensor.dfErg = ReadSensor.CnvBin2Double(Resultspace, (VeldaDor.DataOrder)Sensor.DataOrder);
                     break;
             }
         }

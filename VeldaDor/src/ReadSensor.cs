@@ -705,6 +705,19 @@ namespace VeldaDor
         }
 
         /// <summary>
+        /// Reads four register words as a 64-bit float. As for two words, ABCD and BADC put the
+        /// most significant word first, CDAB and DCBA the least significant.
+        /// </summary>
+        public static double CnvBin2Double(short[] wPointer, DataOrder Dataorder)
+        {
+            var highWordFirst = Dataorder == DataOrder.ABCD || Dataorder == DataOrder.BADC;
+            var bytes = new byte[8];
+            OrderBytes(highWordFirst ? new[] { wPointer[2], wPointer[3] } : wPointer, Dataorder).CopyTo(bytes, 0);
+            OrderBytes(highWordFirst ? wPointer : new[] { wPointer[2], wPointer[3] }, Dataorder).CopyTo(bytes, 4);
+            return BitConverter.ToDouble(bytes, 0);
+        }
+
+        /// <summary>
         /// Rearranges two register words into the little-endian byte order that
         /// BitConverter.ToSingle expects on x86. The names follow the float's bytes A (most
         /// significant) to D. For ABCD, the words {0x3F80, 0x0000} give the bytes 00 00 80 3F,

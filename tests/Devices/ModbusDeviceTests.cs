@@ -151,7 +151,7 @@ namespace Tests.Devices
 
         [Theory]
         [InlineData("0x9C40 1", Fremdsensor.Datatype.Long, 40000 + 65536)]   // unsigned low word, then the high word
-        [InlineData("0 0 2.5/ABCD", Fremdsensor.Datatype.Double, 2.5)]       // registers 2 and 3 as a float
+        [InlineData("0x3FF0 0 0 1", Fremdsensor.Datatype.Double, 1.0000000000000002)]   // four registers, most significant first (ABCD)
         public void ForeignSensorOverTcpDecodesALongAndADouble(string words, Fremdsensor.Datatype type, double expected)
         {
             using (var dev = StandIn.Modbus("9 h 100 " + words + "\n"))
@@ -162,7 +162,7 @@ namespace Tests.Devices
                 var f = gv.gFremdsensor[0];
                 f.stName = "ForeignLong"; f.stFermenter = "Fermenter1"; f.Sensortype = Sensortype.Additional;
                 f.Sensortyp = Fremdsensor.ForeignType.ModbusTCP; f.stMachine = "127.0.0.1"; f.iPort = dev.TcpPort;
-                f.iModbusAddress = 9; f.iModbusRegister = 100; f.Datentyp = type;
+                f.iModbusAddress = 9; f.iModbusRegister = 100; f.Datentyp = type; f.DataOrder = Fremdsensor.Dataorder.ABCD;
                 new ModbusService.ModbusTCPThread { iSensor = 0 }.ForeignModbusTCPThread();
                 Assert.Equal(Fremdsensor.State.OK, f.Sensorstate);
                 Assert.Equal(expected, f.dfErg);
