@@ -43,16 +43,15 @@ namespace VeldaDor
 
             if (bResult)
             {
-                // Floats are formatted with the current thread culture, so the decimal separator
-                // the service receives depends on that culture.
-                stHeadName = string.Format("{0}MIN{1}{2}", stHead, ' ', gv.gReglo[iReglo].flMinimum);
+                // Floats are formatted with the invariant culture, as the service parses them.
+                stHeadName = string.Format(invariantCulture, "{0}MIN{1}{2}", stHead, ' ', gv.gReglo[iReglo].flMinimum);
                 stHeadName = ComPipe(stHeadName);
                 bResult = stHeadName == OK;
             }
 
             if (bResult)
             {
-                stHeadName = string.Format("{0}MAX{1}{2}", stHead, ' ', gv.gReglo[iReglo].flMaximum);
+                stHeadName = string.Format(invariantCulture, "{0}MAX{1}{2}", stHead, ' ', gv.gReglo[iReglo].flMaximum);
                 stHeadName = ComPipe(stHeadName);
                 bResult = stHeadName == OK;
             }
@@ -113,7 +112,7 @@ namespace VeldaDor
                 //****************************************************************
                 if (bResult)
                 {
-                    stHeadName = string.Format("{0}{1}{2}{3}{4}SETPOINT{5}{6}", stHead, "REGLOFEED", ' ', i, ' ', ' ', gv.gReglo[iReglo].MultiFeed[i].Setpoint);
+                    stHeadName = string.Format(invariantCulture, "{0}{1}{2}{3}{4}SETPOINT{5}{6}", stHead, "REGLOFEED", ' ', i, ' ', ' ', gv.gReglo[iReglo].MultiFeed[i].Setpoint);
                     stHeadName = ComPipe(stHeadName);
                     bResult = stHeadName == OK;
                 }
@@ -194,9 +193,8 @@ namespace VeldaDor
             }
             if (bResult)
             {
-                // The setpoint is sent under the field name OUTVALUE, and formatted with the
-                // current culture.
-                stHeadName = string.Format("{0}OUTVALUE{1}{2}", stHead, ' ', gv.gStirrer[iStirrer].flSetpoint);
+                // The setpoint is sent under the field name OUTVALUE.
+                stHeadName = string.Format(invariantCulture, "{0}OUTVALUE{1}{2}", stHead, ' ', gv.gStirrer[iStirrer].flSetpoint);
                 stHeadName = ComPipe(stHeadName);
                 bResult = stHeadName == OK;
             }
@@ -223,13 +221,13 @@ namespace VeldaDor
             //----------------------------------------------------------------------
             if (bResult)
             {
-                stHeadName = string.Format("{0}MIN{1}{2}", stHead, ' ', gv.gStirrer[iStirrer].flMinimum);
+                stHeadName = string.Format(invariantCulture, "{0}MIN{1}{2}", stHead, ' ', gv.gStirrer[iStirrer].flMinimum);
                 stHeadName = ComPipe(stHeadName);
                 bResult = stHeadName == OK;
             }
             if (bResult)
             {
-                stHeadName = string.Format("{0}MAX{1}{2}", stHead, ' ', gv.gStirrer[iStirrer].flMaximum);
+                stHeadName = string.Format(invariantCulture, "{0}MAX{1}{2}", stHead, ' ', gv.gStirrer[iStirrer].flMaximum);
                 stHeadName = ComPipe(stHeadName);
                 bResult = stHeadName == OK;
             }
@@ -318,13 +316,13 @@ namespace VeldaDor
             //----------------------------------------------------------------------
             if (bResult)
             {
-                stHeadName = string.Format("{0}MIN{1}{2}", stHead, ' ', gv.gCounterbox[iCounter].flMinimum);
+                stHeadName = string.Format(invariantCulture, "{0}MIN{1}{2}", stHead, ' ', gv.gCounterbox[iCounter].flMinimum);
                 stHeadName = ComPipe(stHeadName);
                 bResult = stHeadName == OK;
             }
             if (bResult)
             {
-                stHeadName = string.Format("{0}MAX{1}{2}", stHead, ' ', gv.gCounterbox[iCounter].flMaximum);
+                stHeadName = string.Format(invariantCulture, "{0}MAX{1}{2}", stHead, ' ', gv.gCounterbox[iCounter].flMaximum);
                 stHeadName = ComPipe(stHeadName);
                 bResult = stHeadName == OK;
             }
@@ -356,22 +354,22 @@ namespace VeldaDor
                 if (bResult)
                 {
                     // For counter 5 this yields e.g. "COUNTERCONFIG 2 COUNTER 5 POLYA 1.5", with
-                    // the double formatted in the current culture.
-                    stHeadName = string.Format("{0}COUNTER{1}{2}{3}POLYA{4}{5}", stHead, ' ', i, ' ', ' ', gv.gCounterbox[iCounter].Counters[i].dfPolyA);
+                    // the double formatted in the invariant culture.
+                    stHeadName = string.Format(invariantCulture, "{0}COUNTER{1}{2}{3}POLYA{4}{5}", stHead, ' ', i, ' ', ' ', gv.gCounterbox[iCounter].Counters[i].dfPolyA);
                     stHeadName = ComPipe(stHeadName);
                     bResult = stHeadName == OK;
                 }
                 //****************************************************************
                 if (bResult)
                 {
-                    stHeadName = string.Format("{0}COUNTER{1}{2}{3}POLYB{4}{5}", stHead, ' ', i, ' ', ' ', gv.gCounterbox[iCounter].Counters[i].dfPolyB);
+                    stHeadName = string.Format(invariantCulture, "{0}COUNTER{1}{2}{3}POLYB{4}{5}", stHead, ' ', i, ' ', ' ', gv.gCounterbox[iCounter].Counters[i].dfPolyB);
                     stHeadName = ComPipe(stHeadName);
                     bResult = stHeadName == OK;
                 }
                 //****************************************************************
                 if (bResult)
                 {
-                    stHeadName = string.Format("{0}COUNTER{1}{2}{3}POLYC{4}{5}", stHead, ' ', i, ' ', ' ', gv.gCounterbox[iCounter].Counters[i].dfPolyC);
+                    stHeadName = string.Format(invariantCulture, "{0}COUNTER{1}{2}{3}POLYC{4}{5}", stHead, ' ', i, ' ', ' ', gv.gCounterbox[iCounter].Counters[i].dfPolyC);
                     stHeadName = ComPipe(stHeadName);
                     bResult = stHeadName == OK;
                 }
@@ -515,9 +513,9 @@ namespace VeldaDor
 
         public bool TwoCalibValue(string stSensor, int iChannel, float fValue)
         {
-            // "TWOCALIBVALUE S1 2 1.5": the service reads the value as the fourth word. The float is
-            // formatted in the current culture.
-            string str = string.Format("{0}{1}{2}{3}{4}{5}{6}", "TWOCALIBVALUE", ' ', stSensor, ' ', iChannel, ' ', fValue);
+            // "TWOCALIBVALUE S1 2 1.5": the service reads the value as the fourth word, with a
+            // decimal point whatever the culture.
+            string str = string.Format(invariantCulture, "{0}{1}{2}{3}{4}{5}{6}", "TWOCALIBVALUE", ' ', stSensor, ' ', iChannel, ' ', fValue);
             str = ComPipe(str);
             return str == OK;
 
@@ -639,13 +637,13 @@ namespace VeldaDor
             }
             if (bResult)
             {
-                stHeadName = string.Format("{0}MIN{1}{2}", stHead, ' ', gv.gBlueInOne[iSensor].Preferences.flMinimum);
+                stHeadName = string.Format(invariantCulture, "{0}MIN{1}{2}", stHead, ' ', gv.gBlueInOne[iSensor].Preferences.flMinimum);
                 stHeadName = ComPipe(stHeadName);
                 bResult = stHeadName == OK;
             }
             if (bResult)
             {
-                stHeadName = string.Format("{0}MAX{1}{2}", stHead, ' ', gv.gBlueInOne[iSensor].Preferences.flMaximum);
+                stHeadName = string.Format(invariantCulture, "{0}MAX{1}{2}", stHead, ' ', gv.gBlueInOne[iSensor].Preferences.flMaximum);
                 stHeadName = ComPipe(stHeadName);
                 bResult = stHeadName == OK;
             }
@@ -753,13 +751,13 @@ namespace VeldaDor
             }
             if (bResult)
             {
-                stHead = string.Format("{0}{1}{2}{3}MIN{4}{5}", "BLUEVARYCONFIG", ' ', iSensor, ' ', ' ', gv.gBlueVary[iSensor].Controller.flMinimum);
+                stHead = string.Format(invariantCulture, "{0}{1}{2}{3}MIN{4}{5}", "BLUEVARYCONFIG", ' ', iSensor, ' ', ' ', gv.gBlueVary[iSensor].Controller.flMinimum);
                 stHead = ComPipe(stHead);
                 bResult = stHead == OK;
             }
             if (bResult)
             {
-                stHead = string.Format("{0}{1}{2}{3}MAX{4}{5}", "BLUEVARYCONFIG", ' ', iSensor, ' ', ' ', gv.gBlueVary[iSensor].Controller.flMaximum);
+                stHead = string.Format(invariantCulture, "{0}{1}{2}{3}MAX{4}{5}", "BLUEVARYCONFIG", ' ', iSensor, ' ', ' ', gv.gBlueVary[iSensor].Controller.flMaximum);
                 stHead = ComPipe(stHead);
                 bResult = stHead == OK;
             }

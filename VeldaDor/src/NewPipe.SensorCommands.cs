@@ -134,7 +134,7 @@ namespace VeldaDor
             }
 
             // Sensor Min
-            strVCsensmd = string.Format("{0}MIN{1}{2}", strHeader, ' ', gv.gVCount[iSensor].dfmin);
+            strVCsensmd = string.Format(invariantCulture, "{0}MIN{1}{2}", strHeader, ' ', gv.gVCount[iSensor].dfmin);
             strVCsensmd = ComPipe(strVCsensmd);
 
             // is the pipe still working?
@@ -144,7 +144,7 @@ namespace VeldaDor
             }
 
             // Sensor Max
-            strVCsensmd = string.Format("{0}MAX{1}{2}", strHeader, ' ', gv.gVCount[iSensor].dfmax);
+            strVCsensmd = string.Format(invariantCulture, "{0}MAX{1}{2}", strHeader, ' ', gv.gVCount[iSensor].dfmax);
             strVCsensmd = ComPipe(strVCsensmd);
 
             // is the pipe still working?
@@ -233,7 +233,7 @@ namespace VeldaDor
             }
 
             // Sensor Min
-            strSipsmd = string.Format("{0}MIN{1}{2}", strHeader, ' ', gv.gSoftsensor[iSensor].flMinimum);
+            strSipsmd = string.Format(invariantCulture, "{0}MIN{1}{2}", strHeader, ' ', gv.gSoftsensor[iSensor].flMinimum);
             strSipsmd = ComPipe(strSipsmd);
 
             // is the pipe still working?
@@ -243,7 +243,7 @@ namespace VeldaDor
             }
 
             // Sensor Max
-            strSipsmd = string.Format("{0}MAX{1}{2}", strHeader, ' ', gv.gSoftsensor[iSensor].flMaximum);
+            strSipsmd = string.Format(invariantCulture, "{0}MAX{1}{2}", strHeader, ' ', gv.gSoftsensor[iSensor].flMaximum);
             strSipsmd = ComPipe(strSipsmd);
 
             // is the pipe still working?
@@ -280,9 +280,7 @@ namespace VeldaDor
                 if (strSipsmd == OK)
                 {
                     // FormattableString.Invariant formats the doubles with the invariant culture,
-                    // so the decimal separator is a point whatever the machine locale is. The MIN
-                    // and MAX lines above use string.Format with the current culture, so on some
-                    // locales they are sent with a comma instead.
+                    // so the decimal separator is a point whatever the machine locale is.
                     strSipsmd = FormattableString.Invariant($"{strHeader}PARAMETER {iPara} VALUE {gv.gSoftsensor[iSensor].Parameter[iPara].dfParameter}");
 
                     strSipsmd = ComPipe(strSipsmd);
@@ -441,7 +439,7 @@ namespace VeldaDor
             }
 
             // Sensor Min
-            strSinsmd = string.Format("{0}MIN{1}{2}", strHeader, ' ', sing.flMinimum);
+            strSinsmd = string.Format(invariantCulture, "{0}MIN{1}{2}", strHeader, ' ', sing.flMinimum);
             strSinsmd = ComPipe(strSinsmd);
 
             // is the pipe still working?
@@ -451,7 +449,7 @@ namespace VeldaDor
             }
 
             // Sensor Max
-            strSinsmd = string.Format("{0}MAX{1}{2}", strHeader, ' ', sing.flMaximum);
+            strSinsmd = string.Format(invariantCulture, "{0}MAX{1}{2}", strHeader, ' ', sing.flMaximum);
             strSinsmd = ComPipe(strSinsmd);
 
             // is the pipe still working?
@@ -558,7 +556,7 @@ namespace VeldaDor
             }
 
             // Sensor Min
-            strWamsmd = string.Format("{0}MIN{1}{2}", strHeader, ' ', gv.gScale[iSensor].flMinimum);
+            strWamsmd = string.Format(invariantCulture, "{0}MIN{1}{2}", strHeader, ' ', gv.gScale[iSensor].flMinimum);
             strWamsmd = ComPipe(strWamsmd);
 
             // is the pipe still working?
@@ -568,7 +566,7 @@ namespace VeldaDor
             }
 
             // Sensor Max
-            strWamsmd = string.Format("{0}MAX{1}{2}", strHeader, ' ', gv.gScale[iSensor].flMaximum);
+            strWamsmd = string.Format(invariantCulture, "{0}MAX{1}{2}", strHeader, ' ', gv.gScale[iSensor].flMaximum);
             strWamsmd = ComPipe(strWamsmd);
 
             // is the pipe still working?
@@ -863,7 +861,7 @@ namespace VeldaDor
             }
 
             // Kryostat Minimum
-            KryoMd = string.Format("{0}{1}{2}{3}MIN{4}{5}", "KRYOCONFIG", ' ', iSensor,
+            KryoMd = string.Format(invariantCulture, "{0}{1}{2}{3}MIN{4}{5}", "KRYOCONFIG", ' ', iSensor,
                 ' ', ' ', gv.gKryo[iSensor].flMinimum);
             KryoMd = ComPipe(KryoMd);
 
@@ -874,7 +872,7 @@ namespace VeldaDor
             }
 
             // Kryostat Maximum
-            KryoMd = string.Format("{0}{1}{2}{3}MAX{4}{5}", "KRYOCONFIG", ' ', iSensor,
+            KryoMd = string.Format(invariantCulture, "{0}{1}{2}{3}MAX{4}{5}", "KRYOCONFIG", ' ', iSensor,
                 ' ', ' ', gv.gKryo[iSensor].flMaximum);
             KryoMd = ComPipe(KryoMd);
 

@@ -380,8 +380,8 @@ namespace VeldaDor
 									 stCommand + PipeAgreement.ForeignParameter.ModbusRegisterId + " " + fremdsensor.iModbusRegisterID.ToString(),
 									 stCommand + PipeAgreement.ForeignParameter.TcpPort + " " + fremdsensor.iPort.ToString(),
 									 stCommand + PipeAgreement.ForeignParameter.Intervall + " " + fremdsensor.iIntervall.ToString(),
-									 stCommand + PipeAgreement.ForeignParameter.Max + " " + fremdsensor.flMaximum.ToString(),
-									 stCommand + PipeAgreement.ForeignParameter.Min + " " + fremdsensor.flMinimum.ToString(),
+									 stCommand + PipeAgreement.ForeignParameter.Max + " " + fremdsensor.flMaximum.ToString(invariantCulture),
+									 stCommand + PipeAgreement.ForeignParameter.Min + " " + fremdsensor.flMinimum.ToString(invariantCulture),
 									 stCommand + PipeAgreement.ForeignParameter.Outvalue + " " + fremdsensor.dfOutValue.ToString(invariantCulture),
 									 stCommand + PipeAgreement.ForeignParameter.Sensortype + " " + fremdsensor.Sensortype.ToString(),
 									 stCommand + PipeAgreement.ForeignParameter.Type + " " + fremdsensor.Sensortyp.ToString(),
@@ -460,7 +460,7 @@ namespace VeldaDor
 		{
 			string stCommand = "ForeignConfig " + iSensor.ToString() + " " + PipeAgreement.ForeignParameter.Outvalue + " ";
 
-			if (SendMessage(stCommand + flValue.ToString()) != PipeAgreement.NamedPipeStreamResult.OK)
+			if (SendMessage(stCommand + flValue.ToString(invariantCulture)) != PipeAgreement.NamedPipeStreamResult.OK)
 			{
 				return false;
 			}
@@ -944,14 +944,14 @@ namespace VeldaDor
 
 			if (bResult)
 			{
-				stMessage = stCommand + "MIN" + separator + tr.flMinimum;
+				stMessage = stCommand + "MIN" + separator + tr.flMinimum.ToString(invariantCulture);
 				stMessage = ComPipe(stMessage);
 				bResult = (stMessage == OK);
 			}
 
 			if (bResult)
 			{
-				stMessage = stCommand + "MAX" + separator + tr.flMaximum;
+				stMessage = stCommand + "MAX" + separator + tr.flMaximum.ToString(invariantCulture);
 				stMessage = ComPipe(stMessage);
 				bResult = (stMessage == OK);
 			}
@@ -1074,7 +1074,7 @@ namespace VeldaDor
 				if (bResult)
 				{
                     // Example: "TRACECONFIG 1 TRACEFEED 0 OUTVALUE 2.5".
-                    stMessage = stCommand + "TRACEFEED" + separator + i + separator + "OUTVALUE" + separator + tr.MultiFeed[i].flOutvalue;
+                    stMessage = stCommand + "TRACEFEED" + separator + i + separator + "OUTVALUE" + separator + tr.MultiFeed[i].flOutvalue.ToString(invariantCulture);
 					stMessage = ComPipe(stMessage);
 					bResult = (stMessage == OK);
 				}
@@ -1117,7 +1117,7 @@ namespace VeldaDor
 		#region Reglo
 		public bool WriteReglofeed(int iReglo, int iReglohead, float flFeed)
 		{
-			string stCommand = "REGLOCONFIG" + separator + iReglo + separator + "REGLOFEED" + separator + iReglohead + separator + "SETPOINT" + separator + flFeed;
+			string stCommand = "REGLOCONFIG" + separator + iReglo + separator + "REGLOFEED" + separator + iReglohead + separator + "SETPOINT" + separator + flFeed.ToString(invariantCulture);
 			stCommand = ComPipe(stCommand);
 			bool bResult = stCommand == OK;
 
@@ -1130,7 +1130,7 @@ namespace VeldaDor
 		{
 			// This sets a single feed head of a trace without resending the rest of its
 			// configuration.
-			string stCommand = "TRACECONFIG" + separator + iTrace + separator + "TRACEFEED" + separator + iTracehead + separator + "OUTVALUE" + separator + flFeed;
+			string stCommand = "TRACECONFIG" + separator + iTrace + separator + "TRACEFEED" + separator + iTracehead + separator + "OUTVALUE" + separator + flFeed.ToString(invariantCulture);
 			stCommand = ComPipe(stCommand);
 			bool bResult = stCommand == OK;
 
@@ -1141,7 +1141,7 @@ namespace VeldaDor
 		#region Softsensor
 		public bool Softsensorparameter(int iSensor, int iParameter, float flValue)
 		{
-			string stCommand = "SOFTSENSORCONFIG" + separator + iSensor + separator + "PARAMETER" + separator + iParameter + separator + "VALUE" + separator + flValue;
+			string stCommand = "SOFTSENSORCONFIG" + separator + iSensor + separator + "PARAMETER" + separator + iParameter + separator + "VALUE" + separator + flValue.ToString(invariantCulture);
 			stCommand = ComPipe(stCommand);
 			bool bResult = stCommand == OK;
 
@@ -1154,7 +1154,7 @@ namespace VeldaDor
 		public bool Stirrerspeed(int iStirrer, float flSpeed)
 		{
 			// The speed is sent as the OUTVALUE of the stirrer. True means the server answered OK.
-			string stCommand = "STIRRERCONFIG" + separator + iStirrer + separator + "OUTVALUE" + separator + flSpeed;
+			string stCommand = "STIRRERCONFIG" + separator + iStirrer + separator + "OUTVALUE" + separator + flSpeed.ToString(invariantCulture);
 			stCommand = ComPipe(stCommand);
 			bool bResult = stCommand == OK;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO.Pipes;
 using VeldaDor;
 using Xunit;
@@ -9,6 +10,7 @@ namespace Tests.Service
     /// <summary>
     /// One write-then-read round trip per pipe command family: a client writes through NewPipe,
     /// the service's own PipeHandler stores the values, and FillVars.ReadData gives them back.
+    /// The client writes as on a machine whose culture has a decimal comma.
     /// </summary>
     [Collection("ServicePipe")]
     public class PipeRoundTripTests
@@ -18,8 +20,10 @@ namespace Tests.Service
             ModbusService.BlueService.globalVariables = new Globalvars();
             ServicePipe.Start();
             NamedPipeClientStream pipe = null;
+            var culture = CultureInfo.CurrentCulture;
             try
             {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 using (var client = new NewPipe(ref pipe, 5000))
                 {
                     foreach (var write in writes)
@@ -27,6 +31,7 @@ namespace Tests.Service
                         Assert.True(write(client));
                     }
                 }
+                CultureInfo.CurrentCulture = culture;
                 var read = new Globalvars();
                 FillVars.ReadAllItems = true;
                 Assert.True(FillVars.ReadData(ref read, ref pipe));
@@ -34,6 +39,7 @@ namespace Tests.Service
             }
             finally
             {
+                CultureInfo.CurrentCulture = culture;
                 pipe?.Dispose();
             }
         }
@@ -124,15 +130,15 @@ namespace Tests.Service
             so.stName = "Soft0"; so.iParameter = 2; so.stFermenter = "F1"; so.stPlugin = "plgAverage"; so.stUnit = "mg";
             var f = gv.gFremdsensor[1];
             f.stName = "Foreign2"; f.stFermenter = "F2"; f.Sensortyp = Fremdsensor.ForeignType.Modbus; f.Datentyp = Fremdsensor.Datatype.Float;
-            f.iModbusAddress = 5; f.iModbusRegister = 300; f.stTagID = "T7"; f.flMaximum = 80f; f.dfErg = 21.5; f.iOPCState = 192;
+            f.iModbusAddress = 5; f.iModbusRegister = 300; f.stTagID = "T7"; f.flMinimum = 0.5f; f.flMaximum = 80.5f; f.dfErg = 21.5; f.iOPCState = 192;
             gv.gCustomModbus[1].Name = "Custom1"; gv.gCustomModbus[1].Fermenter = "F3";
             gv.gSierra[0].Name = "Sierra0"; gv.gSierra[0].Fermenter = "F4";
-            var read = RoundTrip(gv, c => c.WriteSoftsensor(0, ref gv), c => c.WriteForeign(1, ref gv), c => c.WriteForeignValue(1, ref gv), c => c.WriteCustomModbus(1, ref gv), c => c.WriteSierra(0, ref gv), c => c.Softsensorparameter(0, 1, 4.5f));
+            var read = RoundTrip(gv, c => c.WriteSoftsensor(0, ref gv), c => c.WriteForeign(1, ref gv), c => c.WriteForeignValue(1, ref gv), c => c.WriteForeignOutput(1, 2.5f), c => c.WriteCustomModbus(1, ref gv), c => c.WriteSierra(0, ref gv), c => c.Softsensorparameter(0, 1, 4.5f));
             Assert.Equal(("Soft0", "F1", "plgAverage", "mg"), (read.gSoftsensor[0].stName, read.gSoftsensor[0].stFermenter, read.gSoftsensor[0].stPlugin, read.gSoftsensor[0].stUnit));
             Assert.Equal(4.5, read.gSoftsensor[0].Parameter[1].dfParameter);
             var rf = read.gFremdsensor[1];
-            Assert.Equal(("Foreign2", "F2", Fremdsensor.ForeignType.Modbus, Fremdsensor.Datatype.Float, 5, 300, "T7", 80f),
-                (rf.stName, rf.stFermenter, rf.Sensortyp, rf.Datentyp, (int)rf.iModbusAddress, (int)rf.iModbusRegister, rf.stTagID, rf.flMaximum));
+            Assert.Equal(("Foreign2", "F2", Fremdsensor.ForeignType.Modbus, Fremdsensor.Datatype.Float, 5, 300, "T7", 0.5f, 80.5f, 2.5f),
+                (rf.stName, rf.stFermenter, rf.Sensortyp, rf.Datentyp, (int)rf.iModbusAddress, (int)rf.iModbusRegister, rf.stTagID, rf.flMinimum, rf.flMaximum, rf.dfOutValue));
             Assert.Equal((21.5, 192), (rf.dfErg, rf.iOPCState));
             Assert.Equal(("Custom1", "F3"), (read.gCustomModbus[1].Name, read.gCustomModbus[1].Fermenter));
             Assert.Equal(("Sierra0", "F4"), (read.gSierra[0].Name, read.gSierra[0].Fermenter));
