@@ -805,7 +805,7 @@ namespace VeldaDor
 			}
 			else
 			{
-				var aktKommando = "RELATIVE" + gv.gBlueInOne[iSensor].Preferences.stName;
+				var aktKommando = "RELATIVE" + separator + gv.gBlueInOne[iSensor].Preferences.stName;
 				aktKommando = ComPipe(aktKommando);
 
 				if (AnalyzeDataBlueInOne(iSensor, aktKommando, ref gv))

@@ -54,7 +54,9 @@ namespace Tests.Service
             var bv = gv.gBlueVary[1].Controller;
             bv.stName = "BV1"; bv.stFermenter = "F2"; bv.iModbusID = 17; bv.flMinimum = 2.5f; bv.flMaximum = 50f; bv.stUnit = "%"; bv.stColorTemperature = "0x445566";
             var read = RoundTrip(gv, c => c.WriteBlueInOne(2, ref gv), c => c.WriteBlueVary(1, ref gv),
-                c => { var sv = ModbusService.BlueService.globalVariables.gBlueVary[1].Controller; sv.iID485Master = 7; sv.iParity485Master = 2; sv.iAddressResult = 30; sv.iConfigResult = 4; return true; }); // as a config read sets them
+                c => { var sv = ModbusService.BlueService.globalVariables.gBlueVary[1].Controller; sv.iID485Master = 7; sv.iParity485Master = 2; sv.iAddressResult = 30; sv.iConfigResult = 4; return true; }, // as a config read sets them
+                c => { ModbusService.BlueService.globalVariables.gBlueInOne[2].Data.BlueChannel[0].flSignalRealative = 0.25f; gv.gBlueInOne[2].Data.bRelativeEnabled = true; return c.ReadRelative(2, ref gv); });
+            Assert.Equal(0.25f, gv.gBlueInOne[2].Data.BlueChannel[0].flSignalRealative);
             var rb = read.gBlueInOne[2].Preferences;
             Assert.Equal(("BIO2", "F3", "/dev/ttyS1", 1.5f, 99.5f, "vol%"), (rb.stName, rb.stFermenter, rb.stPort, rb.flMinimum, rb.flMaximum, rb.stUnit));
             Assert.Equal("0x112233", read.gBlueInOne[2].Data.stColPressure);
