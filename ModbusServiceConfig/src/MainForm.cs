@@ -549,8 +549,6 @@ namespace ModbusServiceConfig
 
                             item.SubItems.Add($"{comLineNumber,3}: {comLineName}");
                             item.SubItems.Add(customModbus.Sensorstate.ToString());
-                            // ButtonEditSensorClick looks for "Custom Modbus" in this text to open
-                            // the WPF editor instead of the Config form.
                             item.SubItems.Add("Custom Modbus RTU");
                             item.SubItems.Add(customModbus.Fermenter);
                         }
@@ -630,7 +628,7 @@ namespace ModbusServiceConfig
                     ConfigHeader customModBusOverlay = new ConfigHeader(isEditing) { SensorName = sensorName };
 
                     // Get sensor type
-                    if (listViewSensors.Items[0].ListView.SelectedItems[0].SubItems[4].Text.Contains("Custom Modbus"))
+                    if (Array.Exists(this.gV.gCustomModbus, customModbus => customModbus.Name == sensorName))
                     {
                         EditCustomModbus(customModBusOverlay);
                     }
