@@ -286,12 +286,13 @@ namespace BlueVIS_Middleware
 
             foreach (var key in Rights.RightsID.Keys)
             {
-                // adding admin rights
-                string commandText2 = "REPLACE INTO RolesRights (Rights_idRights, Roles_idRoles, isSet) " +
+                // adding admin rights that are missing
+                string commandText2 = "INSERT INTO RolesRights (Rights_idRights, Roles_idRoles, isSet) " +
                     "SELECT " +
                     Utilities.QuoteString(Rights.RightsID[key].ToString()) + ", " +
                     "1, " +
-                    "1; ";
+                    "1 " +
+                    "WHERE NOT EXISTS(SELECT * FROM RolesRights WHERE Roles_idRoles = 1 AND Rights_idRights = " + Utilities.QuoteString(Rights.RightsID[key].ToString()) + ");";
                 ExecuteSQL(commandText2);
             }
             #endregion
@@ -299,12 +300,13 @@ namespace BlueVIS_Middleware
             {
                 foreach (var key in Rights.RightsID.Keys)
                 {
-                    // adding user rights
-                    string commandText1 = "REPLACE INTO RolesRights (Rights_idRights, Roles_idRoles, isSet) " +
+                    // adding user rights that are missing
+                    string commandText1 = "INSERT INTO RolesRights (Rights_idRights, Roles_idRoles, isSet) " +
                 "SELECT " +
                 Utilities.QuoteString(Rights.RightsID[key].ToString()) + ", " +
                 "2, " +
-                "0; ";
+                "0 " +
+                "WHERE NOT EXISTS(SELECT * FROM RolesRights WHERE Roles_idRoles = 2 AND Rights_idRights = " + Utilities.QuoteString(Rights.RightsID[key].ToString()) + ");";
                     ExecuteSQL(commandText1);
                 }
             }
