@@ -53,6 +53,9 @@ namespace BlueVIS_Middleware
                     _ConfigurationVersion = Convert.ToInt32(configurationDictionary["_ConfigurationVersion"]);
                     _language = configurationDictionary["_language"];
                     _decimalToUse = Convert.ToInt32(configurationDictionary["_decimalToUse"]);
+                    _numFermenter = Convert.ToInt32(configurationDictionary["_numFermenter"]);
+                    _numGroups = Convert.ToInt32(configurationDictionary["_numGroups"]);
+                    _numSensorsPerGroup = Convert.ToInt32(configurationDictionary["_numSensorsPerGroup"]);
                 }
             }
             catch (Exception e)
@@ -316,7 +319,10 @@ namespace BlueVIS_Middleware
                 {"_ConfigurationVersion", _ConfigurationVersion.ToString() },
                 {"_language", _language },
                 {"_setDefaults", _setDefault.ToString() },
-                {"_decimalToUse", _decimalToUse.ToString() }
+                {"_decimalToUse", _decimalToUse.ToString() },
+                {"_numFermenter", _numFermenter.ToString() },
+                {"_numGroups", _numGroups.ToString() },
+                {"_numSensorsPerGroup", _numSensorsPerGroup.ToString() }
             };
 
             try
