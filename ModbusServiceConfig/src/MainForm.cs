@@ -628,7 +628,7 @@ namespace ModbusServiceConfig
                     ConfigHeader customModBusOverlay = new ConfigHeader(isEditing) { SensorName = sensorName };
 
                     // Get sensor type
-                    if (Array.Exists(this.gV.gCustomModbus, customModbus => customModbus.Name == sensorName))
+                    if (CustomModbus.SearchCustomModbus(this.gV.gCustomModbus, this.gV.NO_OF_CUSTOMSENSOREN, sensorName) >= 0)
                     {
                         EditCustomModbus(customModBusOverlay);
                     }
